@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Casting to int gives 1, -1, or 0 for Up.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+public enum TJumpDirection
+{
+    Up,
+    Right = 1,
+    Left = -1
+}
