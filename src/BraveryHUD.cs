@@ -2411,7 +2411,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                 elementalHalfway.gameObject.SetActive(false);
                 elementalbackground.gameObject.SetActive(true);
                 elementAnim.gameObject.SetActive(true);
-                barAnim.Play();
+                barAnim.Play(-1);
             }
         } else {
             elementUsed.Play(true);

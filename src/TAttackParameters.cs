@@ -43,18 +43,18 @@ public class TAttackParameters : TAsset
 
     /// <summary>
     /// Classification relies on the declared order of TAttackType. The bounds are exclusive, so
-    /// stand_A, bThrow and Special1 themselves fall through to Super, as do values outside the
+    /// NeutralAttacks, GrappleAttacks and SpellAttacks themselves fall through to Super, as do values outside the
     /// ranges.
     /// </summary>
     public TDamageType DamageType
     {
         get
         {
-            if (AttackType > TAttackType.stand_A && AttackType < TAttackType.bThrow)
+            if (AttackType > TAttackType.NeutralAttacks && AttackType < TAttackType.GrappleAttacks)
                 return TDamageType.Normal;
-            else if (AttackType > TAttackType.bThrow && AttackType < TAttackType.Special1)
+            else if (AttackType > TAttackType.GrappleAttacks && AttackType < TAttackType.SpellAttacks)
                 return TDamageType.Grapple;
-            else if (AttackType > TAttackType.Special1 && AttackType < TAttackType.Super1)
+            else if (AttackType > TAttackType.SpellAttacks && AttackType < TAttackType.SuperAttacks)
                 return TDamageType.Special;
             return TDamageType.Super;
         }
@@ -171,7 +171,7 @@ public class TAttackParameters : TAsset
         base.InitializeAsset(assetName);
         this.Assert(Input != null, "O ataque deve ter algum input");
         this.Assert((AttackType != TAttackType.None) && (AttackType != TAttackType.Undefined), "O ataque está com um tipo inválido");
-        this.Assert(PositionState != TPositionState.None, "O estado de posição deste ataque não foi definido");
+        this.Assert(PositionState != TPositionState.Undefined, "O estado de posição deste ataque não foi definido");
         this.Assert(InitialNode != null, "O ataque deve ter um nó inicial");
 
         // An empty asset name falls back to the attack type's name.

@@ -144,7 +144,7 @@ public class TCollision : TSingleton<TCollision>
                         if (col1.Player.CurrentState.Guard > 0)
                         {
                             col1 = col.B;
-                            if (col1.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Screen)
+                            if (col1.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Default)
                             {
                                 col1 = col.B;
                                 if (col1.Player.IsBlocking && col.DefaultGuardCompatibility())

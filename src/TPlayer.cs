@@ -5,19 +5,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.InputSystem;
 
-public enum TJumpType
-{
-	Weak, Strong, Inpulse
-}
-
-public enum TJumpDirection
-{
-	/// <summary>
-	/// Right is explicitly -1, so None is 0 and Left is 1.
-	/// </summary>
-	None, Left, Right = -1
-}
-
 [Serializable]
 public class TPlayer : TGameElement
 {
@@ -50,7 +37,7 @@ public class TPlayer : TGameElement
 		// The remote player starts facing left and the local player faces right.
 		CurrentState.IsFacingLeft = !IsLocal;
 		Mirror = CurrentState.IsFacingLeft;
-		SetLayer( IsLocal ? TGameLayer.Player : TGameLayer.Opponent );
+		SetLayer( IsLocal ? TGameLayer.Front : TGameLayer.Back );
 		SetMaterial( TSingleton<TDefaults>.Instance.CharactersMaterial, Palette, true, IsLocal );
 
 		CurrentState.CurrentDashType = TDashType.None;
@@ -517,7 +504,7 @@ public class TPlayer : TGameElement
 		ApplyImpulse( Parameters.IdleImpulse );
 	}
 
-	public void Walk( bool left, bool forced )
+	public void Walk( bool left, bool forced = false )
 	{
 		if( forced )
 		{
@@ -597,7 +584,7 @@ public class TPlayer : TGameElement
 		ClearMovement(); // reduz o tranco
 	}
 
-	public void Dash( bool left, bool strong )
+	public void Dash( bool left, bool strong = false )
 	{
 		strong = true;
 		TGlobalExtensions.Assert( this, IsDashing, "Tentando continuar a lógica do dash sem estar em um dash" );
@@ -747,7 +734,7 @@ public class TPlayer : TGameElement
 		ClearIntents();
 	}
 
-	public void PreWallJump( TJumpType type, TJumpDirection dir, bool isRecoveringAtTheWall )
+	public void PreWallJump( TJumpType type, TJumpDirection dir, bool isRecoveringAtTheWall = false )
 	{
 		TGlobalExtensions.Assert( this, IsOnTheWall(), "Tentando WallJump sem estar numa parede" );
 		TGlobalExtensions.Assert( this, dir != TJumpDirection.None, "Tentando realizar um WallJump para cima" );
@@ -1999,7 +1986,7 @@ public class TPlayer : TGameElement
 		CurrentState.DamageState.DamageStartedOnTheGround = IsOnTheGround();
 		CurrentState.DamageState.Hits += damageParameter.HitCount;
 
-		var type = Opponent.CurrentState.AttackState?.CurrentAttack.DamageType ?? TDamageType.None;
+		var type = Opponent.CurrentState.AttackState?.CurrentAttack.DamageType ?? TDamageType.Normal;
 
 		var totalDamage = damageParameter.Damage;
 		var originPowerOnHit = damageParameter.PowerOnHit;
@@ -3632,7 +3619,7 @@ public class TPlayer : TGameElement
 		/// <summary>
 		/// A node is attached only when it has an attachment whose master is not None.
 		/// </summary>
-		public bool IsAttached => CurrentNode.Attachment != null && CurrentNode.Attachment.Master != TAttachmentMaster.None;
+		public bool IsAttached => CurrentNode.Attachment != null && CurrentNode.Attachment.Master != TAttachmentMaster.Release;
 		public bool IsAttachmentMaster => IsAttached && CurrentNode.Attachment.Master == TAttachmentMaster.Player;
 
 		public int CurrentFrame { get; private set; } = 0;

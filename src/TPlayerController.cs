@@ -1341,7 +1341,7 @@ public class TPlayerController : TBehaviour
                 
                 foreach (var attack in Player.Attacks)
                 {
-                    if (attack.HasPrerequisites(Player, inputMask) == TAttackCompatibility.Compatible)
+                    if (attack.HasPrerequisites(Player, inputMask) == TAttackConfirmation.Successfull)
                     {
                         possibleAttacks.Add(attack);
                         

@@ -46,7 +46,7 @@ public class TSpark : TGameElement
     {
         Source                     = "Sparks";
         DestroyOnAnimationEnd      = true;
-        CurrentState.Collisions    = new List<THit>();
+        CurrentState2.Collisions    = new List<THit>();
         InitializeAnimations();
     }
 
@@ -64,7 +64,7 @@ public class TSpark : TGameElement
         Owner = Emitter?.Owner;
 
         AliveDuration = 0;
-        CurrentState.Collisions.Clear();
+        CurrentState2.Collisions.Clear();
 
         // Sets the hits left for the breakable case below; a fresh spark always starts at 3.
         lifePoints = 3;
@@ -116,7 +116,7 @@ public class TSpark : TGameElement
             // Keeps a fixed screen offset: the offset grows with zoom, 1 + Zoom, and is added to
             // the camera position.
             CurrentState.Position =
-                Parameters.Offset.Value * (1 + TCamera.Zoom) + TCamera.Instance.ExactPosition;
+                Parameters.Offset.Value * (1 + TCamera.Zoom) + (Vector2)TCamera.Instance.ExactPosition;
         }
 
         if (Parameters.ScaleToScreen)
@@ -173,7 +173,7 @@ public class TSpark : TGameElement
 
         // Event hits do not count as hits. ignoreHits is emptied only on a frame without real
         // hits, so a breaker that keeps touching is counted once.
-        var hasHit = CurrentState.Collisions.Any(x => !x.IsEvent);
+        var hasHit = CurrentState2.Collisions.Any(x => !x.IsEvent);
         if (!hasHit)
         {
             ignoreHits.Clear();
@@ -182,18 +182,18 @@ public class TSpark : TGameElement
         #region Impacto costas de Sebastian 
 
         // The break rule looks only at the first collision.
-        if (Parameters.IsBreakable && hasHit && CurrentState.Collisions[0].Type == THitType.Breakable)
+        if (Parameters.IsBreakable && hasHit && CurrentState2.Collisions[0].Type == THitType.Breakable)
         {
             if (Owner.Character == "Sebastian" && CurrentAnimationId == 130)
             {
                 if ((CurrentState.CurrentFrame > 8 || IsOnTheWall(50)) &&
-                    !ignoreHits.Contains(CurrentState.Collisions[0]))
+                    !ignoreHits.Contains(CurrentState2.Collisions[0]))
                 {
-                    ignoreHits.Add(CurrentState.Collisions[0]);
+                    ignoreHits.Add(CurrentState2.Collisions[0]);
                     // Intensity 0 or 2 takes one life point; any other intensity breaks it at
                     // once. Each break also spawns an effect and a short pause.
-                    if (CurrentState.Collisions[0].A.Collider.AsAttackBox().GetIntensity != 0 &&
-                        CurrentState.Collisions[0].A.Collider.AsAttackBox().GetIntensity != 2)
+                    if (CurrentState2.Collisions[0].A.Collider.AsAttackBox().GetIntensity != 0 &&
+                        CurrentState2.Collisions[0].A.Collider.AsAttackBox().GetIntensity != 2)
                     {
                         lifePoints = 0;
                     }
@@ -206,7 +206,7 @@ public class TSpark : TGameElement
                         new TSparksParametersOverride()
                         {
                             Offset = new BVector2(0, 30),
-                        }, CurrentState.Collisions[0]);
+                        }, CurrentState2.Collisions[0]);
                     Pause(8, GameParameters.CounterShake, false);
 
                     if (lifePoints <= 0)
@@ -223,7 +223,7 @@ public class TSpark : TGameElement
             }
         }
 
-        if (Parameters.IsBreakable && hasHit && CurrentState.Collisions[0].Type == THitType.Body)
+        if (Parameters.IsBreakable && hasHit && CurrentState2.Collisions[0].Type == THitType.Body)
         {
             if (Owner.Character == "Sebastian" && CurrentAnimationId == 130)
             {
@@ -275,7 +275,7 @@ public class TSpark : TGameElement
         if (Parameters.OnEventSpark != null || Parameters.DieOnEvent)
         {
             // Se tiver evento
-            if (CurrentState.Collisions.Any(x => x.IsEvent))
+            if (CurrentState2.Collisions.Any(x => x.IsEvent))
             {
                 // Cria e bota o som do evento
                 TSparks.CreateSpark(this, Parameters.OnEventSpark);

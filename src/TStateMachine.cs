@@ -83,6 +83,21 @@ public class TStateMachine
         nextState = next.GetEnumerator();
     }
 
+    /// <summary>
+    /// Muda o estado pelo nome; os argumentos do estado (um bool, uma direção ou {hit, isDucking})
+    /// ficam nos mesmos campos que as outras sobrecargas preenchem.
+    /// </summary>
+    public void ChangeState(IEnumerable<TPlayerStateHistory> next, string name, object arguments = null)
+    {
+        switch (arguments)
+        {
+            case bool left:                        ChangeState(next, name, left); break;
+            case TJumpDirection direction:         ChangeState(next, name, direction); break;
+            case object[] { Length: 2 } hitAndDuck: ChangeState(next, name, (THit)hitAndDuck[0], (bool)hitAndDuck[1]); break;
+            default:                               ChangeState(next, name); break;
+        }
+    }
+
     public void ChangeState(IEnumerable<TPlayerStateHistory> next, string method, TPositionState positionState)
     {
         this.method = method;
