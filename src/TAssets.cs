@@ -590,9 +590,8 @@ public class TAssets : TSingleton<TAssets>
         // values must be assigned before ExploreMetaValues, which calls GetValue on this instance.
         this.values = ExploreValues();
         this.metaValues = ExploreMetaValues();
-        this.ExploreSparksDefinitions();
-
         soundParameters = LoadJsonList<TSoundParameters>("SoundsDefs");
+        this.ExploreSparksDefinitions();
         effectParameters = LoadJsonList<TEffectParameters>("PaletteEffects");
 
         locales = LoadLocales();

@@ -135,9 +135,9 @@ public class TStateMachine
         nextState = next.GetEnumerator();
     }
 
-    public void ChangeState(IEnumerable<TPlayerStateHistory> next, string method, TAttackType attack, bool isBreaker = false)
+    public void ChangeState(IEnumerable<TPlayerStateHistory> next, string name, TAttackType attack, bool isBreaker = false)
     {
-        this.method = method;
+        this.method = name;
         this.attack = attack;
         this.isBreaker = isBreaker;
 
