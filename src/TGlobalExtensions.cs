@@ -53,12 +53,12 @@ public static class TGlobalExtensions
 
     public static void LogWarning(this object obj, string message)
     {
-        Debug.Log("Warning: " + Tagged(obj, message));
+        Debug.LogWarning(Tagged(obj, message));
     }
 
     public static void LogError(this object obj, string message)
     {
-        Debug.Log("Error: " + Tagged(obj, message));
+        Debug.LogError(Tagged(obj, message));
     }
 
     /// <summary>

@@ -31,6 +31,9 @@ namespace UnityEngine
         /// <summary>When on, a script's exception stops the frame and reaches the host instead of being printed.</summary>
         public static bool ThrowExceptions { get; set; }
 
+        /// <summary>Script execution order, as the project's settings give it: lower runs first, unlisted types at 0.</summary>
+        public static Dictionary<Type, int> ExecutionOrder { get; } = new Dictionary<Type, int>();
+
         /// <summary>The builder creates the scene's objects and fills their fields; Awake and OnEnable run after it returns.</summary>
         public static void RegisterScene(string name, Action builder)
         {

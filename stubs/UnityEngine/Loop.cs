@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using UnityEngine.SceneManagement;
@@ -260,9 +261,13 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The components in the host's script execution order (Unity's project setting), then in creation order.</summary>
+        static IEnumerable<Component> Ordered() =>
+            components.ToArray().OrderBy(c => EngineHost.ExecutionOrder.TryGetValue(c.GetType(), out int order) ? order : 0);
+
         static void Broadcast(Message message)
         {
-            foreach (Component c in components.ToArray())
+            foreach (Component c in Ordered())
             {
                 if (c is MonoBehaviour && c.enabledState && c.started && !c.destroyed)
                     Send(c, message);
@@ -271,7 +276,7 @@ namespace UnityEngine
 
         static void RunStarts()
         {
-            foreach (Component c in components.ToArray())
+            foreach (Component c in Ordered())
             {
                 if (c is MonoBehaviour && c.enabledState && !c.started && !c.destroyed)
                 {

@@ -1,0 +1,129 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.LowLevel;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// The host's part: it points the engine stand-in at Assets/, registers the scene builders, presses
+/// the keys of each command between frames and prints what a player would see.
+/// </summary>
+public static class Host
+{
+    public static TextWriter Output = Console.Out;
+
+    /// <summary>Values that each scene watches; each change is printed once, under its label.</summary>
+    public static readonly List<(string label, Func<string> value)> Watchers = new List<(string, Func<string>)>();
+
+    static readonly Dictionary<string, string> lastSeen = new Dictionary<string, string>();
+    static bool quit;
+    static bool hooked;
+
+    public static bool HasQuit => quit;
+
+    public static void Start(string assetsRoot, string prefsPath, bool editor = false)
+    {
+        EngineHost.Reset();
+        EngineHost.AssetsRoot      = assetsRoot;
+        EngineHost.PlayerPrefsPath = prefsPath;
+        Application.isEditor       = editor;
+        Watchers.Clear();
+        lastSeen.Clear();
+        quit = false;
+        Scenes.Register();
+        if (!hooked)
+        {
+            hooked = true;
+            SceneManager.sceneLoaded  += (scene, mode) => Print("scene: " + scene.name);
+            TMP_Text.TextChanged      += OnText;
+            AudioSource.Played        += (source, clip) => Print("sound: " + (clip == null ? "(none)" : clip.name));
+            Application.urlOpened     += url => Print("open url: " + url);
+            Application.quitting      += () => { Print("quit"); quit = true; };
+        }
+        SceneManager.LoadScene("SplashScreen");
+        Watch();
+    }
+
+    public static void Print(string line) => Output.WriteLine(line);
+
+    /// <summary>Texts set on screen: each OutlineText's plain text (its outline copy is the same text).</summary>
+    static void OnText(TMP_Text text, string value)
+    {
+        if (text.gameObject.name == "TextMeshProOutline" || string.IsNullOrEmpty(value))
+            return;
+        Transform parent = text.transform.parent;
+        string owner = text.gameObject.name == "TextMeshProNormal" && parent != null ? parent.gameObject.name : text.gameObject.name;
+        Print("text: " + owner + " = " + value.Replace("\n", " / "));
+    }
+
+    public static void Frames(int n)
+    {
+        for (int i = 0; i < n && !quit; i++)
+        {
+            EngineHost.StepFrame();
+            Watch();
+        }
+    }
+
+    static void Watch()
+    {
+        foreach (var (label, value) in Watchers.ToArray())
+        {
+            string now;
+            try { now = value(); } catch (Exception) { now = null; }
+            if (now == null || (lastSeen.TryGetValue(label, out string before) && before == now))
+                continue;
+            lastSeen[label] = now;
+            Print(label + ": " + now);
+        }
+    }
+
+    /// <summary>One command: KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, quit.</summary>
+    public static void Command(string line)
+    {
+        string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+            return;
+        Print("> " + line.Trim());
+        switch (words[0].ToLowerInvariant())
+        {
+            case "quit":
+                quit = true;
+                return;
+            case "wait":
+                Frames(int.Parse(words[1]));
+                return;
+            case "hold":
+                Press(words[1..^1], int.Parse(words[^1]));
+                return;
+            default:
+                Press(words, 1);
+                Frames(1);
+                return;
+        }
+    }
+
+    static void Press(string[] control, int frames)
+    {
+        if (control[0].StartsWith("pad", StringComparison.OrdinalIgnoreCase))
+        {
+            int pad = int.Parse(control[0].Substring(3)) - 1;
+            while (Gamepad.all.Count <= pad)
+                EngineHost.AddGamepad();
+            var button = Enum.Parse<GamepadButton>(control[1], true);
+            EngineHost.PressButton(pad, button);
+            Frames(frames);
+            EngineHost.ReleaseButton(pad, button);
+        }
+        else
+        {
+            var key = Enum.Parse<Key>(control[0], true);
+            EngineHost.PressKey(key);
+            Frames(frames);
+            EngineHost.ReleaseKey(key);
+        }
+    }
+}
