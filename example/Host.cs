@@ -40,6 +40,7 @@ public static class Host
             SceneManager.sceneLoaded  += (scene, mode) => Print("scene: " + scene.name);
             TMP_Text.TextChanged      += OnText;
             AudioSource.Played        += (source, clip) => Print("sound: " + (clip == null ? "(none)" : clip.name));
+            Animator.StatePlayed      += (animator, state) => Print("animation: " + animator.gameObject.name + " " + state);
             Application.urlOpened     += url => Print("open url: " + url);
             Application.quitting      += () => { Print("quit"); quit = true; };
         }

@@ -58,7 +58,7 @@ public static class SceneKit
             foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             {
                 bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                if (serialized && !f.IsInitOnly && !f.IsNotSerialized && !f.IsDefined(typeof(HideInInspector), false))
+                if (serialized && !f.IsInitOnly && !f.Attributes.HasFlag(FieldAttributes.NotSerialized) && !f.IsDefined(typeof(HideInInspector), false))
                     yield return f;
             }
         }

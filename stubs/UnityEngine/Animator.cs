@@ -30,6 +30,11 @@ namespace UnityEngine
         private int   playCount;
 
         /// <summary>
+        /// The entry state of the animator's controller: it plays whenever the animator is enabled.
+        /// </summary>
+        public string DefaultState { get; set; }
+
+        /// <summary>
         /// The state last played, or null.
         /// </summary>
         public string CurrentState { get; private set; }
@@ -77,6 +82,14 @@ namespace UnityEngine
             nextEvent    = 0;
             playCount++;
             StatePlayed?.Invoke(this, stateName);
+        }
+
+        internal override void EngineEnabled()
+        {
+            if (DefaultState != null)
+            {
+                Play(DefaultState);
+            }
         }
 
         /// <summary>

@@ -172,6 +172,7 @@ namespace UnityEngine
             if (wanted && !c.enabledState)
             {
                 c.enabledState = true;
+                c.EngineEnabled();
                 Send(c, Message.OnEnable);
             }
             else if (!wanted && c.enabledState)

@@ -319,6 +319,8 @@ namespace UnityEngine
         internal override void SetName(string value) { owner.name = value; }
 
         /// <summary>Called each frame by the loop on every live, enabled component, after Update.</summary>
+        internal virtual void EngineEnabled() { }
+
         internal virtual void EngineFrame()
         {
         }

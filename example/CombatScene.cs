@@ -1,0 +1,9 @@
+using static SceneKit;
+
+public static partial class Scenes
+{
+    static void Combat()
+    {
+        Common();
+    }
+}

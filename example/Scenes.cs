@@ -1,0 +1,160 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using static SceneKit;
+
+/// <summary>
+/// The scenes the code loads, as the engine would build them from the saved scenes: their objects,
+/// the inspector values the code reads and the animation events their animators fire.
+/// </summary>
+public static partial class Scenes
+{
+    static GameObject systemComponentsPrefab;
+    static GameObject inputManagerPrefab;
+
+    public static void Register()
+    {
+        // The project's script execution order: the fighters read their keys, then the computer
+        // opponents add theirs, then the fight steps.
+        EngineHost.ExecutionOrder[typeof(TPlayerController)] = -100;
+        EngineHost.ExecutionOrder[typeof(TInput)]            = -50;
+
+        systemComponentsPrefab = EngineHost.CreatePrefab("SystemComponents", go =>
+        {
+            go.tag = "SystemComponents";
+            Defaults(go.AddComponent<TDefaults>());
+            go.AddComponent<TShortcuts>();
+        });
+        inputManagerPrefab = EngineHost.CreatePrefab("InputManager", go =>
+        {
+            go.tag = "InputManager";
+            go.AddComponent<TInput>();
+        });
+
+        EngineHost.RegisterScene("SplashScreen", SplashScreen);
+        EngineHost.RegisterScene("EmailScreen",  EmailScreen);
+        EngineHost.RegisterScene("Idiomas",      Idiomas);
+        EngineHost.RegisterScene("Startup",      Startup);
+        EngineHost.RegisterScene("Combat",       Combat);
+
+        Host.Watchers.Add(("screen", () => StartupScreenManager.Instance == null ? null : StartupScreenManager.Instance.currentState.ToString()));
+    }
+
+    /// <summary>The project's default assets: blank placeholders for its art, the engine's shaders for its materials.</summary>
+    static void Defaults(TDefaults defaults)
+    {
+        var blank = new Texture2D(1, 1, TextureFormat.RGBA32, false) { name = "FileNotFound" };
+        defaults.FileNotFoundTexture      = Sprite.Create(blank, new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1);
+        defaults.PaletteNotFoundTexture   = blank;
+        defaults.CharactersMaterial       = new Material(Shader.Find("Custom/Characters"));
+        defaults.CharactersMaterial2      = new Material(Shader.Find("Custom/Characters"));
+        defaults.CharactersShadowMaterial = new Material(Shader.Find("Custom/CharactersShadow"));
+        defaults.SparksMaterial           = new Material(Shader.Find("Custom/Sparks"));
+        defaults.ScenarioMaterial         = new Material(Shader.Find("Custom/Scenario"));
+        defaults.UIMaterial               = new Material(Shader.Find("Custom/UI"));
+        defaults.DebugGUISkin             = new GUISkin();
+    }
+
+    /// <summary>What every scene holds: the system loader, the assets and the main camera.</summary>
+    static void Common()
+    {
+        var loader = Add<TSystemLoader>("SystemLoader");
+        loader.SystemComponentsPrefab = systemComponentsPrefab;
+        loader.InputManagerPrefab     = inputManagerPrefab;
+        Add<TAssets>("Assets");
+        var camera = Add<Camera>("Main Camera");
+        camera.gameObject.tag = "MainCamera";
+    }
+
+    static void SplashScreen()
+    {
+        Common();
+        // The sequences wake before the sequencer, so each is set up when the sequencer starts it.
+        GameObject splashes = Object("Splashes");
+
+        var logo = Object("Logo", splashes.transform);
+        var animator = logo.AddComponent<Animator>();
+        animator.enabled      = false;
+        animator.DefaultState = "Logo";
+        Animator.SetStateEvents("Logo", (150, "AnimationEndEvent"));
+        logo.AddComponent<Canvas>();
+        logo.AddComponent<CanvasScaler>();
+        logo.AddComponent<TAnimatedSplashSequence>();
+
+        var video = Object("Video", splashes.transform);
+        video.AddComponent<VideoPlayer>();
+        video.AddComponent<AudioSource>();
+        video.AddComponent<TVideoSplashSequence>().VideoToPlay = new VideoClip("intro", 2);
+
+        splashes.AddComponent<TSplashScreenSequencer>();
+    }
+
+    /// <summary>
+    /// A stand-in: the e-mail sign-up screen's code is not in this repository, so the scene only
+    /// goes on to "Idiomas".
+    /// </summary>
+    static void EmailScreen()
+    {
+        Common();
+        Add<EmailScreenStandIn>("EmailScreen");
+    }
+
+    class EmailScreenStandIn : MonoBehaviour
+    {
+        void Start() => SceneManager.LoadScene("Idiomas");
+    }
+
+    /// <summary>
+    /// The language choice: the front end's manager starts in LanguageSelect; when the fade has
+    /// brought up the title, the scene hands on to "Startup", where the assets are loaded whole.
+    /// </summary>
+    static void Idiomas()
+    {
+        Common();
+        var manager = FrontEnd();
+        manager.currentState = StartupScreenManager.CurrentState.LanguageSelect;
+        manager.drarelioIntro.SetActive(false);
+        manager.gameObject.AddComponent<LanguageSceneEnd>();
+    }
+
+    class LanguageSceneEnd : MonoBehaviour
+    {
+        void Update()
+        {
+            if (StartupScreenManager.Instance != null && StartupScreenManager.Instance.currentState == StartupScreenManager.CurrentState.Title)
+                SceneManager.LoadScene("Startup");
+        }
+    }
+
+    static void Startup()
+    {
+        Common();
+        FrontEnd();
+    }
+
+    /// <summary>The front end: intro, language, title, menus, character and stage select, versus and thank-you screens.</summary>
+    static StartupScreenManager FrontEnd()
+    {
+        var root    = Object("FrontEnd");
+        var manager = root.AddComponent<StartupScreenManager>();
+
+        var intro = Object("drarelioIntro", root.transform);
+        var introAnimator = intro.AddComponent<Animator>();
+        introAnimator.DefaultState = "Intro";
+        Animator.SetStateEvents("Intro", (180, "GotoPressStart"));
+        intro.AddComponent<EventCaller>();
+        manager.drarelioIntro = intro;
+
+        var language = Object("languageSelect", root.transform);
+        Fill(language.AddComponent<LanguageSelect>());
+        manager.languageSelect = language;
+
+        Fill(manager);
+        foreach (HUDKey key in manager.keys)
+            key.gameObject.AddComponent<Image>();
+        manager.stageSelect.selectScreen = manager.selectScreen;
+        manager.selectScreen.stageSelect = manager.stageSelect;
+        return manager;
+    }
+}
