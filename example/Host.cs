@@ -53,7 +53,8 @@ public static class Host
     /// <summary>Texts set on screen: each OutlineText's plain text (its outline copy is the same text).</summary>
     static void OnText(TMP_Text text, string value)
     {
-        if (text.gameObject.name == "TextMeshProOutline" || string.IsNullOrEmpty(value))
+        // "Nova String" is OutlineText's own default, shown by texts the screens have not set yet.
+        if (text.gameObject.name == "TextMeshProOutline" || string.IsNullOrEmpty(value) || value == "Nova String")
             return;
         Transform parent = text.transform.parent;
         string owner = text.gameObject.name == "TextMeshProNormal" && parent != null ? parent.gameObject.name : text.gameObject.name;

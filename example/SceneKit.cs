@@ -26,14 +26,22 @@ public static class SceneKit
     }
 
     /// <summary>Fills the empty inspector fields of a game component, and of the game components it creates, depth levels down.</summary>
-    public static T Fill<T>(T component, int arrayLength = 2, int depth = 3) where T : Component
+    public static T Fill<T>(T component, int arrayLength = 2, int depth = 4) where T : Component
     {
         foreach (FieldInfo field in InspectorFields(component.GetType()))
         {
             if (field.GetValue(component) is object value && !(value is UnityEngine.Object o && o == null))
             {
-                if (value is Array a && a.Length == 0 && IsSceneType(field.FieldType.GetElementType()))
-                    field.SetValue(component, NewArray(field.FieldType.GetElementType(), field.Name, component.transform, arrayLength, depth));
+                // An array the builder sized keeps its length; its empty entries are filled.
+                if (value is Array a && IsSceneType(field.FieldType.GetElementType()))
+                {
+                    if (a.Length == 0)
+                        a = Array.CreateInstance(field.FieldType.GetElementType(), arrayLength);
+                    for (int i = 0; i < a.Length; i++)
+                        if (a.GetValue(i) == null)
+                            a.SetValue(New(field.FieldType.GetElementType(), field.Name + i, component.transform, depth), i);
+                    field.SetValue(component, a);
+                }
                 continue;
             }
 
@@ -64,10 +72,23 @@ public static class SceneKit
         }
     }
 
-    static bool IsSceneType(Type type) => type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+    static bool IsSceneType(Type type) =>
+        type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type == typeof(Sprite) || type == typeof(Material);
+
+    /// <summary>A blank placeholder sprite, as missing art.</summary>
+    public static Sprite BlankSprite(string name)
+    {
+        var sprite = Sprite.Create(new Texture2D(1, 1, TextureFormat.RGBA32, false), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f), 1);
+        sprite.name = name;
+        return sprite;
+    }
 
     static object New(Type type, string name, Transform parent, int depth)
     {
+        if (type == typeof(Sprite))
+            return BlankSprite(name);
+        if (type == typeof(Material))
+            return new Material(Shader.Find("UI/Default"));
         GameObject go = Object(name, parent);
         if (type == typeof(GameObject))
             return go;

@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,6 +40,7 @@ public static partial class Scenes
         EngineHost.RegisterScene("Combat",       Combat);
 
         Host.Watchers.Add(("screen", () => StartupScreenManager.Instance == null ? null : StartupScreenManager.Instance.currentState.ToString()));
+        Host.Watchers.Add(("select", () => StartupScreenManager.Instance == null ? null : SelectStatus(StartupScreenManager.Instance.selectScreen)));
     }
 
     /// <summary>The project's default assets: blank placeholders for its art, the engine's shaders for its materials.</summary>
@@ -133,6 +135,13 @@ public static partial class Scenes
         FrontEnd();
     }
 
+    /// <summary>Each player's step on the character select (the screen's own status, shown by its panels).</summary>
+    static string SelectStatus(SelectScreen select)
+    {
+        var status = (System.Array)typeof(SelectScreen).GetField("playerStatus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(select);
+        return select.gameObject.activeInHierarchy ? "P1 " + status.GetValue(0) + ", P2 " + status.GetValue(1) : null;
+    }
+
     /// <summary>The front end: intro, language, title, menus, character and stage select, versus and thank-you screens.</summary>
     static StartupScreenManager FrontEnd()
     {
@@ -150,11 +159,27 @@ public static partial class Scenes
         Fill(language.AddComponent<LanguageSelect>());
         manager.languageSelect = language;
 
+        // The character select grid: Nuno, Sebastian and ten empty cells in rows of 4, 5 and 3.
+        var select = Add<SelectScreen>("selectScreen", root.transform);
+        var stage  = Add<StageSelect>("stageSelect", root.transform);
+        select.stageSelect      = stage;
+        stage.selectScreen      = select;
+        select.characterOutline = new Image[12];
+        // Each palette strip sits in its own panel, which the screen shows while that player picks a palette.
+        select.p1Colors         = Add<Image>("p1Colors", Object("p1ColorPanel", select.transform).transform);
+        select.p2Colors         = Add<Image>("p2Colors", Object("p2ColorPanel", select.transform).transform);
+        stage.stageBackgrounds  = new Sprite[4];
+        stage.emotes            = new Sprite[6];
+        stage.blink             = Object("blink", stage.transform);
+        stage.blink.AddComponent<Animator>();
+        Fill(select);
+        Fill(stage);
+        manager.selectScreen = select;
+        manager.stageSelect  = stage;
+
         Fill(manager);
         foreach (HUDKey key in manager.keys)
             key.gameObject.AddComponent<Image>();
-        manager.stageSelect.selectScreen = manager.selectScreen;
-        manager.selectScreen.stageSelect = manager.stageSelect;
         return manager;
     }
 }

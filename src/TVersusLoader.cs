@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// Carries the menu choices (language, fighters, palettes, stage) into the "Combat" scene. There
-/// its Awake, which runs before any Start, sets the scene's two fighters up from those choices
-/// and registers them as PlayerLocal and PlayerRemote, ready for TPlayerSystem.Start to call
-/// InitializePlayer.
+/// its Start, which the script execution order puts after TAssets.Start (the palettes) and before
+/// the fighters' and the fight's, sets the scene's two fighters up from those choices and
+/// registers them as PlayerLocal and PlayerRemote, ready for TPlayerController.Start (which reads
+/// its fighter's attacks) and for TPlayerSystem.Start to call InitializePlayer.
 /// </summary>
 public class TVersusLoader : MonoBehaviour
 {
@@ -68,7 +69,7 @@ public class TVersusLoader : MonoBehaviour
     public TPlayer playerOne;
     public TPlayer playerTwo;
 
-    void Awake()
+    void Start()
     {
         PlayerOneStartPosX = playerOne.transform.position.x;
         PlayerTwoStartPosX = playerTwo.transform.position.x;
@@ -90,6 +91,7 @@ public class TVersusLoader : MonoBehaviour
         player.Palette            = TAssets.GetPalettes(character)[paletteIndex];
         player.IsLocal            = isLocal;
         player.transform.position = new Vector3(startPosX, TScene.Floor, player.transform.position.z);
+        player.GetComponent<TPlayerController>().Player = player;
     }
 
     #endregion

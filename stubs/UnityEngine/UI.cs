@@ -59,7 +59,16 @@ namespace UnityEngine.UI
     public class Graphic : Behaviour
     {
         public Color    color    { get; set; } = Color.white;
-        public Material material { get; set; }
+        private Material materialValue;
+
+        /// <summary>
+        /// With none set, Unity hands out the default UI material; here each graphic gets its own.
+        /// </summary>
+        public Material material
+        {
+            get => materialValue ?? (materialValue = new Material(Shader.Find("UI/Default")));
+            set => materialValue = value;
+        }
 
         public RectTransform rectTransform => (RectTransform)transform;
     }
