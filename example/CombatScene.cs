@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using static SceneKit;
@@ -130,7 +131,32 @@ public static partial class Scenes
         hud.WinnerNumbers = Sprites("winner", 2);
         hud.nunoWinBackground      = Sprites("nunoWin", 1)[0];
         hud.sebastianWinBackground = Sprites("sebastianWin", 1)[0];
+        // Each banner holds its announcer's voice, which plays as the banner shows.
+        hud.RoundAudio     = Voice("Round", hud.transform);
+        hud.Round          = hud.RoundAudio.gameObject;
+        hud.koSource       = Voice("KO", hud.transform);
+        hud.KO             = hud.koSource.gameObject;
+        hud.timeoverSource = Voice("TimeOver", hud.transform);
+        hud.TimeOver       = hud.timeoverSource.gameObject;
+        hud.WinAudio       = Voice("Win", hud.transform);
+        hud.Win            = hud.WinAudio.gameObject;
+        hud.drawSource     = Voice("Draw", hud.transform);
+        hud.Draw           = hud.drawSource.gameObject;
+        hud.PerfectAudio   = Voice("Perfect", hud.transform);
+        hud.Perfect        = hud.PerfectAudio.gameObject;
+        hud.backgroundMusic = Add<AudioSource>("backgroundMusic", hud.transform);
+        hud.backgroundMusic.loop = true;
+
+        // The move list's parent is shown and hidden with it (CallPauseWindow).
+        hud.optionsMoveList = Add<Image>("optionsMoveList", Object("MoveList", hud.transform).transform);
         Fill(hud);
+
+        // What the saved scene holds hidden until the HUD shows it (Start hides the rest itself).
+        foreach (GameObject hidden in new[] { hud.WinScreen, hud.pauseWindow, hud.trainingWindow, hud.optionsSettings,
+                     hud.optionsMoveList.transform.parent.gameObject, hud.p1ShieldBreak.gameObject, hud.p2ShieldBreak.gameObject })
+            hidden.SetActive(false);
+        foreach (FastDisplayItem alert in hud.alertDisplayP1.Concat(hud.alertDisplayP2))
+            alert.gameObject.SetActive(false);
 
         foreach (GameObject banner in new[] { hud.Round, hud.KO, hud.TimeOver, hud.Win, hud.WinScreen })
         {
@@ -154,6 +180,13 @@ public static partial class Scenes
                 anim.gameObject.AddComponent<Image>();
             anim.sprites = Sprites(anim.name, 2);
         }
+    }
+
+    static AudioSource Voice(string name, Transform parent)
+    {
+        var source = Add<AudioSource>(name, parent);
+        source.playOnAwake = true;
+        return source;
     }
 
     static Image[] Images(string name, Transform parent, int count)
@@ -204,6 +237,6 @@ public static partial class Scenes
             return null;
         PlayerState s = p.CurrentState;
         return $"{p.Character} health {s.Health:0} power {s.Power:0} elemental {s.Elemental:0} guard {s.Guard:0} " +
-               $"x {Mathf.Round(s.Position.x / 10f) * 10f:0} {s.State} ({s.CurrentAnimation.AnimationName})";
+               $"x {(int)Mathf.Round(s.Position.x / 10f) * 10} {s.State} ({s.CurrentAnimation.AnimationName})";
     }
 }

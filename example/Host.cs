@@ -18,37 +18,54 @@ public static class Host
     /// <summary>Values that each scene watches; each change is printed once, under its label.</summary>
     public static readonly List<(string label, Func<string> value)> Watchers = new List<(string, Func<string>)>();
 
+    /// <summary>The on-screen buttons of the scene, by name, that a mouse click would press.</summary>
+    public static readonly Dictionary<string, Action> Buttons = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
+
     static readonly Dictionary<string, string> lastSeen = new Dictionary<string, string>();
     static bool quit;
-    static bool hooked;
 
     public static bool HasQuit => quit;
 
-    public static void Start(string assetsRoot, string prefsPath, bool editor = false)
+    public static void Start(string assetsRoot, string prefsPath, bool editor = false, string firstScene = "SplashScreen")
     {
         EngineHost.Reset();
         EngineHost.AssetsRoot      = assetsRoot;
         EngineHost.PlayerPrefsPath = prefsPath;
         Application.isEditor       = editor;
         Watchers.Clear();
+        Buttons.Clear();
         lastSeen.Clear();
         quit = false;
         Scenes.Register();
-        if (!hooked)
-        {
-            hooked = true;
-            SceneManager.sceneLoaded  += (scene, mode) => Print("scene: " + scene.name);
-            TMP_Text.TextChanged      += OnText;
-            AudioSource.Played        += (source, clip) => Print("sound: " + (clip == null ? "(none)" : clip.name));
-            Animator.StatePlayed      += (animator, state) => Print("animation: " + animator.gameObject.name + " " + state);
-            Application.urlOpened     += url => Print("open url: " + url);
-            Application.quitting      += () => { Print("quit"); quit = true; };
-        }
-        SceneManager.LoadScene("SplashScreen");
+        // Engine resets drop some subscriptions, so each start subscribes anew, once.
+        SceneManager.sceneLoaded  -= OnScene;
+        SceneManager.sceneLoaded  += OnScene;
+        TMP_Text.TextChanged      -= OnText;
+        TMP_Text.TextChanged      += OnText;
+        AudioSource.Played        -= OnSound;
+        AudioSource.Played        += OnSound;
+        Animator.StatePlayed      -= OnAnimation;
+        Animator.StatePlayed      += OnAnimation;
+        Application.urlOpened     -= OnUrl;
+        Application.urlOpened     += OnUrl;
+        Application.quitting      -= OnQuit;
+        Application.quitting      += OnQuit;
+        SceneManager.LoadScene(firstScene);
         Watch();
     }
 
     public static void Print(string line) => Output.WriteLine(line);
+
+    static void OnScene(Scene scene, LoadSceneMode mode) => Print("scene: " + scene.name);
+    static void OnSound(AudioSource source, AudioClip clip) => Print("sound: " + (clip == null ? "(none)" : clip.name));
+    static void OnAnimation(Animator animator, string state) => Print("animation: " + animator.gameObject.name + " " + state);
+    static void OnUrl(string url) => Print("open url: " + url);
+
+    static void OnQuit()
+    {
+        Print("quit");
+        quit = true;
+    }
 
     /// <summary>Texts set on screen: each OutlineText's plain text (its outline copy is the same text).</summary>
     static void OnText(TMP_Text text, string value)
@@ -83,7 +100,7 @@ public static class Host
         }
     }
 
-    /// <summary>One command: KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, quit.</summary>
+    /// <summary>One command: KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, click BUTTON, quit.</summary>
     public static void Command(string line)
     {
         string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -97,6 +114,10 @@ public static class Host
                 return;
             case "wait":
                 Frames(int.Parse(words[1]));
+                return;
+            case "click":
+                Buttons[words[1]]();
+                Frames(1);
                 return;
             case "hold":
                 Press(words[1..^1], int.Parse(words[^1]));

@@ -40,6 +40,9 @@ public static partial class Scenes
         EngineHost.RegisterScene("Combat",       Combat);
 
         Host.Watchers.Add(("screen", () => StartupScreenManager.Instance == null ? null : StartupScreenManager.Instance.currentState.ToString()));
+        Host.Watchers.Add(("mode", () => StartupScreenManager.Instance == null ? null
+            : StartupScreenManager.isVersusPlayer ? "Versus" : StartupScreenManager.isTrainingMode ? "Training" : "Single player"));
+        Host.Watchers.Add(("display", () => Screen.width + "x" + Screen.height + " " + Screen.fullScreenMode));
         Host.Watchers.Add(("select", () => StartupScreenManager.Instance == null ? null : SelectStatus(StartupScreenManager.Instance.selectScreen)));
     }
 
@@ -176,6 +179,12 @@ public static partial class Scenes
         Fill(stage);
         manager.selectScreen = select;
         manager.stageSelect  = stage;
+
+        // The title's social buttons, clicked with the mouse.
+        Host.Buttons["Facebook"]  = manager.FacebookBtn;
+        Host.Buttons["Instagram"] = manager.InstagramBtn;
+        Host.Buttons["Twitter"]   = manager.TwitterBtn;
+        Host.Buttons["Discord"]   = manager.DiscordBtn;
 
         Fill(manager);
         foreach (HUDKey key in manager.keys)

@@ -40,6 +40,12 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>
+        /// Set by the host where the scene's source plays whenever it is enabled (a banner's voice
+        /// as the banner shows). Off unless set, since the scripts add their sources themselves.
+        /// </summary>
+        public bool playOnAwake { get; set; }
+
+        /// <summary>
         /// True from Play (or PlayDelayed) until the clip ends or Stop.
         /// </summary>
         public bool isPlaying { get; private set; }
@@ -74,6 +80,14 @@ namespace UnityEngine
         {
             isPlaying       = false;
             waitingForDelay = false;
+        }
+
+        internal override void EngineEnabled()
+        {
+            if (playOnAwake)
+            {
+                Play();
+            }
         }
 
         internal override void EngineFrame()
