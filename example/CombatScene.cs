@@ -8,18 +8,11 @@ public static partial class Scenes
 {
     /// <summary>
     /// The fight: the stages, the two fighters set up by TVersusLoader from the menu choice, the
-    /// systems that step them (TPlayerSystem, TCollision, TCamera, TSparks and its pool, TSounds,
+    /// systems that step them (TPlayerSystem, TCollision, TCamera, TSparks and TSounds with their pools,
     /// TAISelector, the debug overlays TDebugDraw and TGL) and the HUD with its announcers.
     /// </summary>
     static void Combat()
     {
-        // The project's script execution order for the fight's set-up (belongs with the others in
-        // Register): the assets load, then the loader sets the fighters up from them, then the
-        // fighters' controllers start; TPlayerSystem.Start initializes the fighters before the
-        // HUD, camera and debug overlays, which are created after it.
-        EngineHost.ExecutionOrder[typeof(TAssets)]       = -300;
-        EngineHost.ExecutionOrder[typeof(TVersusLoader)] = -200;
-
         Common();
 
         var playerOne = Fighter("Player One", -50f);

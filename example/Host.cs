@@ -100,7 +100,7 @@ public static class Host
         }
     }
 
-    /// <summary>One command: KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, click BUTTON, quit.</summary>
+    /// <summary>One command: KEY or KEY+KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, click BUTTON, quit.</summary>
     public static void Command(string line)
     {
         string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -129,24 +129,32 @@ public static class Host
         }
     }
 
+    /// <summary>Presses the keys or buttons, joined with + to press them together, for that many frames.</summary>
     static void Press(string[] control, int frames)
     {
+        var pressed = new List<Action>();
         if (control[0].StartsWith("pad", StringComparison.OrdinalIgnoreCase))
         {
             int pad = int.Parse(control[0].Substring(3)) - 1;
             while (Gamepad.all.Count <= pad)
                 EngineHost.AddGamepad();
-            var button = Enum.Parse<GamepadButton>(control[1], true);
-            EngineHost.PressButton(pad, button);
-            Frames(frames);
-            EngineHost.ReleaseButton(pad, button);
+            foreach (string name in control[1].Split('+'))
+            {
+                var button = Enum.Parse<GamepadButton>(name, true);
+                EngineHost.PressButton(pad, button);
+                pressed.Add(() => EngineHost.ReleaseButton(pad, button));
+            }
         }
         else
         {
-            var key = Enum.Parse<Key>(control[0], true);
-            EngineHost.PressKey(key);
-            Frames(frames);
-            EngineHost.ReleaseKey(key);
+            foreach (string name in control[0].Split('+'))
+            {
+                var key = Enum.Parse<Key>(name, true);
+                EngineHost.PressKey(key);
+                pressed.Add(() => EngineHost.ReleaseKey(key));
+            }
         }
+        Frames(frames);
+        pressed.ForEach(release => release());
     }
 }

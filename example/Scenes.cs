@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -16,8 +17,11 @@ public static partial class Scenes
 
     public static void Register()
     {
-        // The project's script execution order: the fighters read their keys, then the computer
+        // The project's script execution order: the assets load, then the versus loader sets the
+        // fighters up from them; each tick the fighters read their keys, then the computer
         // opponents add theirs, then the fight steps.
+        EngineHost.ExecutionOrder[typeof(TAssets)]           = -300;
+        EngineHost.ExecutionOrder[typeof(TVersusLoader)]     = -200;
         EngineHost.ExecutionOrder[typeof(TPlayerController)] = -100;
         EngineHost.ExecutionOrder[typeof(TInput)]            = -50;
 
@@ -138,11 +142,31 @@ public static partial class Scenes
         FrontEnd();
     }
 
-    /// <summary>Each player's step on the character select (the screen's own status, shown by its panels).</summary>
+    static object Private(SelectScreen select, string field) =>
+        typeof(SelectScreen).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(select);
+
+    /// <summary>Each player's step on the character select (the screen's own status, shown by its panels), and the palette under the palette cursor.</summary>
     static string SelectStatus(SelectScreen select)
     {
-        var status = (System.Array)typeof(SelectScreen).GetField("playerStatus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(select);
-        return select.gameObject.activeInHierarchy ? "P1 " + status.GetValue(0) + ", P2 " + status.GetValue(1) : null;
+        var status  = (System.Array)Private(select, "playerStatus");
+        var palette = (int[])Private(select, "playerCurrentColor");
+        string Player(int i) => "P" + (i + 1) + " " + status.GetValue(i) + (status.GetValue(i).ToString() is "ColorSelect" or "Done" ? " palette " + palette[i] : "");
+        return select.gameObject.activeInHierarchy ? Player(0) + ", " + Player(1) : null;
+    }
+
+    /// <summary>The highlighted row of a player's open settings or shortcuts panel, and its ask sign while it waits for a key.</summary>
+    static string SettingsRow(SelectScreen select, int player)
+    {
+        string status  = ((System.Array)Private(select, "playerStatus")).GetValue(player).ToString();
+        bool settings  = status == "Settings" || status == "WaitingButtonPress";
+        bool shortcuts = status == "Shortcut" || status == "WaitingButtonPressShortcut";
+        if (!select.gameObject.activeInHierarchy || !settings && !shortcuts)
+            return null;
+        // The settings panel's row labels are the fields named "...Hightlight", the shortcuts panel's "...Highlight".
+        string suffix = settings ? "Hightlight" : "Highlight";
+        FieldInfo row = typeof(SelectScreen).GetFields().FirstOrDefault(f => f.FieldType == typeof(OutlineText[]) && f.Name.EndsWith(suffix)
+                                                                             && ((OutlineText[])f.GetValue(select))[player].colorGradient);
+        return row == null ? null : row.Name.Substring(2, row.Name.Length - 2 - suffix.Length) + (status.StartsWith("Waiting") ? ", waiting for a key" : "");
     }
 
     /// <summary>The front end: intro, language, title, menus, character and stage select, versus and thank-you screens.</summary>
@@ -179,6 +203,13 @@ public static partial class Scenes
         Fill(stage);
         manager.selectScreen = select;
         manager.stageSelect  = stage;
+        for (int p = 0; p < 2; p++)
+        {
+            int player   = p;
+            string label = "P" + (p + 1) + " settings";
+            if (!Host.Watchers.Exists(w => w.label == label))
+                Host.Watchers.Add((label, () => StartupScreenManager.Instance == null ? null : SettingsRow(StartupScreenManager.Instance.selectScreen, player)));
+        }
 
         // The title's social buttons, clicked with the mouse.
         Host.Buttons["Facebook"]  = manager.FacebookBtn;

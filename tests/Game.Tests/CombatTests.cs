@@ -1,0 +1,46 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+/// <summary>The fight, played from the example's "Combat" scene with the default keys.</summary>
+[Collection("Engine")]
+public class CombatTests
+{
+    [Fact]
+    public void AWeakPunchFromCloseTakesTheOtherFightersHealthThroughTCollision()
+    {
+        StartupScreenManager.isTrainingMode     = false;
+        StartupScreenManager.isVersusPlayer     = true;
+        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
+        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
+        TVersusLoader.DefaultScenario           = "Nuno";
+
+        // The intro and the round announcement, then player one walks in (D) to punch range.
+        Play.Run("Combat", Play.NewPrefs(), "wait 260", "hold D 35");
+        TPlayer p1 = TBehaviour.PlayerLocal;
+        TPlayer p2 = TBehaviour.PlayerRemote;
+        Assert.Equal(BraveryHUD.CurrentStatus.Fighting, BraveryHUD.Instance.currentStatus);
+        Assert.Equal(p2.MaxHealth, p2.CurrentState.Health);
+
+        // J: the weak punch. Each frame's hits are kept until TCollision's next pass.
+        var output = new StringWriter();
+        Host.Output = output;
+        EngineHost.PressKey(Key.J);
+        Host.Frames(1);
+        EngineHost.ReleaseKey(Key.J);
+        bool registered = false;
+        for (int i = 0; i < 30 && p2.CurrentState.Health == p2.MaxHealth; i++)
+        {
+            Host.Frames(1);
+            registered |= p2.CurrentState2.Collisions.Any(hit => hit.IsTheReceiver && hit.IsDamage && hit.A.Owner == p1);
+        }
+        Host.Frames(10);
+
+        Assert.True(registered);
+        Assert.True(p2.CurrentState.Health < p2.MaxHealth);
+        Assert.Equal(p1.MaxHealth, p1.CurrentState.Health);
+        Assert.Contains(output.ToString().Split('\n'), l => l.StartsWith("P2: Sebastian health " + p2.CurrentState.Health) && l.Contains("TakingDamage"));
+    }
+}
