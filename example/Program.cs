@@ -4,7 +4,7 @@ using System.IO;
 /// <summary>
 /// The start: plays the game from its first scene, "SplashScreen", with the commands read from
 /// standard input, one a line. Options: --editor (Application.isEditor), --prefs FILE (the
-/// PlayerPrefs file).
+/// PlayerPrefs file), --record FOLDER (the spark recorder's tool scene instead, writing its frames there).
 /// </summary>
 public static class Program
 {
@@ -13,7 +13,9 @@ public static class Program
         int prefsAt = Array.IndexOf(args, "--prefs");
         string prefs = prefsAt >= 0 ? args[prefsAt + 1]
             : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "fighting-game", "PlayerPrefs.json");
-        Host.Start(FindAssets(), prefs, Array.IndexOf(args, "--editor") >= 0);
+        int recordAt = Array.IndexOf(args, "--record");
+        Scenes.RecorderFolder = recordAt >= 0 ? args[recordAt + 1] : null;
+        Host.Start(FindAssets(), prefs, Array.IndexOf(args, "--editor") >= 0, recordAt >= 0 ? "SparkRecorder" : "SplashScreen");
 
         string line;
         while (!Host.HasQuit && (line = Console.In.ReadLine()) != null)

@@ -55,10 +55,14 @@ namespace UnityEngine
         public static void PressKey(Key key)   => Keyboard.current[key].Press();
         public static void ReleaseKey(Key key) => Keyboard.current[key].Release();
 
-        /// <summary>Connects a gamepad; it takes the next index of Gamepad.all.</summary>
-        public static Gamepad AddGamepad()
+        /// <summary>
+        /// Connects a gamepad; it takes the next index of Gamepad.all. Its description (interface
+        /// and vendor id) picks the registered layout that matches it, else a plain Gamepad.
+        /// </summary>
+        public static Gamepad AddGamepad(string interfaceName = null, int vendorId = 0)
         {
-            var pad = new Gamepad();
+            Type layout = UnityEngine.InputSystem.InputSystem.MatchLayout(interfaceName, vendorId);
+            var pad = layout != null && typeof(Gamepad).IsAssignableFrom(layout) ? (Gamepad)Activator.CreateInstance(layout) : new Gamepad();
             Gamepad.pads.Add(pad);
             return pad;
         }

@@ -87,6 +87,12 @@ namespace UnityEngine.InputSystem
         }
 
         public static IEnumerable<string> ListLayouts() => layouts.Keys.ToArray();
+
+        /// <summary>The registered layout whose matcher fits the device's description, or null.</summary>
+        internal static Type MatchLayout(string interfaceName, int vendorId)
+        {
+            return layouts.Values.FirstOrDefault(l => l.matches.HasValue && l.matches.Value.Matches(interfaceName, vendorId)).type;
+        }
     }
 }
 
@@ -244,6 +250,13 @@ namespace UnityEngine.InputSystem.Layouts
         public InputDeviceMatcher WithInterface(string pattern, bool supportRegex = true) => With("interface", pattern);
 
         public InputDeviceMatcher WithCapability<TValue>(string path, TValue value) => With("capabilities/" + path, value);
+
+        /// <summary>Every pattern holds for the description: its interface name (any case) and its vendor id.</summary>
+        internal bool Matches(string interfaceName, int vendorId)
+        {
+            return patterns.Any() && patterns.All(p => p.Key == "interface" ? string.Equals((string)p.Value, interfaceName, StringComparison.OrdinalIgnoreCase)
+                                                                            : p.Key == "capabilities/vendorId" && Equals(p.Value, vendorId));
+        }
     }
 }
 

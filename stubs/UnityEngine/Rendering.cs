@@ -72,6 +72,8 @@ namespace UnityEngine
 
         public void SetTexture(string name, Texture value) => textures[name] = value;
 
+        public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture value) ? value : null;
+
         /// <summary>
         /// Makes this material the one GL draws with; there is a single pass.
         /// </summary>
@@ -311,7 +313,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Screenshots: the file names asked for are recorded, no image is written.
+    /// Screenshots: nothing is drawn, so each is a blank (black) PNG of the screen's size times
+    /// superSize, written to the file asked for (its folder must exist); the file names are recorded.
     /// </summary>
     public static class ScreenCapture
     {
@@ -323,6 +326,48 @@ namespace UnityEngine
         public static void CaptureScreenshot(string filename, int superSize)
         {
             RequestedFiles.Add(filename);
+            int width  = Screen.width * System.Math.Max(1, superSize);
+            int height = Screen.height * System.Math.Max(1, superSize);
+
+            // Each row of 8-bit RGB pixels starts with its filter byte (0, none).
+            var pixels = new System.IO.MemoryStream();
+            using (var zlib = new System.IO.Compression.ZLibStream(pixels, System.IO.Compression.CompressionLevel.Fastest, true))
+            {
+                var row = new byte[1 + width * 3];
+                for (int y = 0; y < height; y++)
+                    zlib.Write(row, 0, row.Length);
+            }
+
+            var header = new byte[13];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(header, width);
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(new System.Span<byte>(header, 4, 4), height);
+            header[8] = 8;
+            header[9] = 2;
+
+            using var file = System.IO.File.Create(filename);
+            file.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 0x0D, 0x0A, 0x1A, 0x0A });
+            Chunk(file, "IHDR", header);
+            Chunk(file, "IDAT", pixels.ToArray());
+            Chunk(file, "IEND", new byte[0]);
+        }
+
+        /// <summary>A PNG chunk: length, type, data and the CRC-32 of type and data.</summary>
+        private static void Chunk(System.IO.Stream file, string type, byte[] data)
+        {
+            var bytes = new byte[8 + data.Length + 4];
+            System.Buffers.Binary.BinaryPrimitives.WriteInt32BigEndian(bytes, data.Length);
+            System.Text.Encoding.ASCII.GetBytes(type, 0, 4, bytes, 4);
+            data.CopyTo(bytes, 8);
+
+            uint crc = 0xFFFFFFFF;
+            for (int i = 4; i < 8 + data.Length; i++)
+            {
+                crc ^= bytes[i];
+                for (int k = 0; k < 8; k++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(new System.Span<byte>(bytes, 8 + data.Length, 4), ~crc);
+            file.Write(bytes);
         }
     }
 
