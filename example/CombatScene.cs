@@ -205,7 +205,7 @@ public static partial class Scenes
     /// <summary>
     /// What the fight shows as it changes: round, clock and HUD status, then each fighter's meters,
     /// place (to the nearest 10, so a walk or a knockback shows without a line every frame), state
-    /// and animation.
+    /// and animation; the HUD's banners, what each player's bars show, and the winner screen.
     /// </summary>
     static void Watch()
     {
@@ -222,6 +222,124 @@ public static partial class Scenes
         }));
         Host.Watchers.Add(("P1", () => FighterLine(TBehaviour.PlayerLocal)));
         Host.Watchers.Add(("P2", () => FighterLine(TBehaviour.PlayerRemote)));
+        Host.Watchers.Add(("banners", Banners));
+        Host.Watchers.Add(("P1 HUD", () => HudLine(0)));
+        Host.Watchers.Add(("P2 HUD", () => HudLine(1)));
+        Host.Watchers.Add(("winner screen", WinnerScreen));
+        Host.Watchers.Add(("pause", PauseLine));
+    }
+
+    /// <summary>The HUD's banners on screen: round number, KO, time over, the round's winner, draw, perfect.</summary>
+    static string Banners()
+    {
+        BraveryHUD hud = BraveryHUD.Instance;
+        if (hud == null || hud.alertDisplay == null)
+            return null;
+        var shown = new List<string>();
+        if (hud.Round.activeSelf)
+            shown.Add("Round " + (System.Array.IndexOf(hud.RoundNumbers, hud.RoundNumber.sprite) + 1));
+        if (hud.KO.activeSelf)
+            shown.Add("KO");
+        if (hud.TimeOver.activeSelf)
+            shown.Add("Time Over");
+        if (hud.Perfect.activeSelf)
+            shown.Add("Perfect");
+        if (hud.Draw.activeSelf)
+            shown.Add("Draw");
+        if (hud.Win.activeSelf)
+            shown.Add("Player " + (System.Array.IndexOf(hud.WinnerNumbers, hud.WinnerPlayer.sprite) + 1) + " wins");
+        return shown.Count == 0 ? "(none)" : string.Join(", ", shown);
+    }
+
+    /// <summary>
+    /// What a player's bars show beyond the P1/P2 lines: the life fill (low when its alert blinks),
+    /// the gana bars (bar number plus the fill of the one shown) with the stock marker, the
+    /// elemental fill and its icon, the guard icon, the victory pips, the combo counter on screen
+    /// (it counts the hits this player lands) and the alerts showing on this player's side.
+    /// </summary>
+    static string HudLine(int index)
+    {
+        BraveryHUD hud = BraveryHUD.Instance;
+        if (hud == null || hud.alertDisplay == null)
+            return null;
+        bool one = index == 0;
+        Image life = one ? hud.p1Life : hud.p2Life;
+        Image[] gana = one ? hud.p1Power : hud.p2Power;
+        int bar = System.Array.FindIndex(gana, g => g.gameObject.activeSelf);
+        Image stock = one ? hud.p1Stock : hud.p2Stock;
+        Image elemental = one ? hud.p1ElementalBar : hud.p2ElementalBar;
+        string icon = (one ? hud.p1ElementalExaust : hud.p2ElementalExaust).gameObject.activeSelf ? "used"
+            : (one ? hud.p1ElementalAnim : hud.p2ElementalAnim).gameObject.activeSelf ? "ready"
+            : (one ? hud.p1ElementalHalfway : hud.p2ElementalHalfway).gameObject.activeSelf ? "halfway" : "inactive";
+        Image shield = one ? hud.p1Shield : hud.p2Shield;
+        string guard = (one ? hud.p1ShieldBreak : hud.p2ShieldBreak).gameObject.activeSelf ? "broken" : shield.sprite?.name;
+        int wins = ((one ? hud.p1VictoryRound1 : hud.p2VictoryRound1).activeSelf ? 1 : 0)
+                 + ((one ? hud.p1VictoryRound2 : hud.p2VictoryRound2).activeSelf ? 1 : 0);
+        string line = $"life {life.fillAmount * 100:0}%{((one ? hud.p1LifeAlert : hud.p2LifeAlert).gameObject.activeSelf ? " low" : "")}"
+                    + $" gana {bar + (bar < 2 ? gana[bar].fillAmount : 0):0.00} stock {stock.fillAmount:0.0}"
+                    + $" elemental {elemental.fillAmount * 100:0}% {icon} guard {guard} wins {wins}";
+
+        RectTransform combo = one ? hud.p1Combo : hud.p2Combo;
+        if (Mathf.Abs(combo.anchoredPosition.x) < 843f)
+        {
+            Image tens = one ? hud.p1ComboLeft : hud.p2ComboLeft;
+            int units = System.Array.IndexOf(hud.hitFont, (one ? hud.p1ComboRight : hud.p2ComboRight).sprite);
+            line += " combo " + (tens.gameObject.activeSelf ? System.Array.IndexOf(hud.hitFont, tens.sprite) * 10 + units : units);
+        }
+        var alerts = hud.alertDisplay[index].Where(a => a.gameObject.activeSelf).Select(a => a.outlineText.Text).ToList();
+        if (alerts.Count > 0)
+            line += " alert " + string.Join(" ", alerts);
+        return line;
+    }
+
+    /// <summary>
+    /// The winner screen: the portraits with their palettes (the loser's turns grey), the stage's
+    /// background and each player's cursor: Rematch or Exit, or gone once rematch is chosen.
+    /// </summary>
+    static string WinnerScreen()
+    {
+        BraveryHUD hud = BraveryHUD.Instance;
+        if (hud == null || hud.WinScreen == null || !hud.WinScreen.activeSelf)
+            return null;
+        string Cursor(RectTransform cursor) => !cursor.gameObject.activeSelf ? "rematch chosen" : cursor.localPosition.y > 0 ? "on Rematch" : "on Exit";
+        return $"winner {hud.WinnerPortrait.sprite?.name} palette {hud.WinnerPortrait.material.GetTexture("_Palette")?.name}, " +
+               $"loser {hud.LoserPortrait.sprite?.name} palette {hud.LoserPortrait.material.GetTexture("_Palette")?.name}, " +
+               $"background {hud.normalWinBackground.sprite?.name}; P1 {Cursor(hud.WinScreenCursor[0])}, P2 {Cursor(hud.WinScreenCursor[1])}" +
+               (hud.finishedWinnerScreenStartup ? "" : " (opening)");
+    }
+
+    static readonly (float y, string row)[] PauseRows =
+        { (11, "Command list"), (-18, "Input configuration"), (-105, "Main menu") };
+    static readonly (float y, string row)[] TrainingRows =
+        { (181, "Dummy"), (146, "Life"), (111, "Gana"), (73, "Elemental"), (38, "Guard"), (2, "Dizzy"), (-33, "Attack data"),
+          (-69, "Collision boxes"), (-121, "Command list"), (-158, "Input configuration"), (-196, "Main menu"), (-251, "Reset") };
+
+    /// <summary>
+    /// The pause screen's windows as they show (the texts on them print by themselves): the pause
+    /// or training menu with the entry its cursor points at, the command list, the input
+    /// configuration (waiting for a key) and the main-menu confirm with its cursor.
+    /// </summary>
+    static string PauseLine()
+    {
+        BraveryHUD hud = BraveryHUD.Instance;
+        if (hud == null || hud.alertDisplay == null)
+            return null;
+        if (!hud.Pause.activeSelf)
+            return "closed";
+        string Row((float y, string row)[] rows, RectTransform cursor) =>
+            rows.FirstOrDefault(r => Mathf.Approximately(r.y, cursor.localPosition.y)).row;
+        var shown = new List<string>();
+        if (hud.pauseWindow.activeSelf)
+            shown.Add("menu, cursor on " + Row(PauseRows, hud.optionsCursor));
+        if (hud.trainingWindow.activeSelf)
+            shown.Add("training menu, cursor on " + Row(TrainingRows, hud.trainingCursor));
+        if (hud.optionsMoveList.transform.parent.gameObject.activeSelf)
+            shown.Add("command list " + (hud.optionsMoveList.sprite == null ? "(blank)" : hud.optionsMoveList.sprite.name));
+        if (hud.optionsSettings.gameObject.activeSelf)
+            shown.Add("input configuration" + (hud.askSign.activeSelf ? ", press a key" : ""));
+        if (hud.askToExit.activeSelf)
+            shown.Add("go to the main menu? cursor on " + (hud.askToExitCursor.localPosition.x < 0 ? "Yes" : "No"));
+        return string.Join("; ", shown);
     }
 
     static string FighterLine(TPlayer p)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -21,6 +22,8 @@ public static class Host
     /// <summary>The on-screen buttons of the scene, by name, that a mouse click would press.</summary>
     public static readonly Dictionary<string, Action> Buttons = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
 
+    static readonly Dictionary<TMP_Text, string> pendingTexts = new Dictionary<TMP_Text, string>();
+    static readonly Dictionary<TMP_Text, string> shownTexts   = new Dictionary<TMP_Text, string>();
     static readonly Dictionary<string, string> lastSeen = new Dictionary<string, string>();
     static bool quit;
 
@@ -35,8 +38,20 @@ public static class Host
         Watchers.Clear();
         Buttons.Clear();
         lastSeen.Clear();
+        pendingTexts.Clear();
+        shownTexts.Clear();
         quit = false;
         Scenes.Register();
+        if (editor)
+        {
+            // The debug overlays (TDebugDraw): the labels and the boxes drawn in the last frame.
+            Watchers.Add(("overlay", () => GUILayout.LabelsFrame < 0 ? null
+                : GUILayout.LabelsFrame != Time.frameCount ? "(none)" : string.Join(" | ", GUILayout.Labels.Select(l => l.text.Trim().Replace("\n", " / ")))));
+            Watchers.Add(("overlay boxes", () => GL.VerticesFrame < 0 ? null
+                : GL.VerticesFrame != Time.frameCount ? "(none)"
+                : string.Join(", ", GL.Vertices.GroupBy(v => $"#{(int)(v.color.r * 255):X2}{(int)(v.color.g * 255):X2}{(int)(v.color.b * 255):X2}").Select(g => g.Count() / 4 + " " + g.Key))));
+            Watchers.Add(("assets", AssetLoads));
+        }
         // Engine resets drop some subscriptions, so each start subscribes anew, once.
         SceneManager.sceneLoaded  -= OnScene;
         SceneManager.sceneLoaded  += OnScene;
@@ -56,6 +71,30 @@ public static class Host
 
     public static void Print(string line) => Output.WriteLine(line);
 
+    static TAssets loadsOf;
+    static readonly Dictionary<string, (object data, int loads)> loads = new Dictionary<string, (object, int)>();
+
+    /// <summary>How many times the scene's TAssets has loaded its definitions, sprites and sounds (the editor's reload key loads them again).</summary>
+    static string AssetLoads()
+    {
+        if (TAssets.Instance == null)
+            return null;
+        if (loadsOf != TAssets.Instance)
+            loads.Clear();
+        loadsOf = TAssets.Instance;
+        var parts = new List<string>();
+        foreach (var (label, field) in new[] { ("definitions", "gameParameters"), ("sprites", "knownAnimationSprites_Packed"), ("sounds", "knownSounds") })
+        {
+            object data = typeof(TAssets).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(loadsOf);
+            if (data == null)
+                return null;
+            if (!loads.TryGetValue(label, out var seen) || !ReferenceEquals(seen.data, data))
+                loads[label] = (data, seen.loads + 1);
+            parts.Add(label + " " + loads[label].loads);
+        }
+        return "loaded " + string.Join(", ", parts);
+    }
+
     static void OnScene(Scene scene, LoadSceneMode mode) => Print("scene: " + scene.name);
     static void OnSound(AudioSource source, AudioClip clip) => Print("sound: " + (clip == null ? "(none)" : clip.name));
     static void OnAnimation(Animator animator, string state) => Print("animation: " + animator.gameObject.name + " " + state);
@@ -68,14 +107,26 @@ public static class Host
     }
 
     /// <summary>Texts set on screen: each OutlineText's plain text (its outline copy is the same text).</summary>
-    static void OnText(TMP_Text text, string value)
+    static void OnText(TMP_Text text, string value) => pendingTexts[text] = value;
+
+    /// <summary>
+    /// Texts set on screen, as they stand at the end of the frame: each OutlineText's plain text (its
+    /// outline copy is the same text). "Nova String" is OutlineText's own default, shown by texts the
+    /// screens have not set yet.
+    /// </summary>
+    static void PrintTexts()
     {
-        // "Nova String" is OutlineText's own default, shown by texts the screens have not set yet.
-        if (text.gameObject.name == "TextMeshProOutline" || string.IsNullOrEmpty(value) || value == "Nova String")
-            return;
-        Transform parent = text.transform.parent;
-        string owner = text.gameObject.name == "TextMeshProNormal" && parent != null ? parent.gameObject.name : text.gameObject.name;
-        Print("text: " + owner + " = " + value.Replace("\n", " / "));
+        foreach (var (text, value) in pendingTexts)
+        {
+            shownTexts.TryGetValue(text, out string before);
+            if (text.gameObject.name == "TextMeshProOutline" || value == "Nova String" || value == (before ?? ""))
+                continue;
+            shownTexts[text] = value;
+            Transform parent = text.transform.parent;
+            string owner = text.gameObject.name == "TextMeshProNormal" && parent != null ? parent.gameObject.name : text.gameObject.name;
+            Print("text: " + owner + " = " + value.Replace("\n", " / "));
+        }
+        pendingTexts.Clear();
     }
 
     public static void Frames(int n)
@@ -89,6 +140,7 @@ public static class Host
 
     static void Watch()
     {
+        PrintTexts();
         foreach (var (label, value) in Watchers.ToArray())
         {
             string now;
@@ -100,7 +152,7 @@ public static class Host
         }
     }
 
-    /// <summary>One command: KEY or KEY+KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, click BUTTON, quit.</summary>
+    /// <summary>One command: KEY or KEY+KEY (tap), hold KEY N, wait N, padN BUTTON, hold padN BUTTON N, connect INTERFACE VENDORID (a gamepad by its description), click BUTTON, quit.</summary>
     public static void Command(string line)
     {
         string[] words = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
@@ -114,6 +166,10 @@ public static class Host
                 return;
             case "wait":
                 Frames(int.Parse(words[1]));
+                return;
+            case "connect":
+                Gamepad pad = EngineHost.AddGamepad(words[1], Convert.ToInt32(words[2], words[2].StartsWith("0x") ? 16 : 10));
+                Print("gamepad " + Gamepad.all.Count + ": " + pad.GetType().Name);
                 return;
             case "click":
                 Buttons[words[1]]();
@@ -137,7 +193,7 @@ public static class Host
         {
             int pad = int.Parse(control[0].Substring(3)) - 1;
             while (Gamepad.all.Count <= pad)
-                EngineHost.AddGamepad();
+                Print("gamepad " + (Gamepad.all.Count + 1) + ": " + EngineHost.AddGamepad().GetType().Name);
             foreach (string name in control[1].Split('+'))
             {
                 var button = Enum.Parse<GamepadButton>(name, true);

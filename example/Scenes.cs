@@ -42,12 +42,15 @@ public static partial class Scenes
         EngineHost.RegisterScene("Idiomas",      Idiomas);
         EngineHost.RegisterScene("Startup",      Startup);
         EngineHost.RegisterScene("Combat",       Combat);
+        EngineHost.RegisterScene("SparkRecorder", SparkRecorderScene);
 
         Host.Watchers.Add(("screen", () => StartupScreenManager.Instance == null ? null : StartupScreenManager.Instance.currentState.ToString()));
         Host.Watchers.Add(("mode", () => StartupScreenManager.Instance == null ? null
             : StartupScreenManager.isVersusPlayer ? "Versus" : StartupScreenManager.isTrainingMode ? "Training" : "Single player"));
         Host.Watchers.Add(("display", () => Screen.width + "x" + Screen.height + " " + Screen.fullScreenMode));
         Host.Watchers.Add(("select", () => StartupScreenManager.Instance == null ? null : SelectStatus(StartupScreenManager.Instance.selectScreen)));
+        // The key hints of the title's menus show the keyboard's keys or the gamepad's buttons.
+        Host.Watchers.Add(("hud keys", () => StartupScreenManager.Instance == null ? null : StartupScreenManager.Instance.keys[0].GetComponent<Image>().sprite?.name));
     }
 
     /// <summary>The project's default assets: blank placeholders for its art, the engine's shaders for its materials.</summary>

@@ -2061,8 +2061,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     }
     /// <summary>
     /// Swap helper for rebinding. Any other action, identified by index v, that already uses newKey
-    /// receives oldKey. The indexes here put heavyKick at 4 and lightPunch at 7, while the
-    /// rebinding code passes 4 for lightPunch and 7 for heavyKick.
+    /// receives oldKey. The indexes are the rebinding code's: 4 for lightPunch and 7 for heavyKick.
     /// </summary>
     void ChangeOtherKey(KeybindManager.Controller controller, int v, UnityEngine.InputSystem.LowLevel.GamepadButton? oldKey, UnityEngine.InputSystem.LowLevel.GamepadButton newKey) {
         if (controller.Up == newKey && v != 0) {
@@ -2081,7 +2080,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 4) {
+        if (controller.heavyKick == newKey && v != 7) {
             controller.heavyKick = oldKey;
         }
 
@@ -2093,7 +2092,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 7) {
+        if (controller.lightPunch == newKey && v != 4) {
             controller.lightPunch = oldKey;
         }
 
@@ -2142,7 +2141,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 4) {
+        if (controller.heavyKick == newKey && v != 7) {
             controller.heavyKick = oldKey;
         }
 
@@ -2154,7 +2153,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 7) {
+        if (controller.lightPunch == newKey && v != 4) {
             controller.lightPunch = oldKey;
         }
 

@@ -684,8 +684,9 @@ public class SelectScreen : MonoBehaviour {
                     playerStatus[index] = CurrentStatus.Shortcut;
                 } else if (playerCurrentSetting[index] == 12) {
                     KeybindManager.Instance.ResetKeys(index);
+                    ReadShortcutCombos();
                 }
-            } else if (TInputDetector.GetKeyDown(controllerIndex, player.Keyboard.lightKick) || (controllerIndex == 0 && TInputDetector.GetKeyDown(Key.Enter))) {
+            } else if (TInputDetector.GetKeyDown(controllerIndex, player.Keyboard.lightPunch) || (controllerIndex == 0 && TInputDetector.GetKeyDown(Key.Enter))) {
                 if (playerCurrentSetting[index] >= 0 && playerCurrentSetting[index] <= 9) {
                     playerShowKeyboardSettings[index] = true;
                     PlaySound(audioAccept);
@@ -699,9 +700,11 @@ public class SelectScreen : MonoBehaviour {
                     playerStatus[index] = CurrentStatus.Shortcut;
                 } else if (playerCurrentSetting[index] == 12) {
                     KeybindManager.Instance.ResetKeys(index);
+                    ReadShortcutCombos();
                 }
             } else if (TInputDetector.GetKeyDown(controllerIndex, player.Controller.realAButton, player.Controller.realBButton, player.Keyboard.lightPunch, player.Keyboard.lightKick) && playerCurrentSetting[index] == 12) {
                 KeybindManager.Instance.ResetKeys(index);
+                ReadShortcutCombos();
             }
 
             UpdateSettings(index, player);
@@ -960,7 +963,7 @@ public class SelectScreen : MonoBehaviour {
         if (controller.Right == newKey && v != 3) {
             controller.Right = oldKey;
         }
-        if (controller.heavyKick == newKey && v != 4) {
+        if (controller.heavyKick == newKey && v != 7) {
             controller.heavyKick = oldKey;
         }
         if (controller.heavyPunch == newKey && v != 5) {
@@ -969,7 +972,7 @@ public class SelectScreen : MonoBehaviour {
         if (controller.lightKick == newKey && v != 6) {
             controller.lightKick = oldKey;
         }
-        if (controller.lightPunch == newKey && v != 7) {
+        if (controller.lightPunch == newKey && v != 4) {
             controller.lightPunch = oldKey;
         }
         if (controller.Select == newKey && v != 8) {
@@ -1010,7 +1013,7 @@ public class SelectScreen : MonoBehaviour {
         if (controller.Right == newKey && v != 3) {
             controller.Right = oldKey;
         }
-        if (controller.heavyKick == newKey && v != 4) {
+        if (controller.heavyKick == newKey && v != 7) {
             controller.heavyKick = oldKey;
         }
         if (controller.heavyPunch == newKey && v != 5) {
@@ -1019,7 +1022,7 @@ public class SelectScreen : MonoBehaviour {
         if (controller.lightKick == newKey && v != 6) {
             controller.lightKick = oldKey;
         }
-        if (controller.lightPunch == newKey && v != 7) {
+        if (controller.lightPunch == newKey && v != 4) {
             controller.lightPunch = oldKey;
         }
         if (controller.Select == newKey && v != 8) {

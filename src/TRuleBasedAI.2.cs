@@ -150,7 +150,7 @@ public abstract class TRuleBasedAI : TBaseAI
             UnityEngine.Debug.Log("Do action1?" + this.action);
         }
 
-        if (this.action.CheckDoNextAction(this))
+        if (iterator < actions.Length && this.action.CheckDoNextAction(this))
         {
             this.action = actions[iterator];
             iterator += 1;

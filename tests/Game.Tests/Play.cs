@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 
 
 /// <summary>Plays the game through the example's host and scenes, and returns what it printed.</summary>
@@ -8,9 +9,23 @@ public static class Play
 {
     public static string Assets => Program.FindAssets();
 
-    /// <summary>A fresh engine and PlayerPrefs file; prefs are set before the first scene loads.</summary>
+    /// <summary>
+    /// What a new process of the game holds: the statics a match or menu leaves set are back at
+    /// their first values (the mode flags are set by each test or by the menu), and KeybindManager's
+    /// lazy instance is unset, so its first use reads the PlayerPrefs again.
+    /// </summary>
+    public static void NewProcess()
+    {
+        typeof(KeybindManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        StartupScreenManager.loadThankYou   = false;
+        StartupScreenManager.skipLogo       = false;
+        TTime.UnpauseGame();
+    }
+
+    /// <summary>A fresh engine and PlayerPrefs file, in a new process; prefs are set before the first scene loads.</summary>
     public static string NewPrefs(Dictionary<string, int> prefs = null)
     {
+        NewProcess();
         string path = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N") + ".json");
         UnityEngine.EngineHost.Reset();
         UnityEngine.EngineHost.PlayerPrefsPath = path;
