@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -9,17 +7,9 @@ using Xunit;
 [Collection("Engine")]
 public class AITests
 {
-    public AITests() =>
-        typeof(KeybindManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-
     static List<string> Fight(bool versus, params string[] commands)
     {
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = versus;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        return Play.Run("Combat", Play.NewPrefs(), commands);
+        return Play.Fight(versus, false, commands);
     }
 
     [Fact]

@@ -11,14 +11,8 @@ public class CombatTests
     [Fact]
     public void AWeakPunchFromCloseTakesTheOtherFightersHealthThroughTCollision()
     {
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = true;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-
         // The intro and the round announcement, then player one walks in (D) to punch range.
-        Play.Run("Combat", Play.NewPrefs(), "wait 260", "hold D 35");
+        Play.Fight(true, false, "wait 260", "hold D 35");
         TPlayer p1 = TBehaviour.PlayerLocal;
         TPlayer p2 = TBehaviour.PlayerRemote;
         Assert.Equal(BraveryHUD.CurrentStatus.Fighting, BraveryHUD.Instance.currentStatus);

@@ -10,19 +10,6 @@ using Xunit;
 [Collection("Engine")]
 public class GamepadEditorTests
 {
-    /// <summary>As Play.Run, with Application.isEditor as the example's --editor sets it.</summary>
-    static List<string> Run(string firstScene, bool editor, params string[] commands)
-    {
-        string prefs = Play.NewPrefs();
-        var output   = new StringWriter();
-        Host.Output  = output;
-        EngineHost.ThrowExceptions = true;
-        Host.Start(Play.Assets, prefs, editor, firstScene);
-        var lines = output.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList();
-        lines.AddRange(Play.More(commands));
-        return lines;
-    }
-
     [Fact]
     public void AShanWanPadDrivesTheMenuAndEachPlayersPadItsFighter()
     {
@@ -45,12 +32,7 @@ public class GamepadEditorTests
         Assert.Equal("screen: CharacterSelect", lines.FindLast(l => l.StartsWith("screen:")));
 
         // The fight: player one's pad is Gamepad.all[0], player two's Gamepad.all[1].
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = true;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        lines = Play.Run("Combat", Play.NewPrefs(), "wait 260", "hold pad2 DpadLeft 10", "hold pad1 DpadRight 25", "pad1 South", "wait 30");
+        lines = Play.Fight(true, false, "wait 260", "hold pad2 DpadLeft 10", "hold pad1 DpadRight 25", "pad1 South", "wait 30");
 
         Assert.Contains(lines, l => l.StartsWith("P2: Sebastian") && l.EndsWith("Walking (Walk forward)"));
         Assert.Contains(lines, l => l.StartsWith("P1: Nuno") && l.EndsWith("Attacking (Weak punch)"));
@@ -62,12 +44,9 @@ public class GamepadEditorTests
     [InlineData(false)]
     public void TheEditorsKeysActOnlyInTheEditorAndRRefillsTheMetersInEither(bool editor)
     {
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = true;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        Run("Combat", editor, "wait 260");
+        string prefs = Play.NewPrefs();
+        Play.ChooseFight(true, false);
+        Play.Run("Combat", prefs, editor, "wait 260");
         TPlayer p1 = TBehaviour.PlayerLocal;
 
         // Quote: every TDebugDraw overlay; F12: the definitions load again; R: power and elemental.
@@ -83,12 +62,9 @@ public class GamepadEditorTests
     [Fact]
     public void TheSnapshotKeyKeepsBothFightersAndTheRestoreKeyPutsThemBack()
     {
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = true;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        Run("Combat", true, "wait 260");
+        string prefs = Play.NewPrefs();
+        Play.ChooseFight(true, false);
+        Play.Run("Combat", prefs, true, "wait 260");
         TPlayer p1 = TBehaviour.PlayerLocal;
         float x    = p1.CurrentState.Position.x;
 

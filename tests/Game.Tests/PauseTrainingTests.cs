@@ -1,22 +1,13 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Xunit;
 
 /// <summary>The pause menu (Start: Escape for player one) and the training menu, played from the example's "Combat" scene.</summary>
 [Collection("Engine")]
 public class PauseTrainingTests
 {
-    public PauseTrainingTests() =>
-        typeof(KeybindManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-
     static List<string> Fight(bool training, params string[] commands)
     {
-        StartupScreenManager.isTrainingMode     = training;
-        StartupScreenManager.isVersusPlayer     = false;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        return Play.Run("Combat", Play.NewPrefs(), commands);
+        return Play.Fight(false, training, commands);
     }
 
     [Fact]

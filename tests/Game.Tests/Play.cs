@@ -34,15 +34,37 @@ public static class Play
         return path;
     }
 
-    public static List<string> Run(string firstScene, string prefsPath, params string[] commands)
+    public static List<string> Run(string firstScene, string prefsPath, params string[] commands) =>
+        Run(firstScene, prefsPath, false, commands);
+
+    /// <summary>As the example starts, editor as its --editor sets Application.isEditor.</summary>
+    public static List<string> Run(string firstScene, string prefsPath, bool editor, params string[] commands)
     {
         var output = new StringWriter();
         Host.Output = output;
         UnityEngine.EngineHost.ThrowExceptions = true;
-        Host.Start(Assets, prefsPath, false, firstScene);
+        Host.Start(Assets, prefsPath, editor, firstScene);
         List<string> lines = Lines(output);
         lines.AddRange(More(commands));
         return lines;
+    }
+
+    /// <summary>The choice the menus hand to "Combat": the mode, and Nuno against Sebastian on Nuno's stage.</summary>
+    public static void ChooseFight(bool versus, bool training)
+    {
+        StartupScreenManager.isVersusPlayer     = versus;
+        StartupScreenManager.isTrainingMode     = training;
+        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
+        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
+        TVersusLoader.DefaultScenario           = "Nuno";
+    }
+
+    /// <summary>"Combat" loaded with that choice, as the versus screen loads it.</summary>
+    public static List<string> Fight(bool versus, bool training, params string[] commands)
+    {
+        string prefs = NewPrefs();
+        ChooseFight(versus, training);
+        return Run("Combat", prefs, commands);
     }
 
     public static List<string> More(params string[] commands)

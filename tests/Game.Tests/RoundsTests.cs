@@ -16,12 +16,7 @@ public class RoundsTests
     /// <summary>Loads the fight, Nuno against Sebastian on Nuno's stage, and plays it to round one's "Fight".</summary>
     static StringWriter StartFight()
     {
-        StartupScreenManager.isTrainingMode     = false;
-        StartupScreenManager.isVersusPlayer     = true;
-        TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-        TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-        TVersusLoader.DefaultScenario           = "Nuno";
-        Play.Run("Combat", Play.NewPrefs());
+        Play.Fight(true, false);
         Assert.True(Until(() => Hud.currentStatus == BraveryHUD.CurrentStatus.Fighting, 400));
         var output = new StringWriter();
         Host.Output = output;

@@ -65,11 +65,7 @@ public class SelectTests
         string prefs = Play.NewPrefs();
         if (pauseMenu)
         {
-            StartupScreenManager.isTrainingMode     = false;
-            StartupScreenManager.isVersusPlayer     = true;
-            TVersusLoader.DefaultPlayerOneCharacter = "Nuno";
-            TVersusLoader.DefaultPlayerTwoCharacter = "Sebastian";
-            TVersusLoader.DefaultScenario           = "Nuno";
+            Play.ChooseFight(true, false);
             // Start (Escape) pauses; the second option is the input configuration.
             Play.Run("Combat", prefs, "wait 260", "Escape", "wait 5", "S", "J");
         }
