@@ -86,9 +86,7 @@ namespace UnityEngine
     {
         sealed class Store
         {
-            public Dictionary<string, int> ints       { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats   { get; set; } = new Dictionary<string, float>();
-            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
         }
 
         static Store store;
@@ -107,43 +105,17 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) => Prefs.ints.TryGetValue(key, out int v) ? v : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => Prefs.floats.TryGetValue(key, out float v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Prefs.strings.TryGetValue(key, out string v) ? v : defaultValue;
-
-        public static bool HasKey(string key) => Prefs.ints.ContainsKey(key) || Prefs.floats.ContainsKey(key) || Prefs.strings.ContainsKey(key);
 
         public static void SetInt(string key, int value)
         {
-            Remove(key);
             Prefs.ints[key] = value;
-            Save();
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Remove(key);
-            Prefs.floats[key] = value;
-            Save();
-        }
-
-        public static void SetString(string key, string value)
-        {
-            Remove(key);
-            Prefs.strings[key] = value;
             Save();
         }
 
         public static void DeleteKey(string key)
         {
-            Remove(key);
-            Save();
-        }
-
-        static void Remove(string key)
-        {
             Prefs.ints.Remove(key);
-            Prefs.floats.Remove(key);
-            Prefs.strings.Remove(key);
+            Save();
         }
 
         public static void Save()

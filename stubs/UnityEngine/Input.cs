@@ -86,7 +86,6 @@ namespace UnityEngine.InputSystem
             layouts[name ?? typeof(T).Name] = (typeof(T), matches);
         }
 
-        public static IEnumerable<string> ListLayouts() => layouts.Keys.ToArray();
 
         /// <summary>The registered layout whose matcher fits the device's description, or null.</summary>
         internal static Type MatchLayout(string interfaceName, int vendorId)
@@ -107,11 +106,9 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool isPressed            => down;
         public bool wasPressedThisFrame  => pressFrame == Time.frameCount;
-        public bool wasReleasedThisFrame => releaseFrame == Time.frameCount;
 
         internal override float Value => down ? 1f : 0f;
 
-        public float ReadValue() => Value;
 
         internal void Press()
         {
@@ -143,7 +140,7 @@ namespace UnityEngine.InputSystem.Controls
 
 namespace UnityEngine.InputSystem.LowLevel
 {
-    /// <summary>Aliases share values: A = South, B = East, X = West, Y = North, and the PlayStation names.</summary>
+    /// <summary>Aliases share values, as in Unity: A = South, B = East, X = West, Y = North, and the PlayStation names.</summary>
     public enum GamepadButton
     {
         DpadUp        = 0,

@@ -29,7 +29,6 @@ namespace UnityEngine
         public static float time               => (float)timeAsDouble;
         public static double timeAsDouble      => inFixedStep ? fixedNow : now;
         public static float fixedTime          => (float)fixedNow;
-        public static float unscaledTime       => (float)unscaledNow;
         public static int frameCount           { get; internal set; }
         public static int renderedFrameCount   { get; internal set; }
         /// <summary>When above 0, each frame advances game time by 1 / captureFramerate.</summary>

@@ -46,7 +46,6 @@ namespace UnityEngine
         }
 
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static float Dot(Vector2 a, Vector2 b)      => a.x * b.x + a.y * b.y;
         public static Vector2 Scale(Vector2 a, Vector2 b)  => new Vector2(a.x * b.x, a.y * b.y);
 
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
@@ -115,7 +114,6 @@ namespace UnityEngine
         }
 
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static float Dot(Vector3 a, Vector3 b)      => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Scale(Vector3 a, Vector3 b)  => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -220,8 +218,6 @@ namespace UnityEngine
         public static Color green   => new Color(0f, 1f, 0f, 1f);
         public static Color blue    => new Color(0f, 0f, 1f, 1f);
         public static Color yellow  => new Color(1f, 0.921568632f, 0.0156862754f, 1f);
-        public static Color cyan    => new Color(0f, 1f, 1f, 1f);
-        public static Color magenta => new Color(1f, 0f, 1f, 1f);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -313,9 +309,6 @@ namespace UnityEngine
     public static class Mathf
     {
         public const float PI       = (float)Math.PI;
-        public const float Deg2Rad  = PI / 180f;
-        public const float Rad2Deg  = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
         public const float Epsilon  = float.Epsilon;
 
         public static float Abs(float f)                       => Math.Abs(f);
@@ -325,20 +318,14 @@ namespace UnityEngine
         public static float Max(float a, float b)              => a > b ? a : b;
         public static int Max(int a, int b)                    => a > b ? a : b;
         public static float Sqrt(float f)                      => (float)Math.Sqrt(f);
-        public static float Pow(float f, float p)              => (float)Math.Pow(f, p);
         public static float Sin(float f)                       => (float)Math.Sin(f);
         public static float Cos(float f)                       => (float)Math.Cos(f);
-        public static float Atan2(float y, float x)            => (float)Math.Atan2(y, x);
         public static float Sign(float f)                      => f >= 0f ? 1f : -1f;
         public static float Floor(float f)                     => (float)Math.Floor(f);
-        public static float Ceil(float f)                      => (float)Math.Ceiling(f);
         public static float Round(float f)                     => (float)Math.Round(f, MidpointRounding.ToEven);
-        public static int FloorToInt(float f)                  => (int)Math.Floor(f);
-        public static int CeilToInt(float f)                   => (int)Math.Ceiling(f);
         public static int RoundToInt(float f)                  => (int)Math.Round(f, MidpointRounding.ToEven);
         public static float Clamp01(float v)                   => v < 0f ? 0f : (v > 1f ? 1f : v);
         public static float Lerp(float a, float b, float t)    => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
 
         public static float Clamp(float value, float min, float max) => value < min ? min : (value > max ? max : value);
         public static int Clamp(int value, int min, int max)         => value < min ? min : (value > max ? max : value);
@@ -348,25 +335,20 @@ namespace UnityEngine
             return a != b ? Clamp01((value - a) / (b - a)) : 0f;
         }
 
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
-        }
-
         public static float MoveTowards(float current, float target, float maxDelta)
         {
             return Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+        }
+
+        public static bool Approximately(float a, float b)
+        {
+            return Math.Abs(b - a) < Math.Max(1E-06f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
     }
 
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static void InitState(int seed)
-        {
-            rng = new System.Random(seed);
-        }
 
         /// <summary>A float in [0, 1], both ends included.</summary>
         public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);

@@ -431,7 +431,6 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
 
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
 
@@ -488,7 +487,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabledState;
     }
 
     public class MonoBehaviour : Behaviour
@@ -506,11 +504,6 @@ namespace UnityEngine
             Engine.coroutines.Add(co);
             Engine.Advance(co);
             return co;
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopAll(this);
         }
 
         /// <summary>Calls the named method after time seconds of game time.</summary>
