@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.InputSystem.Controls;
@@ -10,9 +9,8 @@ using UnityEngine.InputSystem.LowLevel;
 /// connected answers nothing), the gamepad button bound to it and the keyboard key bound to it
 /// (the one keyboard answers for every player). Key.None and a null button are unbound and answer
 /// nothing.
-/// Presses come from wasPressedThisFrame, which holds for the whole frame, so every caller polling
-/// in that frame sees the same press. Releases are found by remembering, per key, whether it was
-/// down in the frame it was last polled.
+/// Presses and releases come from wasPressedThisFrame and wasReleasedThisFrame, which hold for the
+/// whole frame, so every caller polling in that frame sees the same edge.
 /// </summary>
 public static class TInputDetector
 {
@@ -23,23 +21,6 @@ public static class TInputDetector
     /// for a gamepad. The HUD shows the keys of that device.
     /// </summary>
     public static bool LastIsKeyboard { get; private set; } = true;
-
-    /// <summary>
-    /// The held state of one key or button in the last two frames it was polled.
-    /// </summary>
-    private class KeyMemory
-    {
-        public int  Frame = -1;
-        public bool Held;
-        public bool HeldBefore;
-    }
-
-    /// <summary>
-    /// Keyed by (gamepad index, button) and, for the keyboard, (-1, key).
-    /// </summary>
-    private static readonly Dictionary<(int, int), KeyMemory> memory = new Dictionary<(int, int), KeyMemory>();
-
-    private const int KeyboardIndex = -1;
 
     #endregion
 
@@ -52,8 +33,8 @@ public static class TInputDetector
 
     /// <summary>
     /// axis names a direction by its arrow key (Key.LeftArrow, ...): the pad's directional pad
-    /// answers it too, whatever button the direction is bound to. Every control is polled (| and
-    /// not ||), so each one's memory is kept up to date for GetKeyUp.
+    /// answers it too, whatever button the direction is bound to. Every control is asked (| and
+    /// not ||), so LastIsKeyboard follows the pad when both went down together.
     /// </summary>
     public static bool GetKeyDown(int pad, GamepadButton? button, Key key, Key axis = Key.None)
     {
@@ -113,20 +94,19 @@ public static class TInputDetector
     /// </summary>
     public static bool GetKey(int pad, GamepadButton? button, Key key, Key axis = Key.None)
     {
-        return IsHeld(KeyboardControl(key)) | IsHeld(PadControl(pad, button)) | IsHeld(PadControl(pad, AxisButton(axis)));
+        return IsHeld(KeyboardControl(key)) || IsHeld(PadControl(pad, button)) || IsHeld(PadControl(pad, AxisButton(axis)));
     }
 
     /// <summary>
-    /// The action went up this frame: one of its controls was down when last polled, and none is
-    /// down now.
+    /// The action went up this frame: one of its controls was released, and none is down now.
     /// </summary>
     public static bool GetKeyUp(int pad, GamepadButton? button, Key key, Key axis = Key.None)
     {
         var keyboard = KeyboardControl(key);
         var pressed  = PadControl(pad, button);
         var axisPad  = PadControl(pad, AxisButton(axis));
-        var wasHeld  = WasHeld(keyboard) | WasHeld(pressed) | WasHeld(axisPad);
-        return wasHeld && !(IsHeld(keyboard) || IsHeld(pressed) || IsHeld(axisPad));
+        var released = WasReleased(keyboard) || WasReleased(pressed) || WasReleased(axisPad);
+        return released && !(IsHeld(keyboard) || IsHeld(pressed) || IsHeld(axisPad));
     }
 
     #endregion
@@ -134,64 +114,37 @@ public static class TInputDetector
     #region Controls
 
     /// <summary>
-    /// A control of the keyboard or of a gamepad, with the memory of its held state.
+    /// The keyboard's control of a key; null when unbound.
     /// </summary>
-    private struct Control
+    private static ButtonControl KeyboardControl(Key key)
     {
-        public ButtonControl Button;
-        public KeyMemory     Memory;
-    }
-
-    private static Control KeyboardControl(Key key)
-    {
-        if (key == Key.None)
-            return default(Control);
-        return Poll(Keyboard.current[key], KeyboardIndex, (int)key);
-    }
-
-    private static Control PadControl(int pad, GamepadButton? button)
-    {
-        if (!button.HasValue || pad < 0 || pad >= Gamepad.all.Count)
-            return default(Control);
-        return Poll(Gamepad.all[pad][button.Value], pad, (int)button.Value);
+        return key == Key.None ? null : Keyboard.current[key];
     }
 
     /// <summary>
-    /// The first poll of a frame moves the key's held state one frame back and reads it anew.
+    /// A gamepad's control of a button; null when unbound or when the pad is not connected.
     /// </summary>
-    private static Control Poll(ButtonControl button, int device, int code)
+    private static ButtonControl PadControl(int pad, GamepadButton? button)
     {
-        KeyMemory entry;
-        if (!memory.TryGetValue((device, code), out entry))
-        {
-            entry = new KeyMemory();
-            memory.Add((device, code), entry);
-        }
-
-        if (entry.Frame != Time.renderedFrameCount)
-        {
-            entry.HeldBefore = entry.Held;
-            entry.Held       = button.isPressed;
-            entry.Frame      = Time.renderedFrameCount;
-        }
-
-        return new Control { Button = button, Memory = entry };
+        if (!button.HasValue || pad < 0 || pad >= Gamepad.all.Count)
+            return null;
+        return Gamepad.all[pad][button.Value];
     }
 
-    private static bool IsHeld(Control control)
+    private static bool IsHeld(ButtonControl control)
     {
-        return control.Button != null && control.Memory.Held;
+        return control != null && control.isPressed;
     }
 
-    private static bool WasHeld(Control control)
+    private static bool WasReleased(ButtonControl control)
     {
-        return control.Button != null && control.Memory.HeldBefore;
+        return control != null && control.wasReleasedThisFrame;
     }
 
     private static bool KeyDown(Key key)
     {
         var control = KeyboardControl(key);
-        if (control.Button == null || !control.Button.wasPressedThisFrame)
+        if (control == null || !control.wasPressedThisFrame)
             return false;
         LastIsKeyboard = true;
         return true;
@@ -200,7 +153,7 @@ public static class TInputDetector
     private static bool PadDown(int pad, GamepadButton? button)
     {
         var control = PadControl(pad, button);
-        if (control.Button == null || !control.Button.wasPressedThisFrame)
+        if (control == null || !control.wasPressedThisFrame)
             return false;
         LastIsKeyboard = false;
         return true;

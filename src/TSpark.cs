@@ -46,7 +46,7 @@ public class TSpark : TGameElement
     {
         Source                     = "Sparks";
         DestroyOnAnimationEnd      = true;
-        CurrentState2.Collisions    = new List<THit>();
+        CurrentState2.Collisions   = new List<THit>();
         InitializeAnimations();
     }
 

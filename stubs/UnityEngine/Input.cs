@@ -106,9 +106,9 @@ namespace UnityEngine.InputSystem.Controls
 
         public bool isPressed            => down;
         public bool wasPressedThisFrame  => pressFrame == Time.frameCount;
+        public bool wasReleasedThisFrame => releaseFrame == Time.frameCount;
 
         internal override float Value => down ? 1f : 0f;
-
 
         internal void Press()
         {
