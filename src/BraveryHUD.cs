@@ -1492,6 +1492,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             if (currentOptionStatus == CurrentOptionStatus.TrainingPause) {
                 UpdateTrainingMenu();
                 pauseTimer -= UnityEngine.Time.deltaTime;
+                askToExit.SetActive(false);
 
                 if (TInputDetector.GetKeyDown(pausePlayer, pausePlayerBind.Controller.Up, pausePlayerBind.Keyboard.Up)) {
                     currentTrainingOption--;
@@ -1640,7 +1641,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                     }
                 } else if (TInputDetector.GetKeyDown(pausePlayer, pausePlayerBind.Controller.Start, pausePlayerBind.Keyboard.Start)) {
                     ExitPauseScreen();
-                } else if (TInputDetector.GetKeyDown(pausePlayer, pausePlayerBind.Keyboard.lightKick)) {
+                } else if (TInputDetector.GetKeyDown(pausePlayer, pausePlayerBind.Keyboard.lightPunch)) {
                     if (currentSettingOption < 10) {
                         playerShowKeyboardSettings = true;
                         currentOptionStatus = CurrentOptionStatus.SettingsWaitForButton;

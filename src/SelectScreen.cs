@@ -1055,7 +1055,7 @@ public class SelectScreen : MonoBehaviour {
     void DecreaseShortcurVar(int varIndex, int playerIndex) {
         playersShorcuts[varIndex][playerIndex]--;
         if (playersShorcuts[varIndex][playerIndex] < 0) {
-            playersShorcuts[varIndex][playerIndex] = 9;
+            playersShorcuts[varIndex][playerIndex] = 10;
         }
         bool reverse = true;
         while (reverse) {
@@ -1094,7 +1094,7 @@ public class SelectScreen : MonoBehaviour {
                     if (playersShorcuts[varIndex][playerIndex] == playersShorcuts[i][playerIndex]) {
                         playersShorcuts[varIndex][playerIndex]++;
                         reverse = true;
-                        if (playersShorcuts[varIndex][playerIndex] > 9) {
+                        if (playersShorcuts[varIndex][playerIndex] > 10) {
                             playersShorcuts[varIndex][playerIndex] = 0;
                         }
                     }

@@ -595,9 +595,9 @@ public class TAssets : TSingleton<TAssets>
         effectParameters = LoadJsonList<TEffectParameters>("PaletteEffects");
 
         locales = LoadLocales();
-        // The Portuguese locale must exist, or the indexer throws and the rest of the JSON load is
-        // skipped.
-        currentLocale = locales["Portuguese"];
+        // The chosen language's locale must exist, or the indexer throws and the rest of the JSON
+        // load is skipped.
+        currentLocale = locales[TVersusLoader.DefaultLanguage.ToString()];
 
         gameParameters = LoadJson<TGameParameters>("GameParams");
 

@@ -29,6 +29,15 @@ public class FrontEndTests
         Assert.Contains("scene: Startup", lines);
     }
 
+    [Fact]
+    public void TheChosenLanguageStaysCurrentInTheNextScene()
+    {
+        var lines = Play.Run("Idiomas", Play.NewPrefs(), "Enter", "wait 100");
+
+        Assert.Contains("scene: Startup", lines);
+        Assert.Equal("English", TAssets.GetCurrentLocale().EnglishName);
+    }
+
     [Theory]
     [InlineData(0, "mode: Versus")]
     [InlineData(1, "mode: Single player")]

@@ -31,6 +31,17 @@ public class PauseTrainingTests
     }
 
     [Fact]
+    public void LightKickLeavesTheInputConfiguration()
+    {
+        Fight(false, "wait 300", "Escape", "wait 3", "S");
+        var settings = Play.More("J");
+        var back     = Play.More("K");
+
+        Assert.Contains("pause: input configuration", settings);
+        Assert.Contains("pause: menu, cursor on Input configuration", back);
+    }
+
+    [Fact]
     public void TheMainMenuEntryAsksFirstAndYesGoesToTheTitle()
     {
         Fight(false, "wait 300", "Escape", "wait 3", "S", "S");

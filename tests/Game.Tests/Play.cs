@@ -11,12 +11,13 @@ public static class Play
 
     /// <summary>
     /// What a new process of the game holds: the statics a match or menu leaves set are back at
-    /// their first values (the mode flags are set by each test or by the menu), and KeybindManager's
-    /// lazy instance is unset, so its first use reads the PlayerPrefs again.
+    /// their first values (the mode flags are set by each test or by the menu; the language is
+    /// Portuguese), and KeybindManager's lazy instance is unset, so its first use reads the PlayerPrefs again.
     /// </summary>
     public static void NewProcess()
     {
         typeof(KeybindManager).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(TVersusLoader).GetField("defaultLanguage", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, Languages.Portuguese);
         StartupScreenManager.loadThankYou   = false;
         StartupScreenManager.skipLogo       = false;
         TTime.UnpauseGame();

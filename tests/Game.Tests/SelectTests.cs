@@ -75,8 +75,8 @@ public class SelectTests
         }
         for (int i = 0; i < row; i++)
             Play.More("S");
-        // The pause menu starts keyboard capture on light kick, character select on light punch.
-        var lines = Play.More(pauseMenu ? "K" : "J", key);
+        // Keyboard capture starts on light punch.
+        var lines = Play.More("J", key);
         if (pauseMenu)
             Play.More("Escape"); // Start resumes the fight.
 
