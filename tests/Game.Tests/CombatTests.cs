@@ -37,4 +37,29 @@ public class CombatTests
         Assert.Equal(p1.MaxHealth, p1.CurrentState.Health);
         Assert.Contains(output.ToString().Split('\n'), l => l.StartsWith("P2: Sebastian health " + p2.CurrentState.Health) && l.Contains("TakingDamage"));
     }
+
+    [Fact]
+    public void TheRushPunchJugglesAFighterLaunchedByAStrongKick()
+    {
+        // Player one walks in and kicks strong (I); as player two flies, the rush punch (down, down-forward, forward + J).
+        Play.Fight(true, false, "wait 260", "hold D 35", "I", "wait 16");
+        TPlayer p2 = TBehaviour.PlayerRemote;
+        float launched = p2.CurrentState.Health;
+        Play.More("S", "S+D", "D+J", "wait 10");
+
+        Assert.True(p2.IsTakingDamageOnAir);
+        Assert.True(p2.CurrentState.Health < launched);
+        Assert.Equal(p2.MaxJuggle - 5, p2.CurrentState.Juggle);
+    }
+
+    [Fact]
+    public void AStrongKickThatMeetsAStrongPunchIsACounter()
+    {
+        // Player two kicks strong (Numpad5) and player one punches strong (U) into it.
+        var lines = Play.Fight(true, false, "wait 260", "hold D 35", "Numpad5", "U", "wait 20");
+
+        Assert.Contains("sound: counter", lines);
+        Assert.Contains(lines, l => l.StartsWith("P2 HUD") && l.EndsWith("alert Counter!"));
+        Assert.True(TBehaviour.PlayerLocal.CurrentState.Health < TBehaviour.PlayerLocal.MaxHealth);
+    }
 }
