@@ -49,11 +49,11 @@ public class TPlayerSystem : TSingleton<TPlayerSystem>
     /// <summary>
     /// Both fighters step in a fixed order, with the back-layer fighter first (a) and the
     /// front-layer fighter second (b). This keeps results the same on both machines. The frame is
-    /// skipped when no new frame has begun, unless the fighters are missing.
+    /// skipped when no new frame has begun, or when the fighters are missing.
     /// </summary>
     private void FixedUpdate()
     {
-        if (!TTime.HasChangedFrame && TBehaviour.HasPlayers)
+        if (!TTime.HasChangedFrame || !TBehaviour.HasPlayers)
         {
             return;
         }
