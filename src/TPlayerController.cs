@@ -796,7 +796,7 @@ public class TPlayerController : TBehaviour
         
         // Pressing H restarts the debug move sequence. With debugMove set, x+a is pressed on tick
         // 0 and released on tick 1 for the local player, and one tick later for the remote player.
-        if(UnityEngine.InputSystem.Keyboard.current[Key.H].wasPressedThisFrame)
+        if(UnityEngine.InputSystem.Keyboard.current?[Key.H].wasPressedThisFrame == true)
             debugFrames = 0;
         if (debugMove)
         {
