@@ -1066,9 +1066,9 @@ public class TAssets : TSingleton<TAssets>
         int.TryParse(parts[1].Substring(0, 2), out num);
         string colorCut = parts[2];
         Color color = Color.white;
-        // The third part is read as an HTML hex color; if it fails to parse, the color is whatever
-        // TryParseHtmlString writes on failure, not the white set above.
-        ColorUtility.TryParseHtmlString("#" + colorCut, out color);
+        // The third part is read as an HTML hex color; if it fails to parse, the color stays white.
+        if (ColorUtility.TryParseHtmlString("#" + colorCut, out Color parsed))
+            color = parsed;
 
         return new TPaletteParameters()
         {
