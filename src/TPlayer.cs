@@ -981,6 +981,13 @@ public class TPlayer : TGameElement
 		attack.isCanceled = false;
 		lastAttackCallTimestamp = TTime.CurrentFrame;
 
+		// The elemental cost (and the UseElemental health rule) is checked before the power cost
+		// is paid, so an attack refused for either takes no power.
+		if( attack.Elemental != 0 && ( !HasEnoughElemental( isCanceled ? attack.CancelationElemental : attack.Elemental ) || ( attack.UseElemental && Owner.CurrentState.Health > 600 ) ) )
+		{
+			return false;
+		}
+
 		if( attack.Power != 0 )
 		{
 			// Costs are negative numbers, and a cost of zero or more always passes. For example,
