@@ -2765,14 +2765,15 @@ public class TPlayer : TGameElement
 				break;
 			}
 
-			ApplyDamageAndGana( hit );
-			ApplySpark( hit );
-
-			CurrentState.State = TPlayerState.BlockConfirm;
+			// Set before the damage, which updates its scaling.
 			CurrentState.DamageState = new TPlayerDamageState()
 			{
 				DamageStartedOnTheGround = IsOnTheGround()
 			};
+			ApplyDamageAndGana( hit );
+			ApplySpark( hit );
+
+			CurrentState.State = TPlayerState.BlockConfirm;
 
 			if( hit.A.Owner.IsPlayer )
 			{
