@@ -1548,6 +1548,7 @@ public class TPlayer : TGameElement
 			{
 				hitStunTime = hit.B.Collider.AsAttackBox().PauseOnHit;
 				hitStopTime = Mathf.Max( hitStopTime, hitStunTime );
+				hitStunTime = hitStopTime;
 			}
 			else
 			{
@@ -2994,7 +2995,7 @@ public class TPlayer : TGameElement
 		var before = CurrentState.Elemental;
 		if( amount != 0 )
 		{
-			CurrentState.Elemental += amount;
+			CurrentState.Elemental += amount * modifier;
 		}
 
 		if( CurrentState.Elemental >= MaxElemental )
