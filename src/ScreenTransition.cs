@@ -49,8 +49,9 @@ public class ScreenTransition : MonoBehaviour
             background.color = fadeColor;
             if (fadeInTimer <= 0)
             {
-                // The status is unchanged at the end unless fade-out follows, so this event keeps
-                // firing every frame after the timer hits zero.
+                // The fade ends here, so the event fires once; a fade-out that follows, or one
+                // the event starts, takes over the status.
+                status = Status.Inative;
                 if (onFadeInDone != null)
                 {
                     onFadeInDone();
@@ -70,8 +71,8 @@ public class ScreenTransition : MonoBehaviour
             background.color = fadeColor;
             if (fadeOutTimer <= 0)
             {
-                // Fires every frame once the timer is at or below zero, because the status is not
-                // reset here.
+                // The fade ends here, so the event fires once and the image is hidden next frame.
+                status = Status.Inative;
                 if (onFadeOutDone != null)
                 {
                     onFadeOutDone();
