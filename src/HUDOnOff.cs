@@ -15,10 +15,11 @@ public class HUDOnOff : MonoBehaviour
     void Start()
     {
         image = GetComponent<Image>();
+        Redraw();
     }
     public void Redraw()
     {
-        // Before Start has run this does nothing, and the icon keeps its previous sprite.
+        // Before Start has run this does nothing; Start then draws the state set so far.
         if(image != null)
         {
             if (isOn)
