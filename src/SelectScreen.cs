@@ -670,7 +670,7 @@ public class SelectScreen : MonoBehaviour {
                     PlaySound(audioBack);
                     playerStatus[index] = CurrentStatus.Details;
                 }
-            } else if (TInputDetector.GetKeyDown(controllerIndex, player.Controller.realAButton) || (controllerIndex == 0 && TInputDetector.GetKeyDown(Key.Enter))) {
+            } else if (TInputDetector.GetKeyDown(controllerIndex, player.Controller.realAButton)) {
                 if (playerCurrentSetting[index] >= 0 && playerCurrentSetting[index] <= 9) {
                     playerShowKeyboardSettings[index] = false;
                     PlaySound(audioAccept);
@@ -892,7 +892,7 @@ public class SelectScreen : MonoBehaviour {
                     PlaySound(audioAccept);
                     player.Shortcuts = !player.Shortcuts;
                     KeybindManager.Instance.SaveKeys();
-                } else if (playerCurrentShortcut[index] >= 1 && playerCurrentShortcut[index] <= 5) {
+                } else if (playerCurrentShortcut[index] >= 1 && playerCurrentShortcut[index] <= 4) {
                     playerStatus[index] = CurrentStatus.WaitingButtonPressShortcut;
                 }
             } else if (TInputDetector.GetKeyDown(controllerIndex, player.Controller.realBButton, player.Keyboard.lightKick)) {
