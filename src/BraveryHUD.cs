@@ -1816,9 +1816,8 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             }
         }
 
-        // The R key refills power and elemental for both players in every build, not only in the
-        // editor.
-        if (Keyboard.current[UnityEngine.InputSystem.Key.R].wasPressedThisFrame) {
+        // Editor only: the R key refills power and elemental for both players.
+        if (Keyboard.current[UnityEngine.InputSystem.Key.R].wasPressedThisFrame && Application.isEditor) {
             p1.CurrentState.Power = p1.MaxPower;
             p1.CurrentState.Elemental = p1.MaxElemental;
             p1.CurrentState.IsElementalUsed = false;

@@ -42,7 +42,7 @@ public class GamepadEditorTests
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
-    public void TheEditorsKeysActOnlyInTheEditorAndRRefillsTheMetersInEither(bool editor)
+    public void TheEditorsKeysActOnlyInTheEditor(bool editor)
     {
         string prefs = Play.NewPrefs();
         Play.ChooseFight(true, false);
@@ -55,8 +55,7 @@ public class GamepadEditorTests
         Assert.Equal(editor, lines.Any(l => l.StartsWith("overlay: ") && l.Contains("HP: 1000 Power: 0")));
         Assert.Equal(editor, lines.Any(l => l.StartsWith("overlay boxes: ")));
         Assert.Equal(editor, lines.Contains("assets: loaded definitions 2, sprites 1, sounds 1"));
-        Assert.Equal(p1.MaxPower, p1.CurrentState.Power);
-        Assert.Equal(p1.MaxElemental, p1.CurrentState.Elemental);
+        Assert.Equal(editor, p1.CurrentState.Power == p1.MaxPower);
     }
 
     [Fact]
