@@ -86,6 +86,28 @@ public class SelectTests
     }
 
     [Fact]
+    public void EnterStartsKeyboardCaptureAsLightPunchDoes()
+    {
+        KeyboardSettings(Play.NewPrefs());
+        var lines = Play.More("S", "S", "S", "S", "Enter", "I");
+
+        Assert.Contains("text: plLightPunchKey0 = I", lines);
+    }
+
+    [Fact]
+    public void InThePauseMenuThePadActionThatLosesItsButtonGetsTheOldOne()
+    {
+        string prefs = Play.NewPrefs();
+        Play.ChooseFight(true, false);
+        // Input configuration, down to light punch; the pad's A starts the capture.
+        Play.Run("Combat", prefs, "wait 260", "Escape", "wait 5", "S", "J", "S", "S", "S", "S");
+        var lines = Play.More("pad1 South", "pad1 North");
+
+        Assert.Contains("text: plLightPunchKey = North", lines);
+        Assert.Contains("text: plHeavyKickKey = South", lines);
+    }
+
+    [Fact]
     public void RebindingsAreSavedAndShownAgainAfterARestartUntilReset()
     {
         string prefs = Play.NewPrefs();
