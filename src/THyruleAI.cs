@@ -11,7 +11,9 @@ public class THyruleAI : TBaseAI
     public THyruleAI(TPlayer player) : base("Hyrule AI", player)
     {
         this.SetBehaviour(this.FindBestRule);
-        var ap = player.Parameters.AttackParameters;
+        // Every attack type is listed, with null for those the fighter lacks, so a rule naming an
+        // attack the fighter doesn't have never holds.
+        var ap = Enum.GetValues(typeof(TAttackType)).Cast<TAttackType>().ToDictionary(t => t, t => player.Parameters.AttackParameters.GetValueOrDefault(t));
 
         // Order matters only among rules of equal priority; the highest priority among the rules
         // that hold wins, so the Backward rule at 1000 overrides every attack whenever the
@@ -86,7 +88,7 @@ public class THyruleAI : TBaseAI
         else
         {
             var randomChoice = UnityEngine.Random.Range(0, validRules.Count);
-            finalKey = TInputKeys.None;
+            finalKey = validRules[randomChoice].Execute(this);
         }
 
         // Forward and Backward are abstract flags here; the facing-dependent Left or Right key is
@@ -115,6 +117,11 @@ public class THyruleAI : TBaseAI
         }
 
         public abstract bool IsTrue(TPlayer player, TPlayer opponent);
+
+        /// <summary>
+        /// Acts on the chosen rule and gives the key to press this frame.
+        /// </summary>
+        public abstract TInputKeys Execute(THyruleAI ai);
     }
 
     class AttackRule : Rule
@@ -136,7 +143,7 @@ public class THyruleAI : TBaseAI
 
             // Both distances are strict bounds, so a rule with DistanceX 50 fails at exactly 50
             // units.
-            if (distance < DistanceX && player.DistanceToOpponnent_Y < DistanceY && player.CanAttack(Attack))
+            if (Attack != null && distance < DistanceX && player.DistanceToOpponnent_Y < DistanceY && player.CanAttack(Attack))
             {
                 // While an attack can be cancelled, the new attack is allowed only after a
                 // confirmed hit and only if it lists the current attack in
@@ -155,6 +162,13 @@ public class THyruleAI : TBaseAI
             }
 
             return false;
+        }
+
+        public override TInputKeys Execute(THyruleAI ai)
+        {
+            // The attack starts through the attack buffer, so no key is pressed for it.
+            ai.EnqueueInput(Attack);
+            return TInputKeys.None;
         }
     }
 
@@ -179,17 +193,22 @@ public class THyruleAI : TBaseAI
 
         CustomPredicate Logic { get; }
 
-        /// <summary>
-        /// The input argument is accepted but not kept.
-        /// </summary>
+        TInputKeys Input { get; }
+
         public CustomRule(int priority, TInputKeys input, CustomPredicate predicate) : base(priority)
         {
+            Input = input;
             Logic = predicate;
         }
 
         public override bool IsTrue(TPlayer player, TPlayer opponent)
         {
             return Logic(player, opponent);
+        }
+
+        public override TInputKeys Execute(THyruleAI ai)
+        {
+            return Input;
         }
     }
 }

@@ -31,6 +31,7 @@ public class AITests
         "TBaptistAI"     => new TBaptistAI(p),
         "TJoselitoAI"    => new TJoselitoAI(p),
         "TMatthewAI"     => new TMatthewAI(p),
+        "THyruleAI"      => new THyruleAI(p),
         "TSimpleInputAI" => new TSimpleInputAI(p, TInputKeys.Down, "Duck"),
         "TFirstHitAI"    => new TFirstHitAI(p, TInputKeys.Down, "Duck"),
         "TBlockingAI"    => new TBlockingAI(p, TInputKeys.Down, "Duck"),
@@ -46,6 +47,7 @@ public class AITests
     [InlineData("TKokiri", "", TInputKeys.Right, TInputKeys.Right)]            // the opening gives space: backs off
     [InlineData("TChickenAI", "", TInputKeys.None, TInputKeys.Right)]          // within 200: runs away
     [InlineData("TMatthewAI", "", TInputKeys.None, TInputKeys.None)]           // no rules
+    [InlineData("THyruleAI", "J", TInputKeys.Backward | TInputKeys.Right, TInputKeys.Backward | TInputKeys.Right)] // attacked: backs off
     [InlineData("TSimpleInputAI", "", TInputKeys.Down, TInputKeys.Down)]
     [InlineData("TFirstHitAI", "", TInputKeys.Down, TInputKeys.Down)]          // not hit yet: its keys only
     [InlineData("TBlockingAI", "", TInputKeys.Down, TInputKeys.Down)]
@@ -69,5 +71,20 @@ public class AITests
         var keys = new[] { provider.ProvideKeys(), provider.ProvideKeys() };
 
         Assert.Equal(new[] { first, second }, keys);
+    }
+
+    [Fact]
+    public void AnActionSequenceOfOneStepEndsAndTheRulesPickAgain()
+    {
+        Fight(true, "wait 260");
+        var bot = new TKokiri(TBehaviour.PlayerRemote);
+        var rule = new TActionSequenceRule { RawActions = new[] { "mov:1" } };
+        rule.ParseActions();
+        rule.Execute(bot);
+
+        var keys = new[] { bot.ProvideKeys(), bot.ProvideKeys(), bot.ProvideKeys() };
+
+        Assert.Equal(TInputKeys.Left, keys[0]);     // mov:1: forward, to the left, for a frame
+        Assert.Equal((TBaseAI.TBehaviourFunction)bot.FindBestRule, bot.Behaviour);
     }
 }
