@@ -50,7 +50,10 @@ public class TSounds : TSingleton<TSounds>
         {
             foreach (var sound in LivingSounds)
             {
-                Destroy(sound.gameObject);
+                if (!sound.destroyed)
+                {
+                    Destroy(sound.gameObject);
+                }
             }
 
             LivingSounds.Clear();
@@ -61,6 +64,11 @@ public class TSounds : TSingleton<TSounds>
     {
         foreach (var particle in LivingSounds)
         {
+            if (particle.destroyed)
+            {
+                continue;
+            }
+
             var positionOnScreen = Camera.main.WorldToScreenPoint(particle.Position);
 
             var pos  = positionOnScreen;
@@ -120,6 +128,7 @@ public class TSounds : TSingleton<TSounds>
         }
 
         voice.Source.Configure(p);
+        voice.Parameters = p;
     }
 
     private void CreateSFX(TGameElement emitter, THit hit, TSoundParameters p)
@@ -130,6 +139,8 @@ public class TSounds : TSingleton<TSounds>
         // Holder
         var newObj = TSoundPool.GetObject();
         newObj.name       = "Sound: " + p.SoundClip;
+        // A pooled sound comes back still listed from its last use; it is listed anew below.
+        LivingSounds.Remove(newObj);
 
         // Componente
         newObj.Parameters = p;
@@ -144,17 +155,18 @@ public class TSounds : TSingleton<TSounds>
         newObj.transform.parent = container;
 
         // Channel 0 or less never cuts. A positive channel stops and destroys every living sound
-        // on the same channel before this one is added.
+        // on the same channel before this one is added; they stay in LivingSounds, marked destroyed.
         if (newObj.Parameters.Channel > 0)
         {
             foreach (var sound in LivingSounds)
             {
-                if (sound.Parameters.Channel != newObj.Parameters.Channel)
+                if (sound.destroyed || sound.Parameters.Channel != newObj.Parameters.Channel)
                 {
                     continue;
                 }
 
                 sound.Source.Stop();
+                sound.destroyed = true;
                 Destroy(sound.gameObject);
             }
         }

@@ -62,4 +62,25 @@ public class CombatTests
         Assert.Contains(lines, l => l.StartsWith("P2 HUD") && l.EndsWith("alert Counter!"));
         Assert.True(TBehaviour.PlayerLocal.CurrentState.Health < TBehaviour.PlayerLocal.MaxHealth);
     }
+
+    [Fact]
+    public void AVoiceOfLowerPriorityLeavesTheOneSpeaking()
+    {
+        Play.Fight(true, false, "wait 260");
+        TPlayer p1 = TBehaviour.PlayerLocal;
+        TSounds.CreateSounds(p1, new[] { TAssets.GetSoundParameters("Nuno_KO"), TAssets.GetSoundParameters("Nuno_Attack") });
+
+        Assert.Equal("ko", p1.Voice.Source.clip.name);
+    }
+
+    [Fact]
+    public void ASoundOnAChannelPlaysOnceTheLastOneThereHasEnded()
+    {
+        Play.Fight(true, false, "wait 260");
+        TSounds.CreateSounds(TBehaviour.PlayerLocal, new[] { new TSoundParameters("SFX block") { Channel = 1 } });
+        Play.More("wait 120");
+        TSounds.CreateSounds(TBehaviour.PlayerLocal, new[] { new TSoundParameters("SFX clash") { Channel = 1 } });
+
+        Assert.True(TSounds.Instance.LivingSounds.Last().Source.isPlaying);
+    }
 }
