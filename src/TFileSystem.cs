@@ -166,7 +166,8 @@ public static class TFileSystem
 			byte[] raw = new byte[data.Length];
 			for (int i = 0; i < data.Length; i++)
 			{
-				raw[i] = (byte)(data[i] * 255f);
+				// Samples run from -1 to 1 and are kept as unsigned bytes: -1 as 0, 1 as 255.
+				raw[i] = (byte)((data[i] + 1f) * 127.5f);
 			}
 			byte[] comp = TLZF.Compress(raw);
 			File.WriteAllBytes(file + "x", comp);

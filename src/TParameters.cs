@@ -71,8 +71,8 @@ public class TSoundParameters : TAsset
     // with the other load-time adjustments.
     Offset *= 1;
     // IsVoice is recomputed from the clip name, so any IsVoice value in the JSON is overwritten: a
-    // clip named "SFX_Hit" is not a voice, "Win01" is. A null SoundClip throws here.
-    IsVoice = !SoundClip.StartsWith("SFX");
+    // clip named "SFX_Hit" is not a voice, "Win01" is; a cue without a clip is not.
+    IsVoice = SoundClip != null && !SoundClip.StartsWith("SFX");
   }
 
   /// <summary>
