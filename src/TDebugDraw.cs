@@ -85,7 +85,7 @@ public class TDebugDraw : TSingleton<TDebugDraw>
             drawables[5].Reset();
     }
 
-    private void FixedUpdate()
+    private void Update()
     {
         if (!TBehaviour.HasPlayers)
             return;

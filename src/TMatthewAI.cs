@@ -153,14 +153,22 @@ public class TMatthewAI : TBaseAI
 
         CustomPredicate Logic { get; }
 
+        TInputKeys Input { get; }
+
         public CustomRule(int priority, TInputKeys input, CustomPredicate predicate) : base(priority)
         {
+            Input = input;
             Logic = predicate;
         }
 
         public override bool IsTrue(TPlayer player, TPlayer opponent)
         {
             return Logic(player, opponent);
+        }
+
+        public override TInputKeys ResultFunction()
+        {
+            return Input;
         }
     }
 }

@@ -103,7 +103,7 @@ public class TDashAction : TBaseAction
 
     public override bool CheckConditionEnd(TRuleBasedAI bot)
     {
-        if (bot.Player.IsDashing == false)
+        if (bot.Player.IsDashing)
             return false;
         return true;
     }

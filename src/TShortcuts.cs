@@ -76,7 +76,7 @@ public class TShortcuts : TSingleton<TShortcuts>
 	public const Key CameraInfo = Key.Digit3;
 	public const Key CollidersInfo = Key.Digit4;
 	public const Key SparksInfo = Key.Digit5;
-	public const Key AIInfo = Key.Digit5;
+	public const Key AIInfo = Key.Digit6;
 #pragma warning restore IDE1006, CA1707
 	#endregion
 }
