@@ -82,9 +82,7 @@ public class AITests
         rule.ParseActions();
         rule.Execute(bot);
 
-        var keys = new[] { bot.ProvideKeys(), bot.ProvideKeys(), bot.ProvideKeys() };
-
-        Assert.Equal(TInputKeys.Left, keys[0]);     // mov:1: forward, to the left, for a frame
+        Assert.Equal(TInputKeys.Left, bot.ProvideKeys());   // mov:1: forward, to the left, for a frame
         Assert.Equal((TBaseAI.TBehaviourFunction)bot.FindBestRule, bot.Behaviour);
     }
 }
