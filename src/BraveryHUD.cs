@@ -1817,7 +1817,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         }
 
         // Editor only: the R key refills power and elemental for both players.
-        if (Keyboard.current[UnityEngine.InputSystem.Key.R].wasPressedThisFrame && Application.isEditor) {
+        if (Keyboard.current?[UnityEngine.InputSystem.Key.R].wasPressedThisFrame == true && Application.isEditor) {
             p1.CurrentState.Power = p1.MaxPower;
             p1.CurrentState.Elemental = p1.MaxElemental;
             p1.CurrentState.IsElementalUsed = false;
@@ -1826,7 +1826,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             p2.CurrentState.IsElementalUsed = false;
         }
 
-        if (Keyboard.current[Key.Digit1].wasPressedThisFrame && Application.isEditor) {
+        if (Keyboard.current?[Key.Digit1].wasPressedThisFrame == true && Application.isEditor) {
             TrainingAttackDataOption = !TrainingAttackDataOption;
         }
 

@@ -114,11 +114,11 @@ public static class TInputDetector
     #region Controls
 
     /// <summary>
-    /// The keyboard's control of a key; null when unbound.
+    /// The keyboard's control of a key; null when unbound or when no keyboard is present.
     /// </summary>
     private static ButtonControl KeyboardControl(Key key)
     {
-        return key == Key.None ? null : Keyboard.current[key];
+        return key == Key.None ? null : Keyboard.current?[key];
     }
 
     /// <summary>
