@@ -166,20 +166,22 @@ public class TCollision : TSingleton<TCollision>
                         var trueHit = true;
                         col1 = col.B;
                         // When B also has an attack box that touches A's attack, B's higher
-                        // priority cancels A's hit; equal priority lets both land. Single throws
-                        // if B has more than one attack box.
+                        // priority cancels A's hit; equal priority lets both land. Each of B's
+                        // attack boxes is checked.
                         if (col1.Player.CurrentColliders.Any(x => x.IsAttackBox()))
                         {
                             col1 = col.B;
-                            var attackBoxFromB = col1.Player.CurrentColliders.Single(x => x.IsAttackBox()).AsAttackBox();
-                            col1 = col.A;
-                            var twoAttacksCol = TColliderPair.Test(col1.Player, col1.Collider, col.B.Player, attackBoxFromB);
-                            if (!twoAttacksCol.IsNull)
+                            foreach (var attackBoxFromB in col1.Player.CurrentColliders.Where(x => x.IsAttackBox()).Select(x => x.AsAttackBox()))
                             {
-                                var priority = attackBoxFromB.Priority;
                                 col1 = col.A;
-                                if (priority > col1.Collider.AsAttackBox().Priority)
-                                    trueHit = false;
+                                var twoAttacksCol = TColliderPair.Test(col1.Player, col1.Collider, col.B.Player, attackBoxFromB);
+                                if (!twoAttacksCol.IsNull)
+                                {
+                                    var priority = attackBoxFromB.Priority;
+                                    col1 = col.A;
+                                    if (priority > col1.Collider.AsAttackBox().Priority)
+                                        trueHit = false;
+                                }
                             }
                         }
 
@@ -289,23 +291,23 @@ public class TCollision : TSingleton<TCollision>
 
                     if (!breakIt)
                     {
-                        // A failed grab check uses break, which stops handling every remaining
-                        // collision this frame, not just this one.
+                        // A failed grab check skips only this collision; the rest of the frame's
+                        // collisions are still handled.
                         if (!((positionState == TPositionState.Air && grapple.HitsJumping) ||
                             (positionState == TPositionState.Ground && grapple.HitsStanding) ||
                             (positionState == TPositionState.Ducking && grapple.HitsCrouching) ||
                             (positionState == TPositionState.Knocked && grapple.HitsKnockedOut)))
                         {
                             // nao atingiu
-                            break;
+                            continue;
                         }
                         else if (!(col.A.Owner.DistanceTo(col.B.Owner) < grapple.MinimumDistance))
                         {
-                            break;
+                            continue;
                         }
                         else if (col.A.Player.IsTakingDamage)
                         {
-                            break;
+                            continue;
                         }
                         else
                         {
@@ -405,9 +407,14 @@ public class TCollision : TSingleton<TCollision>
         var p2s = player2.CurrentColliders.FirstOrDefault(x => x.Type == TColliderType.Solid).AsSolidBox();
 
         // Pushing runs only while both players have a solid box, though the fixed boxes, not those
-        // boxes, are used for the overlap.
+        // boxes, are used for the overlap. Without them the previous boxes are dropped, so the
+        // sweep starts again from the frame both have one.
         if (p1s == null || p2s == null)
+        {
+            previousP1SolidRect = null;
+            previousP2SolidRect = null;
             return;
+        }
 
         TRectangle? p1Rect = null;
         if (player1.IsOnTheAir())

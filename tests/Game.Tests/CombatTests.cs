@@ -53,6 +53,17 @@ public class CombatTests
     }
 
     [Fact]
+    public void AnAirKickLandsInTheFramesOfAGrabThatMissesTheJumpingFighter()
+    {
+        // Player one jumps in (W+D) and kicks (K) as it comes down; player two's grab reaches it
+        // in the air, where a grab does not take, and the kick lands before the grab's box ends.
+        Play.Fight(true, false, "wait 260", "hold D 30", "W+D", "wait 45", "K", "Numpad1+Numpad2", "wait 3");
+        TPlayer p2 = TBehaviour.PlayerRemote;
+
+        Assert.True(p2.CurrentState.Health < p2.MaxHealth);
+    }
+
+    [Fact]
     public void AStrongKickThatMeetsAStrongPunchIsACounter()
     {
         // Player two kicks strong (Numpad5) and player one punches strong (U) into it.
