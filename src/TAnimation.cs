@@ -134,7 +134,6 @@ public class TAnimation : TAsset
 		AllColliders.AddRange(AttackBoxes);
 		AllColliders.AddRange(GrappleBoxes);
 		AllColliders.AddRange(DefenseBoxes);
-		AllColliders.AddRange(SolidBoxes);
 
 		// Load all custom data from assets
 		foreach (var anEvent in Events)

@@ -60,6 +60,17 @@ public class GamepadEditorTests
     }
 
     [Fact]
+    public void TheCollidersOverlayDrawsEachFightersSolidBoxOnce()
+    {
+        string prefs = Play.NewPrefs();
+        Play.ChooseFight(true, false);
+        Play.Run("Combat", prefs, true, "wait 260");
+
+        // Digit4: four vertices a box; the solid boxes (grey) as many as their outlines (black).
+        Assert.Contains("overlay boxes: 8 #000000, 8 #7F7F7F, 8 #00007F", Play.More("Digit4"));
+    }
+
+    [Fact]
     public void TheSnapshotKeyKeepsBothFightersAndTheRestoreKeyPutsThemBack()
     {
         string prefs = Play.NewPrefs();
