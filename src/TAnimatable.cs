@@ -101,12 +101,12 @@ public class TAnimatable : TBehaviour
             {
                 // HUD sprites come from group 0 by fixed ids of the character's source.
                 TSingleton<BraveryHUD>.Instance.p1PortraitImage.sprite = TAssets.GetAnimationSprite(Source, 0, 1);
-                TSingleton<BraveryHUD>.Instance.p1PortraitImage.material = TSingleton<TDefaults>.Instance.CharactersMaterial;
+                TSingleton<BraveryHUD>.Instance.p1PortraitImage.material = new Material(TSingleton<TDefaults>.Instance.CharactersMaterial);
                 TSingleton<BraveryHUD>.Instance.p1PortraitImage.material.SetTexture("_Palette", palette.Palette);
                 TSingleton<BraveryHUD>.Instance.p1PortraitImage.SetNativeSize();
 
                 TSingleton<BraveryHUD>.Instance.p1AngryImage.sprite = TAssets.GetAnimationSprite(Source, 0, 2);
-                TSingleton<BraveryHUD>.Instance.p1AngryImage.material = TSingleton<TDefaults>.Instance.CharactersMaterial;
+                TSingleton<BraveryHUD>.Instance.p1AngryImage.material = new Material(TSingleton<TDefaults>.Instance.CharactersMaterial);
                 TSingleton<BraveryHUD>.Instance.p1AngryImage.material.SetTexture("_Palette", palette.Palette);
                 TSingleton<BraveryHUD>.Instance.p1AngryImage.SetNativeSize();
 
@@ -472,8 +472,10 @@ public class TAnimatable : TBehaviour
 
         if (CurrentState.AnimationQueue.Count > 0)
         {
+            // Called from UpdateAnimation, which fires this frame's events next, so the next
+            // animation starts on frame 0 and its frame-0 events fire.
             CurrentState.CurrentAnimation = TAssets.GetAnimation(Source, CurrentState.AnimationQueue[0]);
-            CurrentState.CurrentFrame = -1;
+            CurrentState.CurrentFrame = 0;
         }
         else if (DestroyOnAnimationEnd)
         {

@@ -48,7 +48,7 @@ namespace UnityEngine
         /// <summary>
         /// A copy with the same shader and property values (what Renderer.material hands out).
         /// </summary>
-        internal Material(Material source)
+        public Material(Material source)
         {
             shader = source.shader;
             name   = source.name + " (Instance)";

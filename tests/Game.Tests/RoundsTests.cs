@@ -88,6 +88,17 @@ public class RoundsTests
     }
 
     [Fact]
+    public void PlayerOnesPortraitsTakeItsPaletteWithoutWritingItIntoTheSharedCharactersMaterial()
+    {
+        StartFight();
+        Texture palette = TBehaviour.PlayerLocal.Palette.Palette;
+
+        Assert.Same(palette, Hud.p1PortraitImage.material.GetTexture("_Palette"));
+        Assert.Same(palette, Hud.p1AngryImage.material.GetTexture("_Palette"));
+        Assert.Null(TDefaults.Instance.CharactersMaterial.GetTexture("_Palette"));
+    }
+
+    [Fact]
     public void WhenTheClockRunsOutTheInputIsHeldTheLeaderWinsTheRoundAndTheNextStartsAt99()
     {
         StringWriter output = StartFight();
