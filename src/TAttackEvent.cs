@@ -115,6 +115,8 @@ public class TAttackEvent : TAsset
             X = X,
             Y = Y,
             Effect = Effect,
+            Random = Random,
+            AnimationBound = AnimationBound,
         };
     }
 

@@ -198,6 +198,18 @@ public class TAttackNode : TAsset
                 input.InitializeAsset("OnInput: " + input.Input + (input.InputSource == TPlayerType.Opponent ? " (Opponent)" : ""));
             }
 
+        if (OnReleaseInputs != null)
+            foreach (var input in OnReleaseInputs)
+            {
+                input?.InitializeAsset("OnReleaseInput: " + input.Input + (input.InputSource == TPlayerType.Opponent ? " (Opponent)" : ""));
+            }
+
+        if (OnHoldInputs != null)
+            foreach (var input in OnHoldInputs)
+            {
+                input?.InitializeAsset("OnHoldInput: " + input.Input + (input.InputSource == TPlayerType.Opponent ? " (Opponent)" : ""));
+            }
+
         if (Impulse != null)
             Events.Add(new TAttackEvent { Type = TAttackEventType.Impulse, Frame = 1, Impulse = Impulse });
         if (Impulse_P2 != null)

@@ -135,8 +135,8 @@ public class TColliderAttack : TColliderAttackBase
 		this.AddsDizzy = true;
 
 		this.IntensityOnAir = null;
-		// -1 is a value, not null. If data leaves it unset, GetIntensity returns -1 once
-		// CurrentHits reaches HitLimit.
-		this.IntensityOverLimit = -1;
+		// Null unless data sets it, so GetIntensity keeps Intensity once CurrentHits reaches
+		// HitLimit.
+		this.IntensityOverLimit = null;
 	}
 }

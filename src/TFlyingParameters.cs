@@ -32,7 +32,7 @@ public class TFlyingParameters : TAsset
 
         this.MaxSpeed *= 60;
         this.MaxFallingSpeed *= 60;
-        this.WalkAcceleration *= 60;
+        this.WalkAcceleration *= 60 * 60;
         this.WalkDamping *= 3600;
         this.BetaReleasedGravity *= 60 * 60;
         this.SmoothDescentGravity *= 60 * 60;
