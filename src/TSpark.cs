@@ -253,8 +253,6 @@ public class TSpark : TGameElement
                 Die(Parameters.OnDeathSpark_Hit);
                 return;
             }
-
-            return;
         }
 
         // ContactWall

@@ -358,14 +358,13 @@ public class TSpriteRenderer : TBehaviour
         {
             float factor = ComputeFade(paletteParameters.Duration, 0, elapsedPaletteTime, paletteParameters.Fade);
 
-            // This compares elapsedFlashTime, not elapsedPaletteTime, against the palette
-            // duration. Because currentPosition is reset to 0 first, the refill copies
-            // Colors[0..5] in order every time.
-            if (elapsedPaletteTime % paletteParameters.Period == 0 || elapsedFlashTime == paletteParameters.Duration)
+            // On the first frame and at each Period boundary the colours are refilled, then
+            // currentPosition moves on one, so the next refill rotates them by one place.
+            if (elapsedPaletteTime % paletteParameters.Period == 0 || elapsedPaletteTime == paletteParameters.Duration)
             {
-                currentPosition = 0;
                 for (int i = 0; i < 6; i++)
                     paletteColors[i] = paletteParameters.Colors[(i + currentPosition) % 6];
+                currentPosition++;
             }
 
             SpriteRenderer sr = subRenderers[0];
