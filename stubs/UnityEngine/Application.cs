@@ -122,7 +122,10 @@ namespace UnityEngine
         {
             string path = EngineHost.PlayerPrefsPath;
             if (path != null && store != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
                 File.WriteAllText(path, JsonSerializer.Serialize(store));
+            }
         }
 
         /// <summary>Forgets what is in memory: the next use reads the file again, as after a restart.</summary>
