@@ -24,12 +24,13 @@ public class TSound : TBehaviour
 
     /// <summary>
     /// This runs every frame, so a source that never started playing goes back to the pool on the
-    /// next frame.
+    /// next frame. A sound in the pool is no longer one of the living sounds.
     /// </summary>
     private void Update()
     {
         if (!Source.isPlaying)
         {
+            TSounds.Instance.LivingSounds.Remove(this);
             TSoundPool.ReturnObject(this);
         }
     }

@@ -139,8 +139,6 @@ public class TSounds : TSingleton<TSounds>
         // Holder
         var newObj = TSoundPool.GetObject();
         newObj.name       = "Sound: " + p.SoundClip;
-        // A pooled sound comes back still listed from its last use; it is listed anew below.
-        LivingSounds.Remove(newObj);
 
         // Componente
         newObj.Parameters = p;
