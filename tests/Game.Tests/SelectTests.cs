@@ -97,10 +97,8 @@ public class SelectTests
     [Fact]
     public void InThePauseMenuThePadActionThatLosesItsButtonGetsTheOldOne()
     {
-        string prefs = Play.NewPrefs();
-        Play.ChooseFight(true, false);
         // Input configuration, down to light punch; the pad's A starts the capture.
-        Play.Run("Combat", prefs, "wait 260", "Escape", "wait 5", "S", "J", "S", "S", "S", "S");
+        Play.Fight(true, false, "wait 260", "Escape", "wait 5", "S", "J", "S", "S", "S", "S");
         var lines = Play.More("pad1 South", "pad1 North");
 
         Assert.Contains("text: plLightPunchKey = North", lines);
