@@ -17,7 +17,7 @@ public class TStateMachine
     private IEnumerator<TPlayerStateHistory> currentState; // O estado atual da máquina.
     private IEnumerator<TPlayerStateHistory> nextState; // O próximo estado da máquina.
     private readonly Stack<TPlayerStateHistory> history; // O histórico da máquina.
-    private bool hasEnded; // Se a máquina terminou de rodar.
+    private bool isRunning; // Se a máquina ainda está rodando.
 
     public string Name { get; } // O nome da máquina de estados.
 
@@ -66,7 +66,7 @@ public class TStateMachine
         currentState = InitializationCallback().GetEnumerator();
         nextState = null;
         history = new Stack<TPlayerStateHistory>();
-        hasEnded = false;
+        isRunning = false;
     }
 
     /// <summary>
@@ -158,9 +158,9 @@ public class TStateMachine
     /// </summary>
     public void Advance() 
     { 
-        // MoveNext returns true while the coroutine still yields, so hasEnded is true while the
+        // MoveNext returns true while the coroutine still yields, so isRunning is true while the
         // state is still running.
-        hasEnded = currentState.MoveNext();
+        isRunning = currentState.MoveNext();
     }
 
     /// <summary>
@@ -180,7 +180,7 @@ public class TStateMachine
         {
             // Becomes true once the last MoveNext returned false, meaning the coroutine ran out
             // without queueing a next state.
-            EndedUnexpectedly = !hasEnded; // Só dá true se de fato a máquina não conclui de forma causada.
+            EndedUnexpectedly = !isRunning; // Só dá true se de fato a máquina não conclui de forma causada.
         }
 
         // After a finished coroutine this is its last yielded value, which is pushed again on
