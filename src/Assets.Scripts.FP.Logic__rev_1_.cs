@@ -300,10 +300,9 @@ public class TCamera : TSingleton<TCamera>
 
     public float CalcCenter(float offset, float p1, float p2)
     {
-        float num = Mathf.Min(p1, p2);
-        float num2 = (Mathf.Max(p1, p2) - num) / 2f;
-        num2 = num + num2 + offset;
-        return num2;
+        float lower = Mathf.Min(p1, p2);
+        float halfSpan = (Mathf.Max(p1, p2) - lower) / 2f;
+        return lower + halfSpan + offset;
     }
 
     public void SetPosition(Vector3 pos)
