@@ -314,34 +314,34 @@ public class TCamera : TSingleton<TCamera>
 
     public override void DebugDraw_OnGUI()
     {
-        float num = 1f / Time.smoothDeltaTime;
+        float fps = 1f / Time.smoothDeltaTime;
         GUILayout.BeginArea(new Rect(Screen.width - 60, 0f, 60f, 50f));
         GUILayout.BeginVertical(GUI.skin.box);
-        GUILayout.Label($"{num:0.0}");
+        GUILayout.Label($"{fps:0.0}");
         GUILayout.EndVertical();
         GUILayout.EndArea();
-        Vector3 vector = Camera.main.WorldToScreenPoint(TBehaviour.PlayerLocal.CurrentState.Position);
-        Vector3 vector2 = Camera.main.WorldToScreenPoint(TBehaviour.PlayerRemote.CurrentState.Position);
-        float num2 = -40f;
-        float num3 = -40f;
-        float num4 = -40f;
+        Vector3 p1Screen = Camera.main.WorldToScreenPoint(TBehaviour.PlayerLocal.CurrentState.Position);
+        Vector3 p2Screen = Camera.main.WorldToScreenPoint(TBehaviour.PlayerRemote.CurrentState.Position);
+        float p1LabelOffset = -40f;
+        float p2LabelOffset = -40f;
+        float cameraLabelOffset = -40f;
         if (TMath.Similar(TBehaviour.PlayerLocal.CurrentState.Position.x, TBehaviour.PlayerRemote.CurrentState.Position.x, 200f) || TMath.Similar(TBehaviour.PlayerLocal.CurrentState.Position.x, Camera.main.transform.position.x, 200f) || TMath.Similar(TBehaviour.PlayerRemote.CurrentState.Position.x, Camera.main.transform.position.x, 200f))
         {
-            num2 = -80f;
-            num3 = -120f;
+            p1LabelOffset = -80f;
+            p2LabelOffset = -120f;
         }
 
-        GUILayout.BeginArea(new Rect(Screen.width / 2 - 90, (float)Screen.height + num4, 180f, 256f));
+        GUILayout.BeginArea(new Rect(Screen.width / 2 - 90, Screen.height + cameraLabelOffset, 180f, 256f));
         GUILayout.BeginVertical(GUI.skin.box);
         GUILayout.Label($"({Camera.main.transform.position.x:000.0}, {Camera.main.transform.position.y:000.0})", TGL.CenteredStyle);
         GUILayout.EndVertical();
         GUILayout.EndArea();
-        GUILayout.BeginArea(new Rect(vector.x - 90f, (float)Screen.height + num2, 180f, 256f));
+        GUILayout.BeginArea(new Rect(p1Screen.x - 90f, Screen.height + p1LabelOffset, 180f, 256f));
         GUILayout.BeginVertical(GUI.skin.box);
         GUILayout.Label($"P1({TBehaviour.PlayerLocal.CurrentState.Position.x:000.0}, {TBehaviour.PlayerLocal.CurrentState.Position.y:000.0})", TGL.CenteredStyle);
         GUILayout.EndVertical();
         GUILayout.EndArea();
-        GUILayout.BeginArea(new Rect(vector2.x - 90f, (float)Screen.height + num3, 180f, 256f));
+        GUILayout.BeginArea(new Rect(p2Screen.x - 90f, Screen.height + p2LabelOffset, 180f, 256f));
         GUILayout.BeginVertical(GUI.skin.box);
         GUILayout.Label($"P2({TBehaviour.PlayerRemote.CurrentState.Position.x:000.0}, {TBehaviour.PlayerRemote.CurrentState.Position.y:000.0})", TGL.CenteredStyle);
         GUILayout.EndVertical();
