@@ -486,12 +486,12 @@ public class TCamera : TSingleton<TCamera>
             else if (Extent > Mathf.Max(MinimalDistance, PlayersDiff))
             {
                 float center = Center;
-                float num = Mathf.Min(PlayersMin, center - MinimalDistance / 2f);
-                float num2 = Mathf.Max(PlayersMax, center + MinimalDistance / 2f);
+                float beginLimit = Mathf.Min(PlayersMin, center - MinimalDistance / 2f);
+                float endLimit = Mathf.Max(PlayersMax, center + MinimalDistance / 2f);
                 Begin += BeginSpeed * Scale * TTime.DeltaTime;
                 End -= EndSpeed * Scale * TTime.DeltaTime;
-                Begin = Mathf.Min(Begin, num);
-                End = Mathf.Max(End, num2);
+                Begin = Mathf.Min(Begin, beginLimit);
+                End = Mathf.Max(End, endLimit);
             }
         }
     }
@@ -533,9 +533,9 @@ public class TParallax : TBehaviour
         // range to the other, and it scales with zoom.
         float x = Mathf.Lerp(MinX, MaxX, TCamera.NormalizedPosition.x);
         float y = Mathf.Lerp(MinY, MaxY, TCamera.NormalizedPosition.y);
-        float num = Mathf.Lerp(ZoomAtMinimumSize, ZoomAtMaximumSize, TCamera.Zoom);
+        float scale = Mathf.Lerp(ZoomAtMinimumSize, ZoomAtMaximumSize, TCamera.Zoom);
         base.transform.localPosition = new Vector3(x, y, 0f);
-        base.transform.localScale = Vector3.one * num;
+        base.transform.localScale = Vector3.one * scale;
     }
 }
 
@@ -586,30 +586,30 @@ public class TGameElement : TAnimatable
         // Positions are kept within camera center ± safePosition. With a center of 0 and 131, x
         // stays in -131..131. Facing left moves the left bound in to -128, and facing right moves
         // the right bound in to 128.
-        float num = TSingleton<TCamera>.Instance.cameraCenterX - TSingleton<TCamera>.Instance.safePosition;
-        float num2 = TSingleton<TCamera>.Instance.cameraCenterX + TSingleton<TCamera>.Instance.safePosition;
+        float left = TSingleton<TCamera>.Instance.cameraCenterX - TSingleton<TCamera>.Instance.safePosition;
+        float right = TSingleton<TCamera>.Instance.cameraCenterX + TSingleton<TCamera>.Instance.safePosition;
         if (CurrentState.IsFacingLeft)
         {
-            num += 3f;
+            left += 3f;
         }
         else
         {
-            num2 -= 3f;
+            right -= 3f;
         }
 
         // Y is clamped between the floor (-323) and the ceiling (150).
-        float a = Mathf.Clamp(CurrentState.Position.y, -323f, 150f);
-        if (CurrentState.Position.x > num2)
+        float y = Mathf.Clamp(CurrentState.Position.y, -323f, 150f);
+        if (CurrentState.Position.x > right)
         {
-            return new Vector2(num2, a);
+            return new Vector2(right, y);
         }
 
-        if (CurrentState.Position.x < num)
+        if (CurrentState.Position.x < left)
         {
-            return new Vector2(num, a);
+            return new Vector2(left, y);
         }
 
-        return new Vector2(CurrentState.Position.x, a);
+        return new Vector2(CurrentState.Position.x, y);
     }
 
     public bool IsRising => CurrentState.SpeedY > 0f;
@@ -862,14 +862,14 @@ public class TGameElement : TAnimatable
 
         // A receiver keeps only one hit per attacking owner. FirstOrDefault gives a Type of 0 when
         // no such hit exists yet.
-        THit tHit = CurrentState2.Collisions.FirstOrDefault((THit x) => x.IsTheReceiver && x.A.Owner == hit.A.Owner);
-        if (tHit.Type != 0)
+        THit storedHit = CurrentState2.Collisions.FirstOrDefault((THit x) => x.IsTheReceiver && x.A.Owner == hit.A.Owner);
+        if (storedHit.Type != 0)
         {
             // Only a strictly higher Type replaces the stored hit. With equal types, the first hit
             // is kept.
-            if (tHit.Type < hit.Type)
+            if (storedHit.Type < hit.Type)
             {
-                CurrentState2.Collisions.Remove(tHit);
+                CurrentState2.Collisions.Remove(storedHit);
                 CurrentState2.Collisions.Add(hit);
             }
         }
