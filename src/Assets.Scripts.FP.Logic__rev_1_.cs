@@ -152,12 +152,12 @@ public class TCamera : TSingleton<TCamera>
     /// <summary>
     /// This is 0 at orthographic size 180 and 1 at size 360.
     /// </summary>
-    public static float Zoom => Mathf.InverseLerp(180f, 360f, TSingleton<TCamera>.Instance.cameraComponent.orthographicSize);
+    public static float Zoom => Mathf.InverseLerp(MinOrthographicSize, MaxOrthographicSize, TSingleton<TCamera>.Instance.cameraComponent.orthographicSize);
 
     /// <summary>
     /// Width is height × 16/9, since 1.7777778 equals 1280/720.
     /// </summary>
-    public static Vector2 HalfExtents => new Vector2(OrtographicSize * 1.7777778f, OrtographicSize);
+    public static Vector2 HalfExtents => new Vector2(OrtographicSize * AspectRatio, OrtographicSize);
 
     public Vector3 ExactPosition => cameraComponent.transform.position;
 
@@ -598,7 +598,7 @@ public class TGameElement : TAnimatable
         }
 
         // Y is clamped between the floor (-323) and the ceiling (150).
-        float y = Mathf.Clamp(CurrentState.Position.y, -323f, 150f);
+        float y = Mathf.Clamp(CurrentState.Position.y, TScene.Floor, TScene.Ceilling);
         if (CurrentState.Position.x > right)
         {
             return new Vector2(right, y);
@@ -629,7 +629,7 @@ public class TGameElement : TAnimatable
     {
         // A fighter is on the ground only when not rising and below the floor plus the jump
         // tolerance.
-        return IsFalling && !IsAbove(-323f + GameParameters.JumpTolerance + tolerance);
+        return IsFalling && !IsAbove(TScene.Floor + GameParameters.JumpTolerance + tolerance);
     }
 
     public bool IsOnTheAir(float tolerance = 0f)
