@@ -358,7 +358,7 @@ public class TPlayer : TGameElement
 
 		if( sideEffects.ForceFloor )
 		{
-			CurrentState.Position = new Vector2( CurrentState.Position.x, -323f );
+			CurrentState.Position = new Vector2( CurrentState.Position.x, TScene.Floor );
 		}
 
 		if( sideEffects.AutoCorrect )
@@ -404,9 +404,9 @@ public class TPlayer : TGameElement
 		var myMaxX = Mathf.Max( CurrentState.Position.x, Opponent.CurrentState.Position.x );
 		var myMinY = Mathf.Min( CurrentState.Position.y, Opponent.CurrentState.Position.y );
 
-		var maxDisplacementLeft = -590f + xMargin;
-		var maxDisplacementRight = 590f - xMargin;
-		var maxDisplacementBottom = -323f + yMargin;
+		var maxDisplacementLeft = TScene.LeftWall + xMargin;
+		var maxDisplacementRight = TScene.RightWall - xMargin;
+		var maxDisplacementBottom = TScene.Floor + yMargin;
 
 		var displacementX = 0f;
 
@@ -874,7 +874,7 @@ public class TPlayer : TGameElement
 
 			// Landing snaps to y = -323, the same floor value used by ForceFloor and
 			// MoveToSafezone.
-			CurrentState.Position = new Vector2( CurrentState.Position.x, -323f );
+			CurrentState.Position = new Vector2( CurrentState.Position.x, TScene.Floor );
 
 			FlipTowardsTheOpponent( forced: true, "Após o pouso, o flip é imediato" );
 		}
@@ -3081,7 +3081,7 @@ public class TPlayer : TGameElement
 	/// This measures against the ±590 stage edges, from the side behind the player.
 	/// </summary>
 	public float DistanceToBackWall =>
-		IsForward( true ) ? 590f - CurrentState.Position.x : CurrentState.Position.x + 590f;
+		IsForward( true ) ? TScene.RightWall - CurrentState.Position.x : CurrentState.Position.x - TScene.LeftWall;
 
 	public bool IsForward( bool leftIsPressed )
 	{
@@ -3547,13 +3547,13 @@ public class TPlayer : TGameElement
 			{
 				Vector2 correction = Vector2.zero;
 
-				if( CurrentState.Position.x < -590f )
+				if( CurrentState.Position.x < TScene.LeftWall )
 				{
-					correction = Vector2.right * ( -590f - CurrentState.Position.x );
+					correction = Vector2.right * ( TScene.LeftWall - CurrentState.Position.x );
 				}
-				else if( CurrentState.Position.x > 590f )
+				else if( CurrentState.Position.x > TScene.RightWall )
 				{
-					correction = Vector2.left * ( CurrentState.Position.x - 590f );
+					correction = Vector2.left * ( CurrentState.Position.x - TScene.RightWall );
 				}
 
 				CurrentState.Position += correction;
