@@ -1623,8 +1623,8 @@ public class TPlayer : TGameElement
 		// This counts how many times this animation has already hit, and past HitLimit the
 		// over-limit knockback replaces the body or air values. The lookup uses an indexer, so it
 		// relies on DamageMoves handling an animation id it has not seen before.
-		var n = CurrentState.DamageMoves[hit.A.AnimationId];
-		if( n >= collider.HitLimit )
+		var animationHits = CurrentState.DamageMoves[hit.A.AnimationId];
+		if( animationHits >= collider.HitLimit )
 		{
 			if( collider.KnockbackOverLimitX != null )
 			{
@@ -1649,7 +1649,7 @@ public class TPlayer : TGameElement
 			}
 		}
 
-		if( n >= collider.HitLimit )
+		if( animationHits >= collider.HitLimit )
 		{
 			if( collider.KnockbackOverLimitY != null )
 			{
@@ -1840,8 +1840,7 @@ public class TPlayer : TGameElement
 
 		total *= attacker.CurrentState.DamageMultiplier;
 
-		var dmgmodm1 = GameParameters.GlobalDamageMultiplier;
-		total *= dmgmodm1;
+		total *= GameParameters.GlobalDamageMultiplier;
 
 		return total;
 	}
@@ -1889,7 +1888,7 @@ public class TPlayer : TGameElement
 			, "Tentando tomar dano sem ser o personagem atingido" );
 
 		var total = GetTotalHitDamage( hit, Opponent, this );
-		var total2 = GetTotalShieldDamage( hit );
+		var shieldDamage = GetTotalShieldDamage( hit );
 
 		float powerOnHit = 0;
 		float powerGivenOnHit = 0;
@@ -1932,7 +1931,7 @@ public class TPlayer : TGameElement
 		AlterPower( powerGivenOnHit );
 		AlterElemental( elementalGivenOnHit, Parameters.PowerGivenModifier );
 
-		RemoveGuard( total2 );
+		RemoveGuard( shieldDamage );
 		
 		UpdateDamageScale(type);
 
@@ -3440,7 +3439,7 @@ public class TPlayer : TGameElement
 			// elemental and guard refill at fixed rates, with options that cap health at 600.
 			if( CurrentState.guardRecoveryCooldown == -1 )
 			{
-				var gf = GameParameters.GuardFillrate;
+				var guardFillRate = GameParameters.GuardFillrate;
 				if( TSingleton<BraveryHUD>.Instance.trainingMode )
 				{
 					if( IsLocal && ( TSingleton<BraveryHUD>.Instance.TrainingLifeOption == 4 || TSingleton<BraveryHUD>.Instance.TrainingLifeOption == 6 ) )
@@ -3478,7 +3477,7 @@ public class TPlayer : TGameElement
 				}
 				else
 				{
-					CurrentState.Guard = Mathf.Min( CurrentState.Guard + gf * TTime.DeltaTime, MaxGuard );
+					CurrentState.Guard = Mathf.Min( CurrentState.Guard + guardFillRate * TTime.DeltaTime, MaxGuard );
 				}
 			}
 
