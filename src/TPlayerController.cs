@@ -670,37 +670,37 @@ public class TPlayerController : TBehaviour
         {
             if (p.Input != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input));
             }
             if (p.Input2 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input2));
             }
             if (p.Input3 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input3));
             }
             if (p.Input4 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input4));
             }
             if (p.Input5 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input5));
             }
             if (p.Input6 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input6));
             }
             if (p.Input7 != null)
             {
-                moves2.Add(new Move(p));
+                parsedMoves.Add(new Move(p));
                 moves.Add(string.Format("{0}={1}=={2}", p.Name, p.InputFrames, p.Input7));
             }
         }
@@ -712,7 +712,7 @@ public class TPlayerController : TBehaviour
     private int bufferLimit = 60;
     private ControllerTick controllerStatus = new ControllerTick();
     private List<string> moves = new List<string>();
-    private List<Move> moves2 = new List<Move>();
+    private List<Move> parsedMoves = new List<Move>();
     private Dictionary<string, int[]> shortcuts = new Dictionary<string, int[]>();
     private GUIStyle guiStyle = new GUIStyle();
     private GUIStyle guiBtnStyle = new GUIStyle("Button");
@@ -732,10 +732,10 @@ public class TPlayerController : TBehaviour
             return;
         }
         
-        var holdingttime = 1f;
-        while(attackSelected != null && holdingttime > 0)
+        var holdingTime = 1f;
+        while(attackSelected != null && holdingTime > 0)
         {
-            holdingttime -= Time.deltaTime; 
+            holdingTime -= Time.deltaTime; 
             var attackBuffer = AttackBuffer(attackSelected);
             Player.CurrentState2.attackStateMachine.ChangeState(attackBuffer, name: "WhenAttacking", attackSelected.AttackType, false);
         }
@@ -1006,42 +1006,42 @@ public class TPlayerController : TBehaviour
         {
             ResetInputs();
             
-            var tempTime = 0;
+            var ticksBack = 0;
             // The scan runs only on ticks whose newest entry has a button, so a motion alone never
-            // starts an attack. It walks from the newest tick to the oldest, and tempTime counts
+            // starts an attack. It walks from the newest tick to the oldest, and ticksBack counts
             // how many ticks back each match was found.
             if (commands.Last().ContainsButton())
             {
                 for (var i = commands.Count - 1; i >= 0; i--)
                 {
-                    for (var j = 0; j < moves2.Count; j++)
+                    for (var j = 0; j < parsedMoves.Count; j++)
                     {
-                        for (var m = 0; m < moves2[j].inputs.Count; m++)
+                        for (var m = 0; m < parsedMoves[j].inputs.Count; m++)
                         {
                             var move = false;
-                            if (moves2[j].inputs[m].Count > 0)
+                            if (parsedMoves[j].inputs[m].Count > 0)
                             {
-                                if (!moves2[j].inputs[m].Last().ContainsDirection() || commands[i].CheckDirection(moves2[j].inputs[m].Last()))
+                                if (!parsedMoves[j].inputs[m].Last().ContainsDirection() || commands[i].CheckDirection(parsedMoves[j].inputs[m].Last()))
                                 {
-                                    if (!moves2[j].inputs[m].Last().ContainsButton() || commands[i].CheckButton(moves2[j].inputs[m].Last()))
+                                    if (!parsedMoves[j].inputs[m].Last().ContainsButton() || commands[i].CheckButton(parsedMoves[j].inputs[m].Last()))
                                     {
                                         // Steps are matched from the end of each sequence, one
                                         // buffered tick at a time. A matched step moves to
                                         // inputsHelper, and ResetInputs puts it back before the
                                         // next scan.
-                                        moves2[j].RemoveLastInput(m);
+                                        parsedMoves[j].RemoveLastInput(m);
                                         // One tick that holds both a button and a direction can
                                         // satisfy two consecutive steps, but only when the earlier
                                         // step equals that tick exactly.
-                                        if (commands[i].ContainsButton() && commands[i].ContainsDirection() && moves2[j].inputs[m].Count > 0)
+                                        if (commands[i].ContainsButton() && commands[i].ContainsDirection() && parsedMoves[j].inputs[m].Count > 0)
                                         {
-                                            if (commands[i] == moves2[j].inputs[m].Last())
+                                            if (commands[i] == parsedMoves[j].inputs[m].Last())
                                             {
-                                                moves2[j].RemoveLastInput(m);
+                                                parsedMoves[j].RemoveLastInput(m);
                                             }
                                         }
                                         
-                                        if (moves2[j].inputs[m].Count == 0)
+                                        if (parsedMoves[j].inputs[m].Count == 0)
                                             move = true;
                                         
                                     }
@@ -1049,17 +1049,17 @@ public class TPlayerController : TBehaviour
                                 
                                 if (move)
                                 {
-                                    var name = moves2[j].name;
+                                    var name = parsedMoves[j].name;
                                     // Each entry is stored as "name=age", where age is the number
                                     // of ticks back at which the whole sequence was completed.
-                                    findedMoves.Add(name + "=" + tempTime);
+                                    findedMoves.Add(name + "=" + ticksBack);
                                 }
                             }
 
                         }
                     }
                         
-                    tempTime++;
+                    ticksBack++;
                 }
                 
             }
@@ -1211,7 +1211,7 @@ public class TPlayerController : TBehaviour
     {
         var move = new Move(inputs);
 
-        var tempTime = 0;
+        var ticksBack = 0;
         for (var i = subCommands.Count - 1; i >= 0; i--)
         {
             for (var j = 0; j < move.inputs.Count; j++)
@@ -1240,14 +1240,14 @@ public class TPlayerController : TBehaviour
 
                     // The sub-command must finish within inputs.InputFrames ticks back. A success
                     // clears the buffer so the same presses cannot fire a second transition.
-                    if (valid && tempTime < inputs.InputFrames)
+                    if (valid && ticksBack < inputs.InputFrames)
                     {
                         subCommands.Clear();
                         return true;
                     }
                 }
             }
-            tempTime++;
+            ticksBack++;
         }
 
         return false;
@@ -1255,7 +1255,7 @@ public class TPlayerController : TBehaviour
     
     private void ResetInputs()
     {
-        foreach (var m in moves2)
+        foreach (var m in parsedMoves)
         {
             m.ResetInputs();
         }
