@@ -1559,7 +1559,6 @@ public class TPlayerController : TBehaviour
                         {
                             var controller =
                                 (transitionInput.InputSource == TPlayerType.Player ? Player : Opponent).Controller;
-                            var input = (transitionInput.InputSource == TPlayerType.Player ? Player : Opponent).Input;
                             
                             if (controller.CheckSubCommands(transitionInput) && Player.IsTransitionPossible(transitionInput))
                             {
@@ -1752,7 +1751,7 @@ public class TPlayerController : TBehaviour
             
             // Finishing a Taunt takes 500 power from the opponent. The anger alert shows only when
             // AlterPower returns true.
-            if (attack.Name == "Taunt" && Opponent.AlterPower(-(float)(500)))
+            if (attack.Name == "Taunt" && Opponent.AlterPower(-500f))
             {
                 TSingleton<BraveryHUD>.Instance.ShowAngry(Player.IsLocal);
             }  
