@@ -1895,15 +1895,15 @@ public class TPlayerController : TBehaviour
                         // knockback or intensity values.
                         if(Player.CurrentState.DamageMoves.ContainsKey(hit.A.AnimationId))
                         {
-                            int dmg = Player.CurrentState.DamageMoves[hit.A.AnimationId];
-                            if (hit.A.Collider.IsAttackBox() && dmg >= hit.A.Collider.AsAttackBox().HitLimit
+                            int hitCount = Player.CurrentState.DamageMoves[hit.A.AnimationId];
+                            if (hit.A.Collider.IsAttackBox() && hitCount >= hit.A.Collider.AsAttackBox().HitLimit
                                 && !hit.A.Collider.AsAttackBox().KnockbackOverLimitX.HasValue
                                 && !hit.A.Collider.AsAttackBox().KnockbackOverLimitY.HasValue
                                 && !hit.A.Collider.AsAttackBox().IntensityOverLimit.HasValue)
                             {
                                 continue;
                             }
-                            Player.CurrentState.DamageMoves[hit.A.AnimationId] = dmg + 1;
+                            Player.CurrentState.DamageMoves[hit.A.AnimationId] = hitCount + 1;
                         }
                         else
                         {
@@ -2065,8 +2065,8 @@ public class TPlayerController : TBehaviour
             // costs 1000.
             if (Player.CurrentState.Elemental >= 1000 && Player.CanExecuteBreaker)
             {
-                TAttackTransition_Input tempBreaker = new TAttackTransition_Input("y+b");
-                if (CheckSubCommands(tempBreaker))
+                TAttackTransition_Input breakerInput = new TAttackTransition_Input("y+b");
+                if (CheckSubCommands(breakerInput))
                 {
                     ExecuteBreaker(1000);
                 }
@@ -2173,9 +2173,9 @@ public class TPlayerController : TBehaviour
                 {
                     // The wall-jump recovery pushes away from the wall the player is on, based on
                     // the sign of x.
-                    var type = Player.CurrentState.Position.x < 0 ? TJumpDirection.Right : TJumpDirection.Left;
-                    Player.CurrentState2.neutralStateMachine.ChangeState(WhenWallJumping(type, true), 
-                        name: "WhenWallJumping", type);                    
+                    var direction = Player.CurrentState.Position.x < 0 ? TJumpDirection.Right : TJumpDirection.Left;
+                    Player.CurrentState2.neutralStateMachine.ChangeState(WhenWallJumping(direction, true), 
+                        name: "WhenWallJumping", direction);                    
                 }
 
                 playerPosition = "parede";
@@ -2275,9 +2275,9 @@ public class TPlayerController : TBehaviour
             if (Input.OppositeToOpponent)
             {
                 var opponentAttacks = ShouldTriggerBlockAlertOpponent();
-                var sparks = TSingleton<TSparks>.Instance.LivingSparks.Any(ShouldTriggerBlockAlertSpark);
+                var sparkAttacks = TSingleton<TSparks>.Instance.LivingSparks.Any(ShouldTriggerBlockAlertSpark);
 
-                if (opponentAttacks || sparks)
+                if (opponentAttacks || sparkAttacks)
                 {
                     var positionState = Player.PositionState;
                     if(Player.CanBlockAlert(positionState))
@@ -2322,10 +2322,10 @@ public class TPlayerController : TBehaviour
         while (Input.OppositeToOpponent)
         {
             var opponentAttacks = ShouldTriggerBlockAlertOpponent();
-            var sparks = TSingleton<TSparks>.Instance.LivingSparks.Any(ShouldTriggerBlockAlertSpark);
+            var sparkAttacks = TSingleton<TSparks>.Instance.LivingSparks.Any(ShouldTriggerBlockAlertSpark);
             
             // The alert ends as soon as nothing threatens, even while away is still held.
-            if (!opponentAttacks && !sparks)
+            if (!opponentAttacks && !sparkAttacks)
             {
                 break;
             }
@@ -2402,7 +2402,7 @@ public class TPlayerController : TBehaviour
     {
         yield return Message("Entrando no estado de Block Confirm");
         
-        var isOnTheAIr = Player.IsOnTheAir();
+        var wasInAir = Player.IsOnTheAir();
         
         // With guard left, the player sits in block stun for BlockStun(hit) ticks. With no guard
         // left, the code below runs the guard-break animation.
@@ -2417,8 +2417,8 @@ public class TPlayerController : TBehaviour
                 // stun at once.
                 if(Player.CurrentState.Elemental >= 500)
                 {
-                    TAttackTransition_Input tempBreaker = new TAttackTransition_Input("y+b");
-                    if (CheckSubCommands(tempBreaker))
+                    TAttackTransition_Input breakerInput = new TAttackTransition_Input("y+b");
+                    if (CheckSubCommands(breakerInput))
                     {
                         ExecuteBreaker(500);
 
@@ -2428,7 +2428,7 @@ public class TPlayerController : TBehaviour
                 }
 
                 // Stun taken in the air ends as soon as the player lands.
-                if (isOnTheAIr && Player.IsOnTheGround())
+                if (wasInAir && Player.IsOnTheGround())
                 {
                     break;
                 }
@@ -2463,10 +2463,10 @@ public class TPlayerController : TBehaviour
 
                 if (!blockAlert)
                 {
-                    Player.EndBlock(isOnTheAIr);
+                    Player.EndBlock(wasInAir);
                     // The block ends and neutral resumes from where the player is now. Any other
                     // ground position state leaves the state unchanged.
-                    switch (isOnTheAIr)
+                    switch (wasInAir)
                     {
                         case true:
                             Player.CurrentState2.neutralStateMachine.ChangeState(Player.IsOnTheAir() ? WhenInAir() : WhenIdle(), name: Player.IsOnTheAir() ? "WhenInAir" : "WhenIdle");
@@ -2490,7 +2490,7 @@ public class TPlayerController : TBehaviour
 
         while (!Player.IsFinishingTheLastQueuedAnimation)
         {
-            if( isOnTheAIr && Player.IsOnTheGround())
+            if( wasInAir && Player.IsOnTheGround())
             {
                 break;
             }
@@ -2498,7 +2498,7 @@ public class TPlayerController : TBehaviour
         }
         
         // After a guard break, guard is refilled before neutral resumes.
-        Player.EndGuardBreak(isOnTheAIr);
+        Player.EndGuardBreak(wasInAir);
         Player.ResetGuard();
         switch (Player.PositionState)
         {
@@ -2648,19 +2648,19 @@ public class TPlayerController : TBehaviour
         {
             // Steps are separated by ',' and the parts of one step by '+'. For example, "D,DF,F+x"
             // gives three ticks, with the last combining F and x.
-            var dirs = inputList.Split(',');
+            var steps = inputList.Split(',');
             List<ControllerTick> returnList = new List<ControllerTick>();
-            for (int i = 0; i < dirs.Length; i++)
+            for (int i = 0; i < steps.Length; i++)
             {
                 ControllerTick returnedTick = new ControllerTick();
                 string[] keys;
-                if (dirs[i].Contains("+"))
+                if (steps[i].Contains("+"))
                 {
-                    keys = dirs[i].Split('+');
+                    keys = steps[i].Split('+');
                 }
                 else
                 {
-                    keys = new string[] { dirs[i] };
+                    keys = new string[] { steps[i] };
                 }
 
                 for (int j = 0; j < keys.Length; j++)
