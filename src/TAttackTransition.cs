@@ -77,11 +77,11 @@ public class TAttackTransition : TAsset
     public bool IsEnabled(int frame, bool hitIsConfirmed)
     {
         // && binds tighter than ||, so this reads as (window 1) or (window 2).
-        bool r = FirstEnabledFrame <= frame && frame < LastEnabledFrame || FirstEnabledFrame2 <= frame && frame < LastEnabledFrame2;
+        bool inWindow = FirstEnabledFrame <= frame && frame < LastEnabledFrame || FirstEnabledFrame2 <= frame && frame < LastEnabledFrame2;
         // Transitions that need a hit confirm stay closed until the hit lands; the others ignore
         // the flag.
-        bool a = !NeedsHitConfirm || hitIsConfirmed;
-        return r && a;
+        bool confirmed = !NeedsHitConfirm || hitIsConfirmed;
+        return inWindow && confirmed;
     }
     public override string ToString()
     {
