@@ -32,9 +32,9 @@ public class SparkRecorder : MonoBehaviour
 		// Frame 0 is always captured; Frameskip 0 captures every frame, 3 captures 0, 3, 6.
 		if (framecount == 0 || Frameskip == 0 || (Frameskip > 0 && framecount % Frameskip == 0))
 		{
-			var dummy = string.Format("B_{0}_{1}.png", AnimationName, framecount);
+			var fileName = string.Format("B_{0}_{1}.png", AnimationName, framecount);
 			// Zoom is the supersize factor.
-			ScreenCapture.CaptureScreenshot(Path.Combine(Folder, dummy), Zoom);
+			ScreenCapture.CaptureScreenshot(Path.Combine(Folder, fileName), Zoom);
 		}
 	}
 }
