@@ -137,7 +137,7 @@ public class TAnimation : TAsset
 
 		// Load all custom data from assets
 		foreach (var anEvent in Events)
-			anEvent.ApplyUnitsOfMeasure();
+			anEvent.LoadParameters();
 
 		// Keeps the loaded Loop value so ResetForcedLoop can restore it later.
 		this.originalLoop = this.Loop;

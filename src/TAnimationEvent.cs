@@ -39,25 +39,25 @@ public class TAnimationEvent : TKeyframe
 	/// Splits Data into names and looks up one parameter set per name. Only the array that matches
 	/// Type is filled; the other keeps its previous value.
 	/// </summary>
-	public void ApplyUnitsOfMeasure()
+	public void LoadParameters()
 	{
-		string[] list = this.Data.SplitAndTrim();
+		string[] names = this.Data.SplitAndTrim();
 
 		switch (this.Type)
 		{
 			case TAnimationEventType.Sound:
-				this.SoundsData = new TSoundParameters[list.Length];
+				this.SoundsData = new TSoundParameters[names.Length];
 				for (int i = 0; i < this.SoundsData.Length; i++)
 				{
-					this.SoundsData[i] = TAssets.GetSoundParameters(list[i]);
+					this.SoundsData[i] = TAssets.GetSoundParameters(names[i]);
 				}
 				break;
 
 			case TAnimationEventType.Sparks:
-				this.SparksData = new TSparkParameters[list.Length];
+				this.SparksData = new TSparkParameters[names.Length];
 				for (int i = 0; i < this.SparksData.Length; i++)
 				{
-					this.SparksData[i] = TAssets.GetSparkParameters(list[i]);
+					this.SparksData[i] = TAssets.GetSparkParameters(names[i]);
 				}
 				break;
 		}
