@@ -375,8 +375,8 @@ public class TAnimatable : TBehaviour
     protected void UpdateAnimation()
     {
         _pixel = pixel * pixelSize;
-        // Only renderer index 4 receives the pixel value; it scales 0..255 by pixelSize into 0..1.
-        SpriteRenderers[4].material.SetFloat("_Pixel", _pixel);
+        // Only the main layer's renderer receives the pixel value; it scales 0..255 by pixelSize into 0..1.
+        SpriteRenderers[(int)TAnimationLayer.M].material.SetFloat("_Pixel", _pixel);
         if (IsAnimating)
         {
             // Frame starts at -1, so the first update brings it to 0.
@@ -421,13 +421,13 @@ public class TAnimatable : TBehaviour
         SetupSprites();
     }
 
-    public void PlayAnimation(int animationsToPlay, bool forceLoop = false)
+    public void PlayAnimation(int animationToPlay, bool forceLoop = false)
     {
         // The pending action runs before the queue changes, so it always sees the old animation.
         ExecutePostAnticipationAction();
 
         CurrentState.AnimationQueue.Clear();
-        CurrentState.AnimationQueue.Add(animationsToPlay);
+        CurrentState.AnimationQueue.Add(animationToPlay);
         CurrentState.CurrentAnimation = TAssets.GetAnimation(Source, CurrentState.AnimationQueue[0]);
         // A loop forced earlier on the shared animation is cleared before reuse.
         CurrentState.CurrentAnimation.ResetForcedLoop();
