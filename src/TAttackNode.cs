@@ -230,11 +230,11 @@ public class TAttackNode : TAsset
         // revisited, since they have no Frames.
         for (int i = Events.Count - 1; i >= 0; i--)
         {
-            var event_ = Events[i];
-            if (event_.Frames != null)
+            var attackEvent = Events[i];
+            if (attackEvent.Frames != null)
             {
-                Events.Remove(event_);
-                Events.AddRange(event_.SpawnSubevents());
+                Events.Remove(attackEvent);
+                Events.AddRange(attackEvent.SpawnSubevents());
             }
         }
 
@@ -254,9 +254,9 @@ public class TAttackNode : TAsset
             return (x.Frame != y.Frame || (x.Type != TAttackEventType.CharacterPause && x.Type != TAttackEventType.CharacterPause_P2 && x.Type != TAttackEventType.CharactersPause)) ? x.Frame.CompareTo(y.Frame) : 1;
         });
 
-        foreach (TAttackEvent event_ in Events)
+        foreach (TAttackEvent attackEvent in Events)
         {
-            event_.InitializeAsset(Name);
+            attackEvent.InitializeAsset(Name);
         }
     }
 
