@@ -175,7 +175,7 @@ public class TAttackParameters : TAsset
         this.Assert(InitialNode != null, "O ataque deve ter um nó inicial");
 
         // An empty asset name falls back to the attack type's name.
-        Name = (assetName == "") ? Name = AttackType.ToString() : Name;
+        Name = (assetName == "") ? AttackType.ToString() : Name;
 
         PreCancelationImpulse?.InitializeAsset("PreCancelationImpulse");
         InitialNode?.InitializeAsset("InitialNode");
@@ -190,17 +190,17 @@ public class TAttackParameters : TAsset
         // Nodes are initialized with their dictionary key as their name. Their cancel lists
         // default to empty arrays, so the parent's lists are copied only when the JSON explicitly
         // set a node list to null.
-        foreach (var attack in Nodes)
+        foreach (var node in Nodes)
         {
-            attack.Value.InitializeAsset(attack.Key);
-            if (attack.Value.CancelableWith_HitConfirm == null)
-                attack.Value.CancelableWith_HitConfirm = CancelableWith_HitConfirm;
-            if (attack.Value.CancelableWith_NoHitConfirm == null)
-                attack.Value.CancelableWith_NoHitConfirm = CancelableWith_NoHitConfirm;
-            if (attack.Value.CancelableWith_HitConfirmWithCost == null)
-                attack.Value.CancelableWith_HitConfirmWithCost = CancelableWith_HitConfirmWithCost;
-            if (attack.Value.CancelableWith_NoHitConfirmWithCost == null)
-                attack.Value.CancelableWith_NoHitConfirmWithCost = CancelableWith_NoHitConfirmWithCost;
+            node.Value.InitializeAsset(node.Key);
+            if (node.Value.CancelableWith_HitConfirm == null)
+                node.Value.CancelableWith_HitConfirm = CancelableWith_HitConfirm;
+            if (node.Value.CancelableWith_NoHitConfirm == null)
+                node.Value.CancelableWith_NoHitConfirm = CancelableWith_NoHitConfirm;
+            if (node.Value.CancelableWith_HitConfirmWithCost == null)
+                node.Value.CancelableWith_HitConfirmWithCost = CancelableWith_HitConfirmWithCost;
+            if (node.Value.CancelableWith_NoHitConfirmWithCost == null)
+                node.Value.CancelableWith_NoHitConfirmWithCost = CancelableWith_NoHitConfirmWithCost;
         }
     }
 
