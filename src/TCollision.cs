@@ -114,40 +114,32 @@ public class TCollision : TSingleton<TCollision>
     {
         foreach (var col in collisions)
         {
-            var col1 = col.A;
             // A is an attack box here, since Test puts the attacking side first; B may be a
             // defense, attack or body box.
-            if (col1.Collider.IsAttackBox())
+            if (col.A.Collider.IsAttackBox())
             {
-                col1 = col.B;
-                if (col1.Collider.Type == TColliderType.Defense)
+                if (col.B.Collider.Type == TColliderType.Defense)
                 {
-                    col1 = col.B;
                     // Counter defense turns the attack into a CounterGuard hit only when a
                     // player's attack allows it; sparks never trigger it.
-                    if (col1.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Counter)
+                    if (col.B.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Counter)
                     {
-                        col1 = col.A;
-                        if (col1.Owner.IsPlayer)
+                        if (col.A.Owner.IsPlayer)
                         {
-                            col1 = col.A;
-                            var guardCounterIsPossible = col1.Collider.AsAttackBox().HitsCounterGuard;
+                            var guardCounterIsPossible = col.A.Collider.AsAttackBox().HitsCounterGuard;
                             if (guardCounterIsPossible)
                                 RegisterHit(col, THitType.CounterGuard);
                         }
                     }
                     else
                     {
-                        col1 = col.B;
                         // Other defenses work only while the defender still has guard above zero;
                         // with none left the attack gets through to no hit at all here.
-                        if (col1.Player.CurrentState.Guard > 0)
+                        if (col.B.Player.CurrentState.Guard > 0)
                         {
-                            col1 = col.B;
-                            if (col1.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Default)
+                            if (col.B.Collider.AsDefenseBox().DefenseType == TColliderDefenseType.Default)
                             {
-                                col1 = col.B;
-                                if (col1.Player.IsBlocking && col.DefaultGuardCompatibility())
+                                if (col.B.Player.IsBlocking && col.DefaultGuardCompatibility())
                                     RegisterHit(col, THitType.Defense);
                             }
                             else
@@ -160,26 +152,21 @@ public class TCollision : TSingleton<TCollision>
                 }
                 else
                 {
-                    col1 = col.B;
-                    if (col1.Collider.Type == TColliderType.Body)
+                    if (col.B.Collider.Type == TColliderType.Body)
                     {
                         var trueHit = true;
-                        col1 = col.B;
                         // When B also has an attack box that touches A's attack, B's higher
                         // priority cancels A's hit; equal priority lets both land. Each of B's
                         // attack boxes is checked.
-                        if (col1.Player.CurrentColliders.Any(x => x.IsAttackBox()))
+                        if (col.B.Player.CurrentColliders.Any(x => x.IsAttackBox()))
                         {
-                            col1 = col.B;
-                            foreach (var attackBoxFromB in col1.Player.CurrentColliders.Where(x => x.IsAttackBox()).Select(x => x.AsAttackBox()))
+                            foreach (var attackBoxFromB in col.B.Player.CurrentColliders.Where(x => x.IsAttackBox()).Select(x => x.AsAttackBox()))
                             {
-                                col1 = col.A;
-                                var twoAttacksCol = TColliderPair.Test(col1.Player, col1.Collider, col.B.Player, attackBoxFromB);
+                                var twoAttacksCol = TColliderPair.Test(col.A.Player, col.A.Collider, col.B.Player, attackBoxFromB);
                                 if (!twoAttacksCol.IsNull)
                                 {
                                     var priority = attackBoxFromB.Priority;
-                                    col1 = col.A;
-                                    if (priority > col1.Collider.AsAttackBox().Priority)
+                                    if (priority > col.A.Collider.AsAttackBox().Priority)
                                         trueHit = false;
                                 }
                             }
@@ -187,13 +174,11 @@ public class TCollision : TSingleton<TCollision>
 
                         if (trueHit)
                         {
-                            col1 = col.B;
                             // Animation 113 on the defender ignores attacks from animations
                             // numbered below 300.
-                            if (col1.Player.CurrentAnimationId == 113)
+                            if (col.B.Player.CurrentAnimationId == 113)
                             {
-                                col1 = col.A;
-                                if (col1.Player.CurrentAnimationId < 300)
+                                if (col.A.Player.CurrentAnimationId < 300)
                                     continue;
                             }
 
@@ -201,41 +186,32 @@ public class TCollision : TSingleton<TCollision>
                                 RegisterHit(col, THitType.Breakable);
                             else
                             {
-                                col1 = col.B;
-                                if (!col1.Player.CurrentState.IgnoreHit)
+                                if (!col.B.Player.CurrentState.IgnoreHit)
                                 {
-                                    col1 = col.B;
-                                    if (col1.Player.IsTakingDamageOnAir)
+                                    if (col.B.Player.IsTakingDamageOnAir)
                                     {
-                                        col1 = col.A;
                                         // A juggling target is hit again only if the attack's
                                         // juggle cost is within the target's remaining juggle,
                                         // unless the attacker is in a juggle-free state.
-                                        if (col1.Collider.AsAttackBox().Juggle > col.B.Player.CurrentState.Juggle)
+                                        if (col.A.Collider.AsAttackBox().Juggle > col.B.Player.CurrentState.Juggle)
                                         {
-                                            col1 = col.A;
-                                            if (!col1.Owner.CurrentState.JuggleFree) continue;
+                                            if (!col.A.Owner.CurrentState.JuggleFree) continue;
                                         }
                                     }
 
-                                    col1 = col.A;
                                     // The JuggleCombo flag of each hit that gets this far becomes
                                     // the attacker's new juggle-free state.
-                                    col1.Owner.CurrentState.JuggleFree = col.A.Collider.AsAttackBox().JuggleCombo;
+                                    col.A.Owner.CurrentState.JuggleFree = col.A.Collider.AsAttackBox().JuggleCombo;
 
-                                    col1 = col.B;
                                     // Armor takes the hit and uses up one point; the clamp keeps
                                     // it from going below zero.
-                                    if (col1.Player.CurrentState.ArmorPoints > 0)
+                                    if (col.B.Player.CurrentState.ArmorPoints > 0)
                                     {
-                                        col1 = col.B;
-                                        col1.Player.CurrentState.ArmorPoints--;
+                                        col.B.Player.CurrentState.ArmorPoints--;
 
-                                        col1 = col.B;
-                                        if (col1.Player.CurrentState.ArmorPoints < 0)
+                                        if (col.B.Player.CurrentState.ArmorPoints < 0)
                                         {
-                                            col1 = col.B;
-                                            col1.Player.CurrentState.ArmorPoints = 0;
+                                            col.B.Player.CurrentState.ArmorPoints = 0;
                                         }
 
                                         RegisterHit(col, THitType.Armor);
@@ -250,8 +226,7 @@ public class TCollision : TSingleton<TCollision>
             }
             else
             {
-                col1 = col.A;
-                if (col1.Collider.IsGrappleBox())
+                if (col.A.Collider.IsGrappleBox())
                 {
                     this.Assert(col.B.Collider.IsBodyBox(), "Inconsistência: colisão grapple com ataque normal");
 
@@ -327,26 +302,21 @@ public class TCollision : TSingleton<TCollision>
                 }
                 else
                 {
-                    col1 = col.A;
-                    if (col1.Collider.IsBodyBox())
+                    if (col.A.Collider.IsBodyBox())
                     {
                         this.Assert(col.A.Collider.BodyPart() == TColliderBodyPart.Event, "Tentando registrar um evento de contato sem ter as caixas corretas");
                         this.Assert(col.B.Collider.BodyPart() == TColliderBodyPart.Event, "Tentando registrar um evento de contato sem ter as caixas corretas");
 
-                        col1 = col.A;
                         // Event contacts are passed on only between two sparks; a player involved
                         // in an event pair is skipped.
-                        if (!col1.Owner.IsPlayer)
+                        if (!col.A.Owner.IsPlayer)
                         {
-                            col1 = col.B;
-                            if (!col1.Owner.IsPlayer)
+                            if (!col.B.Owner.IsPlayer)
                             {
-                                col1 = col.A;
-                                var sparkA = (TSpark)col1.Owner;
+                                var sparkA = (TSpark)col.A.Owner;
                                 var sparkAParams = sparkA.Parameters;
 
-                                col1 = col.B;
-                                var sparkB = (TSpark)col1.Owner;
+                                var sparkB = (TSpark)col.B.Owner;
                                 var sparkBParams = sparkB.Parameters;
 
                                 // A null RaiseEventsTo means events go to every spark; otherwise
@@ -354,14 +324,12 @@ public class TCollision : TSingleton<TCollision>
                                 // itself as B.
                                 if (sparkAParams.RaiseEventsTo == null || sparkAParams.RaiseEventsTo.Contains(sparkBParams.Tag))
                                 {
-                                    col1 = col.A;
-                                    col1.Owner.RegisterHit(new THit(THitType.Event, col.Reversed(), true));
+                                    col.A.Owner.RegisterHit(new THit(THitType.Event, col.Reversed(), true));
                                 }
 
                                 if (sparkBParams.RaiseEventsTo == null || sparkBParams.RaiseEventsTo.Contains(sparkAParams.Tag))
                                 {
-                                    col1 = col.B;
-                                    col1.Owner.RegisterHit(new THit(THitType.Event, col, true));
+                                    col.B.Owner.RegisterHit(new THit(THitType.Event, col, true));
                                 }
                             }
 
