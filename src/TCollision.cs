@@ -412,7 +412,6 @@ public class TCollision : TSingleton<TCollision>
 
                 var frameIntersection = TRectangle.IntersectionRectangle(currentP1SolidRect, currentP2SolidRect);
 
-                var center = frameIntersection.Center.X;
                 var size = frameIntersection.Extents.X;
 
 
@@ -426,12 +425,12 @@ public class TCollision : TSingleton<TCollision>
                 {
                     if (player1.CurrentState.Position.y <= player2.CurrentState.Position.y)
                     {
-                        p1WillGoLeft = player1.CurrentState.Position.x <= 0 ? true : false;
+                        p1WillGoLeft = player1.CurrentState.Position.x <= 0;
                         p1WillGoRight = !p1WillGoLeft;
                     }
                     else
                     {
-                        p1WillGoRight = player2.CurrentState.Position.x <= 0 ? true : false;
+                        p1WillGoRight = player2.CurrentState.Position.x <= 0;
                         p1WillGoLeft = !p1WillGoRight;
                     }
                 }
@@ -473,39 +472,38 @@ public class TCollision : TSingleton<TCollision>
     /// Only the player moves here, by the whole overlap extent, away from the spark's X; the spark
     /// stays where it is.
     /// </summary>
-    private void CollisionSparkResponse(TPlayer p1)
+    private void CollisionSparkResponse(TPlayer player)
     {
-        var p1s = p1.CurrentColliders.FirstOrDefault(x => x.Type == TColliderType.Solid).AsSolidBox();
-        if (p1s == null)
+        var playerSolid = player.CurrentColliders.FirstOrDefault(x => x.Type == TColliderType.Solid).AsSolidBox();
+        if (playerSolid == null)
             return;
 
         foreach (var spark in TSparks.Instance.LivingSparks)
         {
-            var p3s = spark.CurrentColliders.FirstOrDefault(x => x.Type == TColliderType.Solid).AsSolidBox();
+            var sparkSolid = spark.CurrentColliders.FirstOrDefault(x => x.Type == TColliderType.Solid).AsSolidBox();
 
-            if (p3s != null)
+            if (sparkSolid != null)
             {
                 // The ground box is the default and is replaced for air or ducking, matching the
                 // choice made for players.
-                TRectangle p1Rect = fixedGroundColision.ToWorldCoordinates(p1);
-                TRectangle p2Rect = p3s.ToWorldCoordinates(spark);
+                TRectangle playerRect = fixedGroundColision.ToWorldCoordinates(player);
+                TRectangle sparkRect = sparkSolid.ToWorldCoordinates(spark);
 
-                if (p1.IsOnTheAir())
-                    p1Rect = fixedAirColision.ToWorldCoordinates(p1);
-                else if (p1.IsDucking)
-                    p1Rect = fixedCrouchColision.ToWorldCoordinates(p1);
+                if (player.IsOnTheAir())
+                    playerRect = fixedAirColision.ToWorldCoordinates(player);
+                else if (player.IsDucking)
+                    playerRect = fixedCrouchColision.ToWorldCoordinates(player);
 
-                if (performCollisionResponse && TRectangle.Intersect(p1Rect, p2Rect))
+                if (performCollisionResponse && TRectangle.Intersect(playerRect, sparkRect))
                 {
-                    var frameIntersection = TRectangle.IntersectionRectangle(p1Rect, p2Rect);
+                    var frameIntersection = TRectangle.IntersectionRectangle(playerRect, sparkRect);
 
-                    var center = frameIntersection.Center.X;
                     var size = frameIntersection.Extents.X;
 
-                    var p1WillGoLeft = p1.CurrentState.Position.x < spark.CurrentState.Position.x;
+                    var playerWillGoLeft = player.CurrentState.Position.x < spark.CurrentState.Position.x;
 
-                    var offset = Vector2.left * size * (p1WillGoLeft ? 1 : -1);
-                    p1.CurrentState.Position += offset;
+                    var offset = Vector2.left * size * (playerWillGoLeft ? 1 : -1);
+                    player.CurrentState.Position += offset;
                 }
             }
         }
