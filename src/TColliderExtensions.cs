@@ -75,7 +75,7 @@ public static class TColliderExtensions
 
         // Position plus Offset is added last, so the mirror flips around the element's own anchor
         // and not the world origin.
-        rect = rect.Translate((TPoint)(owner.CurrentState.Position.Value + owner.CurrentState.Offset.Value));
+        rect = rect.Translate(owner.CurrentState.Position.Value + owner.CurrentState.Offset.Value);
 
         return rect;
     }
