@@ -12,9 +12,9 @@ public static class TEventUtils
     public static Vector2 FindOrigin(TGameElement emitter, THit hit, TEventOrigin origin)
     {
         var pos = Vector2.zero;
-        // Origins numbered 10 or above start from the emitter's position, so Top keeps the
-        // emitter's x and Left keeps its y; lower values start from the world origin.
-        if ((int) origin >= 10)
+        // Origins from Bottom on start from the emitter's position, so Top keeps the
+        // emitter's x and Left keeps its y; earlier ones start from the world origin.
+        if (origin >= TEventOrigin.Bottom)
         {
             pos = emitter.CurrentState.Position.Value;
         }
