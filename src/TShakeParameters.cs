@@ -21,7 +21,7 @@ public class TShakeParameters : TAsset
 	public TShakeParameters()
 	{
 		this.RandomizeDirection = false;
-		this.Axis = (BVector2)Vector2.right;
+		this.Axis = Vector2.right;
 		this.Amplitude = 0.0f;
 		this.InitialAmplitude = this.Amplitude;
 		this.FinalAmplitude = this.Amplitude;
@@ -37,11 +37,6 @@ public class TShakeParameters : TAsset
 	{
 		// The axis is normalized once here, so GetShakeAt scales a unit direction.
 		this.Axis.Normalize();
-		this.Amplitude *= 1.0f;
-		this.InitialAmplitude *= 1.0f;
-		this.FinalAmplitude *= 1.0f;
-		this.FrequencyScale *= 1.0f;
-		this.Duration = this.Duration;
 
 		if (this.Amplitude > 0)
 		{
@@ -53,20 +48,20 @@ public class TShakeParameters : TAsset
 	public BVector2 GetShakeAt(int remainingFrames, bool onlyUpwards = false)
 	{
 		// With FrequencyScale 1, cos(n·π) alternates between +1 and -1 each frame.
-		float angle = Mathf.Cos(remainingFrames * Mathf.PI * this.FrequencyScale);
+		float amount = Mathf.Cos(remainingFrames * Mathf.PI * this.FrequencyScale);
 		// Shifted to the range 0 to 2 so the offset never reverses sign.
-		angle = onlyUpwards ? angle + 1 : angle;
+		amount = onlyUpwards ? amount + 1 : amount;
 		// Blends from FinalAmplitude at 0 frames left to InitialAmplitude at Duration frames left.
 		// For example, Initial 8, Final 0, Duration 12 and 6 frames left give 4. A Duration of 0
 		// divides by zero.
-		angle *= Mathf.Lerp(this.FinalAmplitude, this.InitialAmplitude, (float)remainingFrames / this.Duration);
+		amount *= Mathf.Lerp(this.FinalAmplitude, this.InitialAmplitude, (float)remainingFrames / this.Duration);
 
 		BVector2 dir = this.Axis;
 
 		if (this.RandomizeDirection)
 		{
 			// A new random direction is chosen on every call, not once per shake.
-			dir = (BVector2)UnityEngine.Random.insideUnitCircle.normalized;
+			dir = UnityEngine.Random.insideUnitCircle.normalized;
 		}
 
 		// Forces y to be non-negative when only one side is wanted.
@@ -75,7 +70,7 @@ public class TShakeParameters : TAsset
 			dir.y = -dir.y;
 		}
 
-		return (BVector2)(dir.Value * angle);
+		return dir.Value * amount;
 	}
 
 	public override string ToString()
