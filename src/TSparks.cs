@@ -17,11 +17,11 @@ public class TSparks : TSingleton<TSparks>
 
     private Transform container;
 
-    public static void CreateSpark(TGameElement emitter, TSparkParameters[] sparks, TSparksParametersOverride over = null,
+    public static void CreateSpark(TGameElement emitter, TSparkParameters[] sparks, TSparksParametersOverride overrides = null,
         THit hit = default, int frameDelay = 0)
     {
         // Does nothing when no instance exists, so callers need no null check.
-        Instance?.CreateSparksInternal(emitter, sparks, over, hit, frameDelay);
+        Instance?.CreateSparksInternal(emitter, sparks, overrides, hit, frameDelay);
     }
 
     public static void CreateSpark(TGameElement emitter, TSparkParameters[] sparks, int frameDelay)
@@ -73,7 +73,7 @@ public class TSparks : TSingleton<TSparks>
         base.DebugDraw_OnGUI();
     }
 
-    private void CreateSparksInternal(TGameElement emitter, TSparkParameters[] sparks, TSparksParametersOverride over,
+    private void CreateSparksInternal(TGameElement emitter, TSparkParameters[] sparks, TSparksParametersOverride overrides,
         THit hit, int delay)
     {
         if (sparks == null || sparks.Length == 0)
@@ -91,7 +91,7 @@ public class TSparks : TSingleton<TSparks>
 
             // Choose a spark to play randomly
             var chosen = sparks[Random.Range(1, sparks.Length)];
-            Create(emitter, over, hit, chosen, delay);
+            Create(emitter, overrides, hit, chosen, delay);
         }
         else
         {
@@ -105,13 +105,13 @@ public class TSparks : TSingleton<TSparks>
                     TSingleton<BraveryHUD>.Instance.CurrentStage.blackLayer.color = Color.black;
                     TSingleton<BraveryHUD>.Instance.CurrentStage.blackLayer.gameObject.SetActive(false);
                 }
-                Create(emitter, over, hit, toCreate, delay);
+                Create(emitter, overrides, hit, toCreate, delay);
 
             }
         }
     }
 
-    private void Create(TGameElement emitter, TSparksParametersOverride over, THit hit, TSparkParameters p, int delay)
+    private void Create(TGameElement emitter, TSparksParametersOverride overrides, THit hit, TSparkParameters p, int delay)
     {
         // Null, ignored or empty entries are skipped silently, so arrays may hold gaps.
         if (p == null || p.Ignore || p.Sparks.Length == 0)
@@ -130,9 +130,9 @@ public class TSparks : TSingleton<TSparks>
 
         // Override values win over the parameter values whenever they are not null; the same rule
         // holds for palette, scale, origin and impulse.
-        spark.Source = over?.Source ?? p.Source;
+        spark.Source = overrides?.Source ?? p.Source;
 
-        var palette = over?.Palette ?? p.Palette;
+        var palette = overrides?.Palette ?? p.Palette;
 
         if (!palette.IsNullOrEmpty())
         {
@@ -151,38 +151,38 @@ public class TSparks : TSingleton<TSparks>
         else
         {
             // Without a palette the scenario material is used instead of the character one.
-            spark.SetMaterial(TSingleton<TDefaults>.Instance.ScenarioMaterial, (TPaletteParameters)null);
+            spark.SetMaterial(TSingleton<TDefaults>.Instance.ScenarioMaterial, null);
         }
 
         spark.Parameters = p;
 
-        spark.Override = over;
+        spark.Override = overrides;
 
         // XOR: a mirrored spark from a mirrored emitter ends up unmirrored.
-        spark.Mirror = (emitter?.Mirror ?? false) ^ (over?.Mirrored ?? p.Mirrored);
-        spark.transform.localScale = Vector3.one * (over?.Scale ?? p.Scale);
+        spark.Mirror = (emitter?.Mirror ?? false) ^ (overrides?.Mirrored ?? p.Mirrored);
+        spark.transform.localScale = Vector3.one * (overrides?.Scale ?? p.Scale);
         spark.CurrentState.IsBreakable = p.IsBreakable;
 
         // X and Y may come from different origins, so each axis is read from its own lookup.
-        var origin = new Vector2(TEventUtils.FindOrigin(emitter, hit, over?.OriginX ?? p.Origin).x,
-                                 TEventUtils.FindOrigin(emitter, hit, over?.OriginY ?? p.Origin).y);
+        var origin = new Vector2(TEventUtils.FindOrigin(emitter, hit, overrides?.OriginX ?? p.Origin).x,
+                                 TEventUtils.FindOrigin(emitter, hit, overrides?.OriginY ?? p.Origin).y);
 
         var offset = p.Offset.Value;
 
-        if (over != null)
+        if (overrides != null)
         {
-            offset.x += over.Offset.Value.x;
-            offset.y += over.Offset.Value.y;
+            offset.x += overrides.Offset.Value.x;
+            offset.y += overrides.Offset.Value.y;
         }
 
         // Only when both axes are camera-centred is the position and scale multiplied by 1 + zoom,
         // e.g. zoom 0.5 turns scale 2 into 3.
-        if ((over?.OriginX ?? p.Origin) == TEventOrigin.CameraCenter)
+        if ((overrides?.OriginX ?? p.Origin) == TEventOrigin.CameraCenter)
         {
-            if ((over?.OriginY ?? p.Origin) == TEventOrigin.CameraCenter)
+            if ((overrides?.OriginY ?? p.Origin) == TEventOrigin.CameraCenter)
             {
                 var factor = 1.0f + TCamera.Zoom;
-                var scale = (over?.Scale ?? p.Scale) * factor;
+                var scale = (overrides?.Scale ?? p.Scale) * factor;
 
                 origin.x *= factor;
                 origin.y *= factor;
@@ -223,11 +223,11 @@ public class TSparks : TSingleton<TSparks>
         // regular one.
         if (TVersusLoader.DefaultScenario == "Sebastian" && p.SparksWet.Length > 0)
         {
-            spark.InitializeSpark(over?.Impulse ?? p.Impulse, p.SparksWet);
+            spark.InitializeSpark(overrides?.Impulse ?? p.Impulse, p.SparksWet);
         }
         else
         {
-            spark.InitializeSpark(over?.Impulse ?? p.Impulse, p.Sparks);
+            spark.InitializeSpark(overrides?.Impulse ?? p.Impulse, p.Sparks);
         }
         // Transform is placed before parenting, so the world position is what was computed above.
         spark.transform.position = spark.CurrentState.Position;
