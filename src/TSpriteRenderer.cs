@@ -101,11 +101,11 @@ public class TSpriteRenderer : TBehaviour
     {
         // Naming by childCount gives each child a distinct name while children are only ever
         // added.
-        var newOb = new GameObject($"SubRenderer {transform.childCount}");
-        newOb.transform.parent = transform;
-        newOb.transform.localPosition = Vector3.zero;
+        var child = new GameObject($"SubRenderer {transform.childCount}");
+        child.transform.parent = transform;
+        child.transform.localPosition = Vector3.zero;
 
-        var sr = newOb.AddComponent<SpriteRenderer>();
+        var sr = child.AddComponent<SpriteRenderer>();
         subRenderers.Add(sr);
 
         // Copies the current state of renderer 0 through the properties. When the very first
@@ -127,7 +127,7 @@ public class TSpriteRenderer : TBehaviour
     {
         // Only children of this object may be removed, since DeleteSubRenderer also destroys the
         // GameObject.
-        TGlobalExtensions.Assert(this, sr.transform.parent == transform, "Tentando deletar um subrenderer de outro objeto");
+        this.Assert(sr.transform.parent == transform, "Tentando deletar um subrenderer de outro objeto");
         subRenderers.Remove(sr);
         Destroy(sr.gameObject);
     }
@@ -288,9 +288,9 @@ public class TSpriteRenderer : TBehaviour
 
         foreach (var sr in shadowRenderers)
         {
-            // Shadows are hidden during animations 0x87 and 401. This requires Owner to be set
+            // Shadows are hidden during animations 135 and 401. This requires Owner to be set
             // whenever shadow renderers exist.
-            sr.gameObject.SetActive(Owner.CurrentAnimationId != 0x87 && Owner.CurrentAnimationId != 401);
+            sr.gameObject.SetActive(Owner.CurrentAnimationId != 135 && Owner.CurrentAnimationId != 401);
         }
     }
 
@@ -347,7 +347,7 @@ public class TSpriteRenderer : TBehaviour
 
         // AnimationBound reads Owner without a null check, unlike the attack and damage bounds.
         if (paletteParameters.AnimationBound != null)
-            active &= paletteParameters.AnimationBound.Contains((int)Owner.CurrentAnimationId);
+            active &= paletteParameters.AnimationBound.Contains(Owner.CurrentAnimationId);
         if (paletteParameters.AttackBound)
             active &= Owner?.IsAttacking ?? false;
         if (paletteParameters.DamageBound)
@@ -393,7 +393,7 @@ public class TSpriteRenderer : TBehaviour
             bool active = true;
 
             if (trailParameters.AnimationBound != null)
-                active &= trailParameters.AnimationBound.Contains((int)Owner.CurrentAnimationId);
+                active &= trailParameters.AnimationBound.Contains(Owner.CurrentAnimationId);
             if (trailParameters.AttackBound)
                 active &= Owner?.IsAttacking ?? false;
             if (trailParameters.DamageBound)
