@@ -650,14 +650,14 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
 
             if (Keyboard.current[UnityEngine.InputSystem.Key.Z].IsPressed()) {
                 Debug.Log($"p1.CurrentState2.Collisions.Count={p1.CurrentState2.Collisions.Count}");
-                SSS(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine);
-                SSS(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine);
-                SSS(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine);
-                SSS(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine);
-                SSS(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine);
-                SSS(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine);
-                SSS(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine);
-                SSS(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine);
+                StoreMachine(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine);
+                StoreMachine(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine);
+                StoreMachine(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine);
+                StoreMachine(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine);
+                StoreMachine(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine);
+                StoreMachine(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine);
+                StoreMachine(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine);
+                StoreMachine(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine);
                 streamP1 = SerializeToStream(p1.CurrentState);
                 streamP2 = SerializeToStream(p2.CurrentState);
             }
@@ -665,14 +665,14 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             if (Keyboard.current[UnityEngine.InputSystem.Key.C].IsPressed() && streamP1 != null) {
                 p1.CurrentState = (PlayerState) DeserializeFromStream(streamP1);
                 p2.CurrentState = (PlayerState) DeserializeFromStream(streamP2);
-                DDD(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine, p1.Controller);
-                DDD(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine, p1.Controller);
-                DDD(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine, p1.Controller);
-                DDD(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine, p1.Controller);
-                DDD(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine, p2.Controller);
-                DDD(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine, p2.Controller);
-                DDD(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine, p2.Controller);
-                DDD(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine, p2.Controller);
+                RestoreMachine(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine, p1.Controller);
+                RestoreMachine(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine, p2.Controller);
             }
 
             GUI.skin = TSingleton<TDefaults>.Instance.DebugGUISkin;
@@ -682,9 +682,9 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
 
     /// <summary>
     /// Copies the state-machine fields that identify the current routine into the serializable
-    /// player state, so that DDD can restart that routine after a restore.
+    /// player state, so that RestoreMachine can restart that routine after a restore.
     /// </summary>
-    private void SSS(PlayerState.Machine currentState, TStateMachine machine) {
+    private void StoreMachine(PlayerState.Machine currentState, TStateMachine machine) {
         currentState.method = machine.method;
         currentState.positionState = machine.positionState;
         currentState.isDucking = machine.isDucking;
@@ -698,7 +698,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// Restarts the routine named in a restored state by calling the matching controller method.
     /// Damage and block-confirm routines are left unchanged, and unknown names are only logged.
     /// </summary>
-    private void DDD(PlayerState.Machine currentState, TStateMachine machine, TPlayerController controller) {
+    private void RestoreMachine(PlayerState.Machine currentState, TStateMachine machine, TPlayerController controller) {
         if (currentState.method == "WhenInAir") {
             machine.ChangeState(controller.WhenInAir(), "WhenInAir");
             return;
