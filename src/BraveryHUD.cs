@@ -898,21 +898,18 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                         yield return new WaitForEndOfFrame();
                     }
                 } else if (isP2Winner) {
-                    // The local names are swapped in this branch: p2Anim holds p1's loser
-                    // animation and p1Anim holds p2's winner animation. The loops below pair them
-                    // up accordingly.
-                    p2Anim = p1.TimeOverLoser();
-                    p1Anim = p2.TimeOverWinner();
+                    p1Anim = p1.TimeOverLoser();
+                    p2Anim = p2.TimeOverWinner();
 
                     yield return new WaitForSeconds(0.01f);
 
-                    while (p1.CurrentAnimationId != p2Anim) {
-                        p1.TimeOverLoser(p2Anim);
+                    while (p1.CurrentAnimationId != p1Anim) {
+                        p1.TimeOverLoser(p1Anim);
                         yield return new WaitForEndOfFrame();
                     }
 
-                    while (p2.CurrentAnimationId != p1Anim) {
-                        p2.TimeOverWinner(p1Anim);
+                    while (p2.CurrentAnimationId != p2Anim) {
+                        p2.TimeOverWinner(p2Anim);
                         yield return new WaitForEndOfFrame();
                     }
                 } else {
