@@ -2214,13 +2214,13 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         // Integer split of the remaining time. For example, 57.8 seconds gives tens 5 and units 7,
         // so the display truncates rather than rounds. clockFont needs at least ten entries, and
         // roundTime must stay at or below 99.999 or the tens index runs past 9.
-        int rtPart1 = (int) (roundTime / 10);
-        int rtPart2 = (int) (roundTime - (rtPart1 * 10));
+        int tens = (int) (roundTime / 10);
+        int units = (int) (roundTime - (tens * 10));
 
-        combatClockLeft.sprite = clockFont[rtPart1];
+        combatClockLeft.sprite = clockFont[tens];
         combatClockLeft.SetNativeSize();
 
-        combatClockRight.sprite = clockFont[rtPart2];
+        combatClockRight.sprite = clockFont[units];
         combatClockRight.SetNativeSize();
     }
 
@@ -2253,22 +2253,22 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                 comboDisplayTime = 1;
                 comboHits = (int) hits;
                 comboBlinkControll = true;
-                // The names are swapped relative to meaning: comboRightHit holds the tens digit
-                // and goes into comboLeft. For example, 23 hits gives a tens digit of 2 and a
-                // units digit of 3, and the tens image is hidden below 10. hitFont must cover 0–9,
-                // and counts of 100 or more would index past the tens digits.
-                int comboRightHit = comboHits / 10;
-                int comboLeftHit = comboHits - (comboRightHit * 10);
+                // The tens digit goes into comboLeft and the units into comboRight. For example,
+                // 23 hits gives a tens digit of 2 and a units digit of 3, and the tens image is
+                // hidden below 10. hitFont must cover 0–9, and counts of 100 or more would index
+                // past the tens digits.
+                int tens = comboHits / 10;
+                int units = comboHits - (tens * 10);
 
-                if (comboRightHit > 0) {
+                if (tens > 0) {
                     comboLeft.gameObject.SetActive(true);
-                    comboLeft.sprite = hitFont[comboRightHit];
+                    comboLeft.sprite = hitFont[tens];
                     comboLeft.SetNativeSize();
                 } else {
                     comboLeft.gameObject.SetActive(false);
                 }
 
-                comboRight.sprite = hitFont[comboLeftHit];
+                comboRight.sprite = hitFont[units];
                 comboRight.SetNativeSize();
 
                 comboLeft.rectTransform.localScale = new Vector3(comboScaleSize, comboScaleSize, 1);
