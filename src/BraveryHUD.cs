@@ -1119,8 +1119,8 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             }
         }
 
-        foreach (TSpark i in TSparks.Instance.LivingSparks) {
-            i.CurrentState.PauseCounter = -1;
+        foreach (TSpark spark in TSparks.Instance.LivingSparks) {
+            spark.CurrentState.PauseCounter = -1;
         }
 
         if (p1Victory >= 2 && p1Victory > p2Victory || p2Victory >= 2 && p2Victory > p1Victory) {
@@ -2224,11 +2224,11 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         combatClockRight.SetNativeSize();
     }
 
-    public void BreakElement(Image p1ElementalExaust, ref bool elementalUsed) {
+    public void BreakElement(Image elementalExaust, ref bool elementalUsed) {
         if (!elementalUsed) {
             elementalUsed = true;
-            p1ElementalExaust.gameObject.SetActive(true);
-            p1ElementalExaust.GetComponent<HUDElementAnim>().Play(true);
+            elementalExaust.gameObject.SetActive(true);
+            elementalExaust.GetComponent<HUDElementAnim>().Play(true);
         }
     }
 
@@ -2342,21 +2342,21 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// the two red sprites every 11 game frames, and at exactly 0 it plays the break animation once
     /// until the guard is full again. Only a full guard (ratio 1) turns the normal icon back on.
     /// </summary>
-    private void UpdateShield(Image shield, Image shieldBreak, ref bool shieldBreaked, float power) {
-        if (power == 1) {
+    private void UpdateShield(Image shield, Image shieldBreak, ref bool shieldBreaked, float guard) {
+        if (guard == 1) {
             shieldBreaked = false;
             shieldBreak.gameObject.SetActive(false);
             shield.gameObject.SetActive(true);
             shield.sprite = shields[0];
-        } else if (power >= 0.75) {
+        } else if (guard >= 0.75) {
             shield.sprite = shields[0];
-        } else if (power >= 0.5) {
+        } else if (guard >= 0.5) {
             shield.sprite = shields[1];
-        } else if (power >= 0.25) {
+        } else if (guard >= 0.25) {
             shield.sprite = shields[2];
-        } else if (power >= 0.05) {
+        } else if (guard >= 0.05) {
             shield.sprite = shields[3];
-        } else if (power > 0) {
+        } else if (guard > 0) {
             // redShieldIndex and redShieldFrames are shared by both players, so two red guards
             // blink in step and each advances the counter.
             shield.sprite = shields[redShield[redShieldIndex]];
@@ -2373,7 +2373,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                     }
                 }
             }
-        } else if (power == 0 && !shieldBreaked) {
+        } else if (guard == 0 && !shieldBreaked) {
             shieldBreaked = true;
             shield.gameObject.SetActive(false);
             shieldBreak.gameObject.SetActive(true);
