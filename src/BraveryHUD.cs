@@ -217,7 +217,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     private float pauseTimer = 1f;
     private CurrentOptionStatus currentOptionStatus = CurrentOptionStatus.Pause;
 
-    @Gamepad[] pl; //array for gamepads you call pl
+    Gamepad[] pl; //array for gamepads you call pl
     public RectTransform[] WinScreenCursor;
     public FastDisplayItem[] alertDisplayP1;
     public FastDisplayItem[] alertDisplayP2;
@@ -796,10 +796,10 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     }
 
     public void ResetPlayersPosition() {
-        p1.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, -323);
-        p2.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, -323);
-        p1.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, -323);
-        p2.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, -323);
+        p1.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, TScene.Floor);
+        p2.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, TScene.Floor);
+        p1.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, TScene.Floor);
+        p2.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, TScene.Floor);
     }
 
     public void RoundAnnounceEnd() {
