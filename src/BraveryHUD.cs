@@ -2057,63 +2057,64 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         }
     }
     /// <summary>
-    /// Swap helper for rebinding. Any other action, identified by index v, that already uses newKey
-    /// receives oldKey. The indexes are the rebinding code's: 4 for lightPunch and 7 for heavyKick.
+    /// Swap helper for rebinding. Any action other than the one at bindingIndex that already uses
+    /// newKey receives oldKey. The indexes are the rebinding code's: 4 for lightPunch and 7 for
+    /// heavyKick.
     /// </summary>
-    void ChangeOtherKey(KeybindManager.Controller controller, int v, UnityEngine.InputSystem.LowLevel.GamepadButton? oldKey, UnityEngine.InputSystem.LowLevel.GamepadButton newKey) {
-        if (controller.Up == newKey && v != 0) {
+    void ChangeOtherKey(KeybindManager.Controller controller, int bindingIndex, UnityEngine.InputSystem.LowLevel.GamepadButton? oldKey, UnityEngine.InputSystem.LowLevel.GamepadButton newKey) {
+        if (controller.Up == newKey && bindingIndex != 0) {
             controller.Up = oldKey;
         }
 
-        if (controller.Down == newKey && v != 1) {
+        if (controller.Down == newKey && bindingIndex != 1) {
             controller.Down = oldKey;
         }
 
-        if (controller.Left == newKey && v != 2) {
+        if (controller.Left == newKey && bindingIndex != 2) {
             controller.Left = oldKey;
         }
 
-        if (controller.Right == newKey && v != 3) {
+        if (controller.Right == newKey && bindingIndex != 3) {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 7) {
+        if (controller.heavyKick == newKey && bindingIndex != 7) {
             controller.heavyKick = oldKey;
         }
 
-        if (controller.heavyPunch == newKey && v != 5) {
+        if (controller.heavyPunch == newKey && bindingIndex != 5) {
             controller.heavyPunch = oldKey;
         }
 
-        if (controller.lightKick == newKey && v != 6) {
+        if (controller.lightKick == newKey && bindingIndex != 6) {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 4) {
+        if (controller.lightPunch == newKey && bindingIndex != 4) {
             controller.lightPunch = oldKey;
         }
 
-        if (controller.Select == newKey && v != 8) {
+        if (controller.Select == newKey && bindingIndex != 8) {
             controller.Select = oldKey;
         }
 
-        if (controller.Start == newKey && v != 9) {
+        if (controller.Start == newKey && bindingIndex != 9) {
             controller.Start = oldKey;
         }
 
-        if (controller.Shortcut1 == newKey && v != 10) {
+        if (controller.Shortcut1 == newKey && bindingIndex != 10) {
             controller.Shortcut1 = oldKey;
         }
 
-        if (controller.Shortcut2 == newKey && v != 11) {
+        if (controller.Shortcut2 == newKey && bindingIndex != 11) {
             controller.Shortcut2 = oldKey;
         }
 
-        if (controller.Shortcut3 == newKey && v != 12) {
+        if (controller.Shortcut3 == newKey && bindingIndex != 12) {
             controller.Shortcut3 = oldKey;
         }
 
-        if (controller.Shortcut4 == newKey && v != 13) {
+        if (controller.Shortcut4 == newKey && bindingIndex != 13) {
             controller.Shortcut4 = oldKey;
         }
     }
@@ -2121,61 +2122,61 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// <summary>
     /// Keyboard version of the same swap, with the same index order.
     /// </summary>
-    void ChangeOtherKey(KeybindManager.Keyboard controller, int v, UnityEngine.InputSystem.Key oldKey, UnityEngine.InputSystem.Key newKey) {
-        if (controller.Up == newKey && v != 0) {
+    void ChangeOtherKey(KeybindManager.Keyboard controller, int bindingIndex, UnityEngine.InputSystem.Key oldKey, UnityEngine.InputSystem.Key newKey) {
+        if (controller.Up == newKey && bindingIndex != 0) {
             controller.Up = oldKey;
         }
 
-        if (controller.Down == newKey && v != 1) {
+        if (controller.Down == newKey && bindingIndex != 1) {
             controller.Down = oldKey;
         }
 
-        if (controller.Left == newKey && v != 2) {
+        if (controller.Left == newKey && bindingIndex != 2) {
             controller.Left = oldKey;
         }
 
-        if (controller.Right == newKey && v != 3) {
+        if (controller.Right == newKey && bindingIndex != 3) {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 7) {
+        if (controller.heavyKick == newKey && bindingIndex != 7) {
             controller.heavyKick = oldKey;
         }
 
-        if (controller.heavyPunch == newKey && v != 5) {
+        if (controller.heavyPunch == newKey && bindingIndex != 5) {
             controller.heavyPunch = oldKey;
         }
 
-        if (controller.lightKick == newKey && v != 6) {
+        if (controller.lightKick == newKey && bindingIndex != 6) {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 4) {
+        if (controller.lightPunch == newKey && bindingIndex != 4) {
             controller.lightPunch = oldKey;
         }
 
-        if (controller.Select == newKey && v != 8) {
+        if (controller.Select == newKey && bindingIndex != 8) {
             controller.Select = oldKey;
         }
 
-        if (controller.Start == newKey && v != 9) {
+        if (controller.Start == newKey && bindingIndex != 9) {
             controller.Start = oldKey;
         }
 
-        if (controller.Shortcut1 == newKey && v != 10) {
+        if (controller.Shortcut1 == newKey && bindingIndex != 10) {
             controller.Shortcut1 = oldKey;
         }
 
-        if (controller.Shortcut2 == newKey && v != 11) {
+        if (controller.Shortcut2 == newKey && bindingIndex != 11) {
             controller.Shortcut2 = oldKey;
         }
 
-        if (controller.Shortcut3 == newKey && v != 12) {
+        if (controller.Shortcut3 == newKey && bindingIndex != 12) {
             controller.Shortcut3 = oldKey;
         }
     
 
-        if (controller.Shortcut4 == newKey && v != 13) {
+        if (controller.Shortcut4 == newKey && bindingIndex != 13) {
             controller.Shortcut4 = oldKey;
         }
     }
