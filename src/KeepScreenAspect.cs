@@ -16,9 +16,9 @@ public class KeepScreenAspect : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        // For the default 1280x720 this gives 0.5625, and the value at line 445 gives about 1.778.
-        gameK_HbyW = (float)screenHeight / (float)screenWidth;
-        gameK_WbyH = (float)screenWidth / (float)screenHeight;
+        // For the default 1280x720 this gives 0.5625, and gameK_WbyH gives about 1.778.
+        gameK_HbyW = (float)screenHeight / screenWidth;
+        gameK_WbyH = (float)screenWidth / screenHeight;
         AdjustAspect();
     }
 
@@ -51,27 +51,27 @@ public class KeepScreenAspect : MonoBehaviour
                 currentScreenW = Screen.width;
                 currentScreenH = Screen.height;
 
-                // k3 is the width the target aspect needs at full height, as a fraction of the
-                // screen width.
-                float k3 = ((float)currentScreenH / (float)gameK_HbyW) / (float)currentScreenW;
+                // viewport is the width the target aspect needs at full height, as a fraction of
+                // the screen width.
+                float viewport = (currentScreenH / gameK_HbyW) / currentScreenW;
 
-                // At 2560x1080, k3 = (1080/0.5625)/2560 = 0.75, giving side bars with x = 0.125
-                // and width 0.75.
-                if (k3 <= 1)
+                // At 2560x1080, viewport = (1080/0.5625)/2560 = 0.75, giving side bars with
+                // x = 0.125 and width 0.75.
+                if (viewport <= 1)
                 {
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect((1.0f - k3) / 2.0f, 0, k3, 1.0f);
+                        currentGameCamera.rect = new Rect((1.0f - viewport) / 2.0f, 0, viewport, 1.0f);
                     }
                 }
                 else
                 {
-                    // At 1920x1200 the first k3 is about 1.11, so height is fitted instead: k3 =
-                    // (1920/1.778)/1200 = 0.9, y = 0.05.
-                    k3 = ((float)currentScreenW / (float)gameK_WbyH) / (float)currentScreenH;
+                    // At 1920x1200 the first viewport is about 1.11, so height is fitted instead:
+                    // viewport = (1920/1.778)/1200 = 0.9, y = 0.05.
+                    viewport = (currentScreenW / gameK_WbyH) / currentScreenH;
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect(0, (1.0f - k3) / 2.0f, 1.0f, k3);
+                        currentGameCamera.rect = new Rect(0, (1.0f - viewport) / 2.0f, 1.0f, viewport);
                     }
                 }
             }
@@ -80,39 +80,39 @@ public class KeepScreenAspect : MonoBehaviour
                 currentScreenW = Screen.width;
                 currentScreenH = Screen.height;
 
-                float k3 = ((float)currentScreenH / (float)gameK_HbyW) / (float)currentScreenW;
+                float viewport = (currentScreenH / gameK_HbyW) / currentScreenW;
 
-                if (k3 <= 1)
+                if (viewport <= 1)
                 {
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect((1.0f - k3) / 2.0f, 0, k3, 1.0f);
+                        currentGameCamera.rect = new Rect((1.0f - viewport) / 2.0f, 0, viewport, 1.0f);
                     }
                 }
                 else
                 {
-                    k3 = ((float)currentScreenW / (float)gameK_WbyH) / (float)currentScreenH;
+                    viewport = (currentScreenW / gameK_WbyH) / currentScreenH;
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect(0, (1.0f - k3) / 2.0f, 1.0f, k3);
+                        currentGameCamera.rect = new Rect(0, (1.0f - viewport) / 2.0f, 1.0f, viewport);
                     }
                 }
 
-                k3 = ((float)currentScreenH / (float)gameK_HbyW) / (float)currentScreenW;
+                viewport = (currentScreenH / gameK_HbyW) / currentScreenW;
 
-                if (k3 >= 1)
+                if (viewport >= 1)
                 {
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect((1.0f - k3) / 2.0f, 0, k3, 1.0f);
+                        currentGameCamera.rect = new Rect((1.0f - viewport) / 2.0f, 0, viewport, 1.0f);
                     }
                 }
                 else
                 {
-                    k3 = ((float)currentScreenW / (float)gameK_WbyH) / (float)currentScreenH;
+                    viewport = (currentScreenW / gameK_WbyH) / currentScreenH;
                     if (currentGameCamera != null)
                     {
-                        currentGameCamera.rect = new Rect(0, (1.0f - k3) / 2.0f, 1.0f, k3);
+                        currentGameCamera.rect = new Rect(0, (1.0f - viewport) / 2.0f, 1.0f, viewport);
                     }
                 }
             }
@@ -122,15 +122,15 @@ public class KeepScreenAspect : MonoBehaviour
         {
             // Without resizing, the game keeps its fixed pixel size centered; at 1920x1080 the
             // rect is x 0.167, y 0.167, width 0.667, height 0.667.
-            float K4 = (float)screenWidth / (float)Screen.width;
-            float K5 = (float)screenHeight / (float)Screen.height;
+            float width = (float)screenWidth / Screen.width;
+            float height = (float)screenHeight / Screen.height;
 
-            float K6 = (1.0f - (float)K4) / 2.0f;
-            float K7 = (1.0f - (float)K5) / 2.0f;
+            float x = (1.0f - width) / 2.0f;
+            float y = (1.0f - height) / 2.0f;
 
             if (currentGameCamera != null)
             {
-                currentGameCamera.rect = new Rect(K6, K7, K4, K5);
+                currentGameCamera.rect = new Rect(x, y, width, height);
             }
         }
     }
