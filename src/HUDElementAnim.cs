@@ -13,7 +13,7 @@ public class HUDElementAnim : MonoBehaviour
 	int current;
 	int playTimes = -1;
 	float timer;
-	Image sr;
+	Image image;
 	public float delayStart;
 	bool playOnce;
 	bool animate;
@@ -24,7 +24,7 @@ public class HUDElementAnim : MonoBehaviour
 	void Start()
 	{
 		timer = speed;
-		sr = GetComponent<Image>();
+		image = GetComponent<Image>();
 		if (autostart) { animate = true; }
 	}
 
@@ -69,20 +69,20 @@ public class HUDElementAnim : MonoBehaviour
 
 	public void Sprites(Sprite[] sprites, Sprite original = null)
 	{
-		if (sr == null)
+		if (image == null)
 		{
-			sr = GetComponent<Image>();
+			image = GetComponent<Image>();
 		}
 		this.sprites = sprites;
 		// Needs at least one sprite. When given, original is shown first and is what
 		// PauseToOriginal restores.
-		sr.sprite = sprites[0];
+		image.sprite = sprites[0];
 		if (original != null)
 		{
-			sr.sprite = original;
+			image.sprite = original;
 			this.original = original;
 		}
-		sr.SetNativeSize();
+		image.SetNativeSize();
 	}
 
 	public void Pause()
@@ -95,7 +95,7 @@ public class HUDElementAnim : MonoBehaviour
 		animate = false;
 		if (original != null)
 		{
-			sr.sprite = original;
+			image.sprite = original;
 		}
 	}
 
@@ -106,7 +106,7 @@ public class HUDElementAnim : MonoBehaviour
 		{
 			animate = false;
 			current = 0;
-			sr.sprite = sprites[current];
+			image.sprite = sprites[current];
 		}
 	}
 
@@ -154,13 +154,13 @@ public class HUDElementAnim : MonoBehaviour
 				// A null entry makes the image transparent instead of clearing the sprite.
 				if (sprites[current] != null)
 				{
-					sr.sprite = sprites[current];
-					sr.SetNativeSize();
-					sr.color = Color.white;
+					image.sprite = sprites[current];
+					image.SetNativeSize();
+					image.color = Color.white;
 				}
 				else
 				{
-					sr.color = new Color(0, 0, 0, 0);
+					image.color = new Color(0, 0, 0, 0);
 				}
 				timer = speed;
 			}
