@@ -59,14 +59,14 @@ public class OutlineText : MonoBehaviour
     /// <summary>
     /// Highlight means the gradient is on; without it the gradient field shows no effect.
     /// </summary>
-    internal void IsHighlight(bool v)
+    internal void IsHighlight(bool highlight)
     {
-        colorGradient = v;
+        colorGradient = highlight;
     }
 
     public bool isDisabled = false;
-    internal void isDisable(bool v)
+    internal void isDisable(bool disabled)
     {
-        isDisabled = v;
+        isDisabled = disabled;
     }
 }
