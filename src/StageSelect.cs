@@ -226,8 +226,8 @@ public class StageSelect : MonoBehaviour
                 stageChangeTimer = stageChangeTime;
             }
 
-            // Once a stage is confirmed, all input here is ignored. The shown code never clears
-            // hasSelected again.
+            // Once a stage is confirmed, all input here is ignored. Nothing clears hasSelected
+            // again.
             if (!hasSelected)
             {               
                if (TInputDetector.GetKeyDown(controllerIndex, cmd.Controller.Left, cmd.Keyboard.Left))
