@@ -217,7 +217,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     private float pauseTimer = 1f;
     private CurrentOptionStatus currentOptionStatus = CurrentOptionStatus.Pause;
 
-    @Gamepad[] pl; //array for gamepads you call pl
+    Gamepad[] pl; //array for gamepads you call pl
     public RectTransform[] WinScreenCursor;
     public FastDisplayItem[] alertDisplayP1;
     public FastDisplayItem[] alertDisplayP2;
@@ -650,14 +650,14 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
 
             if (Keyboard.current[UnityEngine.InputSystem.Key.Z].IsPressed()) {
                 Debug.Log($"p1.CurrentState2.Collisions.Count={p1.CurrentState2.Collisions.Count}");
-                SSS(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine);
-                SSS(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine);
-                SSS(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine);
-                SSS(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine);
-                SSS(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine);
-                SSS(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine);
-                SSS(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine);
-                SSS(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine);
+                StoreMachine(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine);
+                StoreMachine(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine);
+                StoreMachine(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine);
+                StoreMachine(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine);
+                StoreMachine(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine);
+                StoreMachine(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine);
+                StoreMachine(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine);
+                StoreMachine(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine);
                 streamP1 = SerializeToStream(p1.CurrentState);
                 streamP2 = SerializeToStream(p2.CurrentState);
             }
@@ -665,14 +665,14 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             if (Keyboard.current[UnityEngine.InputSystem.Key.C].IsPressed() && streamP1 != null) {
                 p1.CurrentState = (PlayerState) DeserializeFromStream(streamP1);
                 p2.CurrentState = (PlayerState) DeserializeFromStream(streamP2);
-                DDD(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine, p1.Controller);
-                DDD(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine, p1.Controller);
-                DDD(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine, p1.Controller);
-                DDD(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine, p1.Controller);
-                DDD(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine, p2.Controller);
-                DDD(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine, p2.Controller);
-                DDD(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine, p2.Controller);
-                DDD(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine, p2.Controller);
+                RestoreMachine(p1.CurrentState.attackStateMachine, p1.CurrentState2.attackStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.damageStateMachine, p1.CurrentState2.damageStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.defenseStateMachine, p1.CurrentState2.defenseStateMachine, p1.Controller);
+                RestoreMachine(p1.CurrentState.neutralStateMachine, p1.CurrentState2.neutralStateMachine, p1.Controller);
+                RestoreMachine(p2.CurrentState.attackStateMachine, p2.CurrentState2.attackStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.damageStateMachine, p2.CurrentState2.damageStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.defenseStateMachine, p2.CurrentState2.defenseStateMachine, p2.Controller);
+                RestoreMachine(p2.CurrentState.neutralStateMachine, p2.CurrentState2.neutralStateMachine, p2.Controller);
             }
 
             GUI.skin = TSingleton<TDefaults>.Instance.DebugGUISkin;
@@ -682,9 +682,9 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
 
     /// <summary>
     /// Copies the state-machine fields that identify the current routine into the serializable
-    /// player state, so that DDD can restart that routine after a restore.
+    /// player state, so that RestoreMachine can restart that routine after a restore.
     /// </summary>
-    private void SSS(PlayerState.Machine currentState, TStateMachine machine) {
+    private void StoreMachine(PlayerState.Machine currentState, TStateMachine machine) {
         currentState.method = machine.method;
         currentState.positionState = machine.positionState;
         currentState.isDucking = machine.isDucking;
@@ -698,7 +698,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// Restarts the routine named in a restored state by calling the matching controller method.
     /// Damage and block-confirm routines are left unchanged, and unknown names are only logged.
     /// </summary>
-    private void DDD(PlayerState.Machine currentState, TStateMachine machine, TPlayerController controller) {
+    private void RestoreMachine(PlayerState.Machine currentState, TStateMachine machine, TPlayerController controller) {
         if (currentState.method == "WhenInAir") {
             machine.ChangeState(controller.WhenInAir(), "WhenInAir");
             return;
@@ -796,10 +796,10 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     }
 
     public void ResetPlayersPosition() {
-        p1.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, -323);
-        p2.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, -323);
-        p1.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, -323);
-        p2.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, -323);
+        p1.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, TScene.Floor);
+        p2.CurrentState.LastPosition = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, TScene.Floor);
+        p1.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerOneStartPosX, TScene.Floor);
+        p2.CurrentState.Position = new UnityEngine.Vector2(TVersusLoader.PlayerTwoStartPosX, TScene.Floor);
     }
 
     public void RoundAnnounceEnd() {
@@ -898,21 +898,18 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                         yield return new WaitForEndOfFrame();
                     }
                 } else if (isP2Winner) {
-                    // The local names are swapped in this branch: p2Anim holds p1's loser
-                    // animation and p1Anim holds p2's winner animation. The loops below pair them
-                    // up accordingly.
-                    p2Anim = p1.TimeOverLoser();
-                    p1Anim = p2.TimeOverWinner();
+                    p1Anim = p1.TimeOverLoser();
+                    p2Anim = p2.TimeOverWinner();
 
                     yield return new WaitForSeconds(0.01f);
 
-                    while (p1.CurrentAnimationId != p2Anim) {
-                        p1.TimeOverLoser(p2Anim);
+                    while (p1.CurrentAnimationId != p1Anim) {
+                        p1.TimeOverLoser(p1Anim);
                         yield return new WaitForEndOfFrame();
                     }
 
-                    while (p2.CurrentAnimationId != p1Anim) {
-                        p2.TimeOverWinner(p1Anim);
+                    while (p2.CurrentAnimationId != p2Anim) {
+                        p2.TimeOverWinner(p2Anim);
                         yield return new WaitForEndOfFrame();
                     }
                 } else {
@@ -1122,8 +1119,8 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
             }
         }
 
-        foreach (TSpark i in TSparks.Instance.LivingSparks) {
-            i.CurrentState.PauseCounter = -1;
+        foreach (TSpark spark in TSparks.Instance.LivingSparks) {
+            spark.CurrentState.PauseCounter = -1;
         }
 
         if (p1Victory >= 2 && p1Victory > p2Victory || p2Victory >= 2 && p2Victory > p1Victory) {
@@ -2060,63 +2057,64 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         }
     }
     /// <summary>
-    /// Swap helper for rebinding. Any other action, identified by index v, that already uses newKey
-    /// receives oldKey. The indexes are the rebinding code's: 4 for lightPunch and 7 for heavyKick.
+    /// Swap helper for rebinding. Any action other than the one at bindingIndex that already uses
+    /// newKey receives oldKey. The indexes are the rebinding code's: 4 for lightPunch and 7 for
+    /// heavyKick.
     /// </summary>
-    void ChangeOtherKey(KeybindManager.Controller controller, int v, UnityEngine.InputSystem.LowLevel.GamepadButton? oldKey, UnityEngine.InputSystem.LowLevel.GamepadButton newKey) {
-        if (controller.Up == newKey && v != 0) {
+    void ChangeOtherKey(KeybindManager.Controller controller, int bindingIndex, UnityEngine.InputSystem.LowLevel.GamepadButton? oldKey, UnityEngine.InputSystem.LowLevel.GamepadButton newKey) {
+        if (controller.Up == newKey && bindingIndex != 0) {
             controller.Up = oldKey;
         }
 
-        if (controller.Down == newKey && v != 1) {
+        if (controller.Down == newKey && bindingIndex != 1) {
             controller.Down = oldKey;
         }
 
-        if (controller.Left == newKey && v != 2) {
+        if (controller.Left == newKey && bindingIndex != 2) {
             controller.Left = oldKey;
         }
 
-        if (controller.Right == newKey && v != 3) {
+        if (controller.Right == newKey && bindingIndex != 3) {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 7) {
+        if (controller.heavyKick == newKey && bindingIndex != 7) {
             controller.heavyKick = oldKey;
         }
 
-        if (controller.heavyPunch == newKey && v != 5) {
+        if (controller.heavyPunch == newKey && bindingIndex != 5) {
             controller.heavyPunch = oldKey;
         }
 
-        if (controller.lightKick == newKey && v != 6) {
+        if (controller.lightKick == newKey && bindingIndex != 6) {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 4) {
+        if (controller.lightPunch == newKey && bindingIndex != 4) {
             controller.lightPunch = oldKey;
         }
 
-        if (controller.Select == newKey && v != 8) {
+        if (controller.Select == newKey && bindingIndex != 8) {
             controller.Select = oldKey;
         }
 
-        if (controller.Start == newKey && v != 9) {
+        if (controller.Start == newKey && bindingIndex != 9) {
             controller.Start = oldKey;
         }
 
-        if (controller.Shortcut1 == newKey && v != 10) {
+        if (controller.Shortcut1 == newKey && bindingIndex != 10) {
             controller.Shortcut1 = oldKey;
         }
 
-        if (controller.Shortcut2 == newKey && v != 11) {
+        if (controller.Shortcut2 == newKey && bindingIndex != 11) {
             controller.Shortcut2 = oldKey;
         }
 
-        if (controller.Shortcut3 == newKey && v != 12) {
+        if (controller.Shortcut3 == newKey && bindingIndex != 12) {
             controller.Shortcut3 = oldKey;
         }
 
-        if (controller.Shortcut4 == newKey && v != 13) {
+        if (controller.Shortcut4 == newKey && bindingIndex != 13) {
             controller.Shortcut4 = oldKey;
         }
     }
@@ -2124,61 +2122,61 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// <summary>
     /// Keyboard version of the same swap, with the same index order.
     /// </summary>
-    void ChangeOtherKey(KeybindManager.Keyboard controller, int v, UnityEngine.InputSystem.Key oldKey, UnityEngine.InputSystem.Key newKey) {
-        if (controller.Up == newKey && v != 0) {
+    void ChangeOtherKey(KeybindManager.Keyboard controller, int bindingIndex, UnityEngine.InputSystem.Key oldKey, UnityEngine.InputSystem.Key newKey) {
+        if (controller.Up == newKey && bindingIndex != 0) {
             controller.Up = oldKey;
         }
 
-        if (controller.Down == newKey && v != 1) {
+        if (controller.Down == newKey && bindingIndex != 1) {
             controller.Down = oldKey;
         }
 
-        if (controller.Left == newKey && v != 2) {
+        if (controller.Left == newKey && bindingIndex != 2) {
             controller.Left = oldKey;
         }
 
-        if (controller.Right == newKey && v != 3) {
+        if (controller.Right == newKey && bindingIndex != 3) {
             controller.Right = oldKey;
         }
 
-        if (controller.heavyKick == newKey && v != 7) {
+        if (controller.heavyKick == newKey && bindingIndex != 7) {
             controller.heavyKick = oldKey;
         }
 
-        if (controller.heavyPunch == newKey && v != 5) {
+        if (controller.heavyPunch == newKey && bindingIndex != 5) {
             controller.heavyPunch = oldKey;
         }
 
-        if (controller.lightKick == newKey && v != 6) {
+        if (controller.lightKick == newKey && bindingIndex != 6) {
             controller.lightKick = oldKey;
         }
 
-        if (controller.lightPunch == newKey && v != 4) {
+        if (controller.lightPunch == newKey && bindingIndex != 4) {
             controller.lightPunch = oldKey;
         }
 
-        if (controller.Select == newKey && v != 8) {
+        if (controller.Select == newKey && bindingIndex != 8) {
             controller.Select = oldKey;
         }
 
-        if (controller.Start == newKey && v != 9) {
+        if (controller.Start == newKey && bindingIndex != 9) {
             controller.Start = oldKey;
         }
 
-        if (controller.Shortcut1 == newKey && v != 10) {
+        if (controller.Shortcut1 == newKey && bindingIndex != 10) {
             controller.Shortcut1 = oldKey;
         }
 
-        if (controller.Shortcut2 == newKey && v != 11) {
+        if (controller.Shortcut2 == newKey && bindingIndex != 11) {
             controller.Shortcut2 = oldKey;
         }
 
-        if (controller.Shortcut3 == newKey && v != 12) {
+        if (controller.Shortcut3 == newKey && bindingIndex != 12) {
             controller.Shortcut3 = oldKey;
         }
     
 
-        if (controller.Shortcut4 == newKey && v != 13) {
+        if (controller.Shortcut4 == newKey && bindingIndex != 13) {
             controller.Shortcut4 = oldKey;
         }
     }
@@ -2217,21 +2215,21 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
         // Integer split of the remaining time. For example, 57.8 seconds gives tens 5 and units 7,
         // so the display truncates rather than rounds. clockFont needs at least ten entries, and
         // roundTime must stay at or below 99.999 or the tens index runs past 9.
-        int rtPart1 = (int) (roundTime / 10);
-        int rtPart2 = (int) (roundTime - (rtPart1 * 10));
+        int tens = (int) (roundTime / 10);
+        int units = (int) (roundTime - (tens * 10));
 
-        combatClockLeft.sprite = clockFont[rtPart1];
+        combatClockLeft.sprite = clockFont[tens];
         combatClockLeft.SetNativeSize();
 
-        combatClockRight.sprite = clockFont[rtPart2];
+        combatClockRight.sprite = clockFont[units];
         combatClockRight.SetNativeSize();
     }
 
-    public void BreakElement(Image p1ElementalExaust, ref bool elementalUsed) {
+    public void BreakElement(Image elementalExaust, ref bool elementalUsed) {
         if (!elementalUsed) {
             elementalUsed = true;
-            p1ElementalExaust.gameObject.SetActive(true);
-            p1ElementalExaust.GetComponent<HUDElementAnim>().Play(true);
+            elementalExaust.gameObject.SetActive(true);
+            elementalExaust.GetComponent<HUDElementAnim>().Play(true);
         }
     }
 
@@ -2256,22 +2254,22 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                 comboDisplayTime = 1;
                 comboHits = (int) hits;
                 comboBlinkControll = true;
-                // The names are swapped relative to meaning: comboRightHit holds the tens digit
-                // and goes into comboLeft. For example, 23 hits gives a tens digit of 2 and a
-                // units digit of 3, and the tens image is hidden below 10. hitFont must cover 0–9,
-                // and counts of 100 or more would index past the tens digits.
-                int comboRightHit = comboHits / 10;
-                int comboLeftHit = comboHits - (comboRightHit * 10);
+                // The tens digit goes into comboLeft and the units into comboRight. For example,
+                // 23 hits gives a tens digit of 2 and a units digit of 3, and the tens image is
+                // hidden below 10. hitFont must cover 0–9, and counts of 100 or more would index
+                // past the tens digits.
+                int tens = comboHits / 10;
+                int units = comboHits - (tens * 10);
 
-                if (comboRightHit > 0) {
+                if (tens > 0) {
                     comboLeft.gameObject.SetActive(true);
-                    comboLeft.sprite = hitFont[comboRightHit];
+                    comboLeft.sprite = hitFont[tens];
                     comboLeft.SetNativeSize();
                 } else {
                     comboLeft.gameObject.SetActive(false);
                 }
 
-                comboRight.sprite = hitFont[comboLeftHit];
+                comboRight.sprite = hitFont[units];
                 comboRight.SetNativeSize();
 
                 comboLeft.rectTransform.localScale = new Vector3(comboScaleSize, comboScaleSize, 1);
@@ -2345,21 +2343,21 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
     /// the two red sprites every 11 game frames, and at exactly 0 it plays the break animation once
     /// until the guard is full again. Only a full guard (ratio 1) turns the normal icon back on.
     /// </summary>
-    private void UpdateShield(Image shield, Image shieldBreak, ref bool shieldBreaked, float power) {
-        if (power == 1) {
+    private void UpdateShield(Image shield, Image shieldBreak, ref bool shieldBreaked, float guard) {
+        if (guard == 1) {
             shieldBreaked = false;
             shieldBreak.gameObject.SetActive(false);
             shield.gameObject.SetActive(true);
             shield.sprite = shields[0];
-        } else if (power >= 0.75) {
+        } else if (guard >= 0.75) {
             shield.sprite = shields[0];
-        } else if (power >= 0.5) {
+        } else if (guard >= 0.5) {
             shield.sprite = shields[1];
-        } else if (power >= 0.25) {
+        } else if (guard >= 0.25) {
             shield.sprite = shields[2];
-        } else if (power >= 0.05) {
+        } else if (guard >= 0.05) {
             shield.sprite = shields[3];
-        } else if (power > 0) {
+        } else if (guard > 0) {
             // redShieldIndex and redShieldFrames are shared by both players, so two red guards
             // blink in step and each advances the counter.
             shield.sprite = shields[redShield[redShieldIndex]];
@@ -2376,7 +2374,7 @@ public class BraveryHUD : TSingleton<BraveryHUD> {
                     }
                 }
             }
-        } else if (power == 0 && !shieldBreaked) {
+        } else if (guard == 0 && !shieldBreaked) {
             shieldBreaked = true;
             shield.gameObject.SetActive(false);
             shieldBreak.gameObject.SetActive(true);
