@@ -1,592 +1,176 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Random = UnityEngine.Random;
 
 /// <summary>
-/// One step of a scripted sequence: Execute queues input, CheckDoNextAction says when to advance,
-/// CheckConditionEnd says when the step is over.
+/// Starts by backing off for 120 frames, then picks rules each time the key queue empties.
 /// </summary>
-public abstract class TBaseAction
+public abstract class TRuleBasedAI : TBaseAI
 {
-    public virtual bool CheckDoNextAction(TRuleBasedAI bot)
+    private TBaseRule selectedRule = null;
+
+    private TBaseAction action = null;
+
+    protected TRuleBasedAI(string name, TPlayer player) : base(name, player)
     {
-        return true;
+        this.SetBehaviour(() => GiveSpace(300, 120));
     }
 
-    public virtual bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        return false;
-    }
+    protected abstract IEnumerable<TBaseRule> EnumerateRules();
 
-    public virtual void Execute(TRuleBasedAI bot)
+    public void FindBestRule()
     {
-    }
+        var validRules = new List<TBaseRule>();
 
-    public static TBaseAction ParseAction(string rawAction)
-    {
-        // Expected format is a three-letter code, one separator character, then parameters, e.g.
-        // "jmp:2;30". Strings shorter than four characters throw; unknown codes give null, which
-        // ParseActions stores unchanged.
-        var type = rawAction.Substring(0, 3);
-        var param = rawAction.Substring(4);
-        switch (type)
+        // Seleciona regras que podem ser cumpridas
+        this.selectedRule = null;
+        foreach (var rule in EnumerateRules())
         {
-            case "atk":
-                return new TAttackAction(param);
-            case "mov":
-                return new TMoveAction(param);
-            case "dsh":
-                return new TDashAction(param);
-            case "jmp":
-                return new TJumpAction(param);
-            case "wat":
-                return new TWaitAction(param);
-            default:
-                return null;
-        }
-    }
-}
-
-public class TAttackAction : TBaseAction
-{
-    private readonly TAttackType attackType;
-
-    public TAttackAction(string parameters)
-    {
-        attackType = Enum<TAttackType>.Parse(parameters);
-    }
-
-    public override bool CheckDoNextAction(TRuleBasedAI bot)
-    {
-        if (bot.Player.CurrentState.AttackState == null)
-            return false;
-        // Advances only once the hit has connected with this same attack type, so a whiffed attack
-        // never chains.
-        if (bot.Player.CurrentState.AttackState.HitConfirmed && bot.Player.CurrentState.AttackState.CurrentAttack.AttackType == attackType)
-            return true;
-        return false;
-    }
-
-    public override bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        // At least 4 frames must pass first so the queued attack has time to start before
-        // IsAttacking is trusted.
-        if (bot.TimeOnCurrentBehaviour < 4)
-            return false;
-        if (bot.Player.IsAttacking)
-            return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        bot.EnqueueAttack(attackType);
-    }
-}
-
-public class TDashAction : TBaseAction
-{
-    private readonly int dashType;
-
-    public TDashAction(string parameters)
-    {
-        dashType = int.Parse(parameters);
-    }
-
-    public override bool CheckDoNextAction(TRuleBasedAI bot)
-    {
-        if (bot.Player.IsDashing)
-            return true;
-        return false;
-    }
-
-    public override bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        if (bot.Player.IsDashing)
-            return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        // 1/-1 dash forward/backward, 2/-2 the same with the flag set; other values queue nothing.
-        switch (dashType)
-        {
-            case 1:
-                bot.EnqueueDash(bot.Forward, false);
-                break;
-            case 2:
-                bot.EnqueueDash(bot.Forward, true);
-                break;
-            case -1:
-                bot.EnqueueDash(bot.Backward, false);
-                break;
-            case -2:
-                bot.EnqueueDash(bot.Backward, true);
-                break;
-        }
-    }
-}
-
-public class TJumpAction : TBaseAction
-{
-    private readonly int jumpType;
-    private readonly int jumpDuration;
-
-    public TJumpAction(string parameters)
-    {
-        // Needs "type;duration"; a missing second part throws here.
-        var jumpParams = parameters.Split(';');
-        jumpType = int.Parse(jumpParams[0]);
-        jumpDuration = int.Parse(jumpParams[1]);
-
-    }
-
-    public override bool CheckDoNextAction(TRuleBasedAI bot)
-    {
-        if (bot.Player.IsOnTheAir() && bot.TimeOnCurrentBehaviour >= jumpDuration)
-            return true;
-        return false;
-    }
-
-    public override bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        if (bot.Player.IsOnTheAir())
-            return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        // Sign picks direction, magnitude 1, 2, 3 picks Weak, Strong, Inpulse; other values queue
-        // nothing.
-        switch (jumpType)
-        {
-            case 1:
-                bot.EnqueueJump(bot.Forward, TJumpType.Weak);
-                break;
-            case 2:
-                bot.EnqueueJump(bot.Forward, TJumpType.Strong);
-                break;
-            case 3:
-                bot.EnqueueJump(bot.Forward, TJumpType.Inpulse);
-                break;
-            case -1:
-                bot.EnqueueJump(bot.Backward, TJumpType.Weak);
-                break;
-            case -2:
-                bot.EnqueueJump(bot.Backward, TJumpType.Strong);
-                break;
-            case -3:
-                bot.EnqueueJump(bot.Backward, TJumpType.Inpulse);
-                break;
-        }
-    }
-}
-
-public class TMoveAction : TBaseAction
-{
-    private readonly int moveFrames;
-
-    public TMoveAction(string parameters)
-    {
-        moveFrames = int.Parse(parameters);
-    }
-
-    public override bool CheckDoNextAction(TRuleBasedAI bot)
-    {
-        if (bot.TimeOnCurrentBehaviour >= moveFrames)
-            return true;
-        return false;
-    }
-
-    public override bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        if (bot.Player.IsMovingForward || bot.Player.IsMovingBackwards)
-            return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        // Positive frames move forward, negative move backward for the absolute count; zero moves
-        // backward for 0 frames.
-        if (moveFrames > 0)
-            bot.EnqueueInput(bot.Forward, moveFrames);
-        else
-            bot.EnqueueInput(bot.Backward, Mathf.Abs(moveFrames));
-    }
-}
-
-public class TWaitAction : TBaseAction
-{
-    private readonly int duration = 5;
-
-    public TWaitAction(string parameters)
-    {
-        duration = int.Parse(parameters);
-    }
-
-    public override bool CheckDoNextAction(TRuleBasedAI bot)
-    {
-        // Exact equality: the step advances only on the frame the counter equals duration, and is
-        // missed if that frame is skipped.
-        if (bot.TimeOnCurrentBehaviour == duration)
-            return true;
-        return false;
-    }
-
-    public override bool CheckConditionEnd(TRuleBasedAI bot)
-    {
-        if (bot.TimeOnCurrentBehaviour <= duration)
-            return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        bot.EnqueueNone(duration);
-    }
-}
-
-
-[Serializable]
-public abstract class TBaseRule
-{
-    public string Name { get; set; }
-    public int Priority { get; set; }
-    public float AcceptanceProbability { get; set; }
-
-    /// <summary>
-    /// AcceptanceProbability defaults to 1, so rules apply every time unless the file sets it
-    /// lower.
-    /// </summary>
-    protected TBaseRule()
-    {
-        Name = null;
-        Priority = 0;
-        AcceptanceProbability = 1.0f;
-    }
-
-    public virtual bool IsTrue(TRuleBasedAI bot)
-    {
-        return false;
-    }
-
-    public virtual void Execute(TRuleBasedAI bot)
-    {
-        bot.EnqueueNone(1);
-    }
-
-    public override string ToString()
-    {
-        if (Name == null) return string.Format("({0}): {1}", Priority, GetType());
-        return string.Format("({0}): {1}", Priority, Name);
-    }
-}
-
-[Serializable]
-public class TActionSequenceRule : TBaseRule
-{
-    [Newtonsoft.Json.JsonProperty("Actions")]
-    public string[] RawActions { get; set; }
-    [Newtonsoft.Json.JsonIgnore]
-    public TBaseAction[] Actions { get; set; }
-
-    public int DistanceX { get; set; }
-    public int DistanceY { get; set; }
-    public int PowerAmount { get; set; }
-
-    public void ParseActions()
-    {
-        // Must be called after deserialisation; Actions is JSON-ignored and stays null until then.
-        Actions = new TBaseAction[RawActions.Length];
-        for (var i = 0; i < RawActions.Length; i++)
-        {
-            Actions[i] = TBaseAction.ParseAction(RawActions[i]);
-        }
-    }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        if (!bot.Player.IsIdle) return false;
-        if (bot.Player.CurrentState.Power < PowerAmount) return false;
-        if (!bot.IsWithinRange(DistanceX, DistanceY)) return false;
-        if (bot.Opponent.IsKnockedOut) return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        bot.SetBehaviour(() => { bot.DoActionSequence(Actions); });
-    }
-}
-
-[Serializable]
-public class TAttackRule : TBaseRule
-{
-    public TAttackType Attack { get; set; }
-    public int DistanceX { get; set; }
-    public int DistanceY { get; set; }
-
-    public bool DashFirst { get; set; }
-    public bool CancellationOnly { get; set; }
-
-    public int WaitBeforeAttacking { get; set; }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        if (bot.Player.Parameters.AttackParameters.ContainsKey(Attack) == false)
-            return false;
-
-        if (DashFirst && !bot.Player.IsIdle)
-            return false;
-
-        if (!bot.IsWithinRange(DistanceX, DistanceY) || !bot.CanAttack(Attack))
-            return false;
-
-        // Attack type values above 209 are treated as specials here and are not used on a
-        // knocked-out opponent.
-        if ((int)Attack > 209 && bot.Opponent.IsKnockedOut) // special attacks conditions
-            return false;
-
-        // Cancellation-only rules fire just while the bot's own attack has already hit, to chain
-        // into this one.
-        if (CancellationOnly && (!bot.Player.IsAttacking || !bot.Player.CurrentState.AttackState.HitConfirmed))
-            return false;
-        
-        var attack = bot.Player.AttackParameters(Attack);
-        if (!bot.Player.HasEnoughPower(attack.Power, bot.Player.CurrentCancelationCost)) return false;
-        if (attack.RequiresWall && !bot.Player.IsOnTheWall()) return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        if (DashFirst)
-        {
-            bot.EnqueueDash(bot.Forward, false);
-        }
-
-        // The trailing one-frame pause separates this attack from whatever is queued next.
-        bot.EnqueueNone(WaitBeforeAttacking);
-        bot.EnqueueAttack(Attack);
-        bot.EnqueueNone(1);
-    }
-
-    public override string ToString()
-    {
-        if(Name == null)
-        {
-            string adjust = DashFirst ? "(Dashing)" : "";
-            return string.Format("({0}): {1} {2}", Priority, Attack, adjust);
-        }
-        return string.Format("({0}): {1}", Priority, Name);
-    }
-}
-
-[Serializable]
-public class TAttackSequenceRule : TBaseRule
-{
-    public TAttackType[] Attacks { get; set; }
-    public TPositionState State { get; set; }
-    public int DistanceX { get; set; }
-    public int DistanceY { get; set; }
-    public int PowerAmount { get; set; }
-
-    public TAttackSequenceRule()
-    {
-        State = TPositionState.Ground;
-    }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        if (bot.Player.PositionState != State) return false;
-        if (bot.Player.IsAttacking || bot.Player.IsTakingDamage) return false;
-        if (bot.Player.CurrentState.Power < PowerAmount) return false;
-        if (!bot.IsWithinRange(DistanceX, DistanceY)) return false;
-        if (bot.Opponent.IsKnockedOut) return false;
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        bot.SetBehaviour(() => { bot.AttackSequence(Attacks, bot.FindBestRule); });
-    }
-}
-
-[Serializable]
-public class TDefenseRule : TBaseRule
-{
-    public float Distance { get; set; }
-    public bool PreferDashing { get; set; }
-    public bool DefendsProjectiles { get; set; }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        if (!DefendsProjectiles)
-        {
-            // Only horizontal distance is checked against Distance here.
-            if (bot.Opponent.IsAttacking && bot.DistanceToOpponent.x < Distance)
-                return true;
-        }
-        else
-        {
-            foreach (var spark in TSingleton<TSparks>.Instance.LivingSparks)
+            // Each true rule passes a random roll against its AcceptanceProbability, so a rule
+            // with probability 0.3 is considered about 30% of the time it holds.
+            if (rule.IsTrue(this) && ((UnityEngine.Random.Range(0f, 1f) <= rule.AcceptanceProbability)))
             {
-                if (spark.Owner != bot.Opponent) continue;
-                // A spark counts only while it has an attack box and is horizontally closer than
-                // Distance.
-                if (spark.CurrentColliders.Any(x => x.IsAttackBox()) && Mathf.Abs(bot.Player.CurrentState.Position.x - spark.CurrentState.Position.x) < Distance)
+                // The kept set always holds only rules of the highest priority seen so far.
+                if (!validRules.Any() || rule.Priority == validRules[0].Priority)
                 {
-                    return true;
+                    validRules.Add(rule);
+                }
+                else if (rule.Priority > validRules[0].Priority)
+                {
+                    validRules.Clear();
+                    validRules.Add(rule);
+                }
+            }
+        }
+
+        // If no rule survives, nothing is queued and the behaviour runs again next frame.
+        if (validRules.Count > 0)
+        {
+            //Executa regra de maior prioridade de modo aleatorio
+            var randomChoice = UnityEngine.Random.Range(0, validRules.Count);
+
+            selectedRule = validRules[randomChoice];
+            selectedRule.Execute(this);
+        }
+    }
+
+    public void GiveSpace(int safeDistance, int duration)
+    {
+        // Beyond the safe distance it idles; beyond 1.3 times that (390 units for 300) it
+        // sometimes feints: about 4% back-forward, 4% forward-back, 6% crouch.
+        if (this.DistanceToOpponent.x > safeDistance)
+        {
+            if (this.DistanceToOpponent.x > 1.3f * safeDistance)
+            {
+                var rng = UnityEngine.Random.value;
+
+
+                if (rng < 0.04f)
+                {
+                    // UnityEngine.Random.Range with ints excludes the upper bound, so 9 +
+                    // Range(-2, 2) yields 7 to 10 frames.
+                    EnqueueInput(this.Backward, 9 + UnityEngine.Random.Range(-2, 2));
+                    EnqueueInput(this.Forward, 15 + UnityEngine.Random.Range(-4, 2));
+
+                    if (rng < 0.02f)
+                    {
+                        EnqueueInput(this.Backward, 11 + UnityEngine.Random.Range(-6, 6));
+                    }
+
+                    EnqueueNone(4);
+                }
+                else if (rng > 0.04f && rng < 0.08f)
+                {
+                    EnqueueInput(this.Forward, 9 + UnityEngine.Random.Range(-2, 2));
+                    EnqueueInput(this.Backward, 15 + UnityEngine.Random.Range(-4, 2));
+
+                    if (rng < 0.06f)
+                    {
+                        EnqueueInput(this.Forward, 11 + UnityEngine.Random.Range(-8, 8));
+                    }
+
+                    EnqueueNone(4);
+                }
+                else if (rng > 0.08f && rng < 0.14f)
+                {
+                    EnqueueInput(TInputKeys.Down, 36 + UnityEngine.Random.Range(-12, 6));
                 }
             }
 
+            EnqueueNone(4);
         }
-
-        return false;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        // Backdash only with more than 120 units behind, so the bot is not dashed into the wall.
-        if (PreferDashing && bot.DistanceToBackWall > 120)
+        else if (this.Player.IsOnTheWall_NoDeadzone(0))
         {
-            bot.EnqueueDash(bot.Backward, true);
-        }
-        
-        var attackState = bot.Opponent.CurrentState.AttackState;
-        // Low or downward attacks are blocked crouching (Down plus Backward); anything else
-        // standing.
-        if ( attackState?.CurrentAttack.PositionState == TPositionState.Ducking || attackState?.CurrentAttack.AttackType == TAttackType.StrongDownwardAttack )
-        {
-            bot.EnqueueInput(TInputKeys.Down | bot.Backward, 1);
+            if (!this.Opponent.IsOnTheAir(0))
+            {
+                EnqueueInput(TInputKeys.Down, 1);
+                EnqueueInput(TInputKeys.Up, 10);
+                EnqueueInput(this.Backward, 1);
+                EnqueueInput(this.Forward, 5);
+            }
+            else
+            {
+                EnqueueDash(this.Forward, true);
+                EnqueueInput(this.Forward, 40);
+            }
         }
         else
         {
-            bot.EnqueueInput(bot.Backward, 1);
+            if (this.Opponent.IsDashing || this.Opponent.IsRunning)
+            {
+                EnqueueDash(this.Backward, true);
+                EnqueueNone(5);
+            }
+            else
+            {
+                EnqueueInput(this.Backward);
+            }
         }
-        
-    }
-}
 
-[Serializable]
-public class TEngageRule : TBaseRule
-{
-    public enum TEngageMode
-    {
-        Invalid,
-        Run,
-        Jump,
-        JumpAndRun
-    }
-
-    public TEngageMode Mode { get; set; }
-    public int DistanceX { get; set; }
-    public int DistanceY { get; set; }
-
-    public TEngageRule()
-    {
-        Mode = TEngageMode.Invalid;
-        DistanceX = 0;
-        DistanceY = 0;
-    }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        // Both limits are strict, so zero distances (the defaults) never make this rule true.
-        if (bot.DistanceToOpponent.x < DistanceX && bot.DistanceToOpponent.y < DistanceY)
-            return true;
-        return false;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        switch (Mode)
+        // After duration frames in this behaviour it switches to rule selection.
+        if (this.TimeOnCurrentBehaviour > duration)
         {
-            case TEngageMode.Run:
-                bot.EnqueueDash(bot.Forward, true);
-                bot.EnqueueInput(bot.Forward, 12);
-                break;
-            case TEngageMode.Jump:
-                bot.EnqueueJump(bot.Forward, TJumpType.Strong);
-                break;
-            case TEngageMode.JumpAndRun:
-                bot.EnqueueDash(bot.Forward, false);
-                bot.EnqueueJump(bot.Forward, TJumpType.Strong);
-                break;
+            this.SetBehaviour(this.FindBestRule);
         }
     }
 
-    public override string ToString()
+    /// <summary>
+    /// Steps through the actions, starting the next one only when the current one reports it may
+    /// follow; iterator is reset by SetBehaviour.
+    /// </summary>
+    public void DoActionSequence(TBaseAction[] actions)
     {
-        if(Name == null)
-            return string.Format("({0}): Engage {1}", Priority, Mode);
-        return string.Format("({0}): {1}", Priority, Name);
+        if (iterator == 0)
+        {
+            this.action = actions[iterator];
+            iterator += 1;
+            this.action.Execute(this);
+            UnityEngine.Debug.Log("Do action1?" + this.action);
+        }
+
+        if (iterator < actions.Length && this.action.CheckDoNextAction(this))
+        {
+            this.action = actions[iterator];
+            iterator += 1;
+            this.action.Execute(this);
+            UnityEngine.Debug.Log("Do action2?" + this.action);
+        }
+        else
+        {
+            UnityEngine.Debug.Log("Do action3?" + this.action);
+            //Ação não pode ser feita, reseta para fazer ataque em sequencia anterior
+            if (this.action.CheckConditionEnd(this))
+            {
+                iterator = 0;
+                this.SetBehaviour(this.FindBestRule);
+            }
+            else
+            {
+                EnqueueNone(1);
+            }
+        }
     }
-}
-
-[Serializable]
-public class TGiveSpaceRule : TBaseRule
-{
-    public TPositionState OpponentState { get; set; }
-    public int SafeDistance { get; set; }
-    public int Duration { get; set; }
-
-    public TGiveSpaceRule()
-    {
-        SafeDistance = 300;
-        // 20 * 24 = 480 frames by default.
-        Duration = 20 * 24;
-    }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        return bot.Opponent.PositionState == OpponentState && (bot.Player.IsStanding || bot.Player.IsWalking);
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        bot.SetBehaviour(() => { bot.GiveSpace(SafeDistance, Duration); });
-    }
-
-    public override string ToString()
-    {
-        if(Name == null)
-            return string.Format("({0}): Giving space...", Priority);
-        return string.Format("({0}): {1}", Priority, Name);
-    }
-}
-
-[Serializable]
-public class TMovementRule : TBaseRule
-{
-    public TInputKeys Move { get; set; }
-
-    public override bool IsTrue(TRuleBasedAI bot)
-    {
-        // Always true, so this rule acts as a fallback and its priority decides when it applies.
-        return true;
-    }
-
-    public override void Execute(TRuleBasedAI bot)
-    {
-        TInputKeys direction;
-        if (Move == TInputKeys.Forward) direction = bot.Forward;
-        else if (Move == TInputKeys.Backward) direction = bot.Backward;
-        else if (Move == TInputKeys.TowardsTheOpponent) direction = bot.TowardsOpponent;
-        else if (Move == TInputKeys.OppositeToOpponent) direction = bot.OppositeToOpponent;
-        else direction = Move;
-
-        bot.EnqueueInput(direction, 25);
-    }
-
-    public override string ToString()
-    {
-        if(Name == null)
-            return string.Format("({0}): Moving {1}", Priority, Move);
-        return string.Format("({0}): {1}", Priority, Name);
-    }
+    
 }
