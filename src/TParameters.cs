@@ -67,9 +67,9 @@ public class TSoundParameters : TAsset
   {
     this.Assert(!(FollowEmitter && FollowScreen), "O spark não pode seguir o player e a câmera ao mesmo tempo");
 
-    // Multiplying by 1 leaves Offset unchanged; it is the place where a unit scale would go, as
+    // TUnits.Pixels is 1, so Offset is unchanged; it is the place where a unit scale would go, as
     // with the other load-time adjustments.
-    Offset *= 1;
+    Offset *= TUnits.Pixels;
     // IsVoice is recomputed from the clip name, so any IsVoice value in the JSON is overwritten: a
     // clip named "SFX_Hit" is not a voice, "Win01" is; a cue without a clip is not.
     IsVoice = SoundClip != null && !SoundClip.StartsWith("SFX");
@@ -194,7 +194,7 @@ public class TSparkParameters : TAsset
     this.Assert(!(IsBehindEverything && IsOverlay), "O spark não pode estar atrás de tudo e ser um overlay ao mesmo tempo");
     this.Assert(!(FollowEmitter && FollowScreen), "O spark não pode seguir o player e a câmera ao mesmo tempo");
 
-    Offset *= 1;
+    Offset *= TUnits.Pixels;
 
     Impulse?.InitializeAsset("Initial Spark Impulse");
 
@@ -399,20 +399,20 @@ public class TGameParameters : TAsset
   /// </summary>
   public override void InitializeAsset(string assetName)
   {
-    JumpTolerance *= 1f;
+    JumpTolerance *= TUnits.Pixels;
     // The loaded value is shifted by -323, so a JSON value of 20 becomes -303.
-    WallDeadzone = -323 + (WallDeadzone * 1f);
+    WallDeadzone = TScene.Floor + (WallDeadzone * TUnits.Pixels);
 
     // Speeds are scaled by 60, so a JSON value of 2 becomes 120; running this twice would give
     // 7200.
-    MaxSpeedX *= 60f;
-    MaxSpeedY *= 60f;
+    MaxSpeedX *= TUnits.PixelsPerFrame;
+    MaxSpeedY *= TUnits.PixelsPerFrame;
 
 
 
-    DashWindow = DashWindow;
-    ImpulseWindow = ImpulseWindow;
-    RecoverWindow = RecoverWindow;
+    DashWindow *= TUnits.Frames;
+    ImpulseWindow *= TUnits.Frames;
+    RecoverWindow *= TUnits.Frames;
 
     // Only these five shakes are initialized here; null shakes are skipped.
     HitConfirmShake?.InitializeAsset(assetName);
