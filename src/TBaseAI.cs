@@ -302,13 +302,13 @@ public abstract class TBaseAI : TInputProvider
             this.Forward = TInputKeys.Left;
             this.Backward = TInputKeys.Right;
             // The back-wall distance assumes walls at x = -590 and x = 590.
-            this.DistanceToBackWall = 590f - this.Player.CurrentState.Position.x;
+            this.DistanceToBackWall = TScene.RightWall - this.Player.CurrentState.Position.x;
         }
         else
         {
             this.Forward = TInputKeys.Right;
             this.Backward = TInputKeys.Left;
-            this.DistanceToBackWall = this.Player.CurrentState.Position.x + 590f;
+            this.DistanceToBackWall = this.Player.CurrentState.Position.x - TScene.LeftWall;
         }
 
         if (Player.IsTowardsTheOpponent(true))
