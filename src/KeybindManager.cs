@@ -135,7 +135,7 @@ public class KeybindManager
     public static Key AnyKeyboardDown()
     {
         // Starting at 1 skips Key.None, which is 0.
-        for (int i = 1; i <= 105; i++)
+        for (int i = 1; i <= (int)Key.F12; i++)
         {
             // The full type name is needed because the nested Keyboard class hides the device
             // type.
