@@ -22,8 +22,7 @@ public class TSounds : TSingleton<TSounds>
     {
         LivingSounds = new List<TSound>();
 
-        var theContainer = new GameObject("Sounds");
-        container = theContainer.transform;
+        container = new GameObject("Sounds").transform;
     }
 
     private void Update()
@@ -62,21 +61,20 @@ public class TSounds : TSingleton<TSounds>
 
     public override void DebugDraw_OnGUI()
     {
-        foreach (var particle in LivingSounds)
+        foreach (var sound in LivingSounds)
         {
-            if (particle.destroyed)
+            if (sound.destroyed)
             {
                 continue;
             }
 
-            var positionOnScreen = Camera.main.WorldToScreenPoint(particle.Position);
+            var positionOnScreen = Camera.main.WorldToScreenPoint(sound.Position);
 
-            var pos  = positionOnScreen;
-            var rect = new Rect(pos.x - 90f, Screen.height - 160f, 180f, 256f);
+            var rect = new Rect(positionOnScreen.x - 90f, Screen.height - 160f, 180f, 256f);
 
             GUILayout.BeginArea(rect);
             GUILayout.BeginVertical(GUI.skin.box);
-            GUILayout.Label($"({particle.Position.x:000.0}, {particle.Position.y:000.0})",
+            GUILayout.Label($"({sound.Position.x:000.0}, {sound.Position.y:000.0})",
                 TGL.CenteredStyle);
             GUILayout.EndVertical();
             GUILayout.EndArea();
@@ -137,28 +135,28 @@ public class TSounds : TSingleton<TSounds>
         var origin = TEventUtils.FindOrigin(emitter, hit, p.Origin);
 
         // Holder
-        var newObj = TSoundPool.GetObject();
-        newObj.name       = "Sound: " + p.SoundClip;
+        var newSound = TSoundPool.GetObject();
+        newSound.name       = "Sound: " + p.SoundClip;
 
         // Componente
-        newObj.Parameters = p;
-        newObj.Emitter    = emitter;
+        newSound.Parameters = p;
+        newSound.Emitter    = emitter;
 
-        newObj.Position = origin;
+        newSound.Position = origin;
 
-        newObj.Source.SetSFXDefaults();
-        newObj.Source.Configure(p);
+        newSound.Source.SetSFXDefaults();
+        newSound.Source.Configure(p);
 
         // Hierarquia
-        newObj.transform.parent = container;
+        newSound.transform.parent = container;
 
         // Channel 0 or less never cuts. A positive channel stops and destroys every living sound
         // on the same channel before this one is added; they stay in LivingSounds, marked destroyed.
-        if (newObj.Parameters.Channel > 0)
+        if (newSound.Parameters.Channel > 0)
         {
             foreach (var sound in LivingSounds)
             {
-                if (sound.destroyed || sound.Parameters.Channel != newObj.Parameters.Channel)
+                if (sound.destroyed || sound.Parameters.Channel != newSound.Parameters.Channel)
                 {
                     continue;
                 }
@@ -169,6 +167,6 @@ public class TSounds : TSingleton<TSounds>
             }
         }
 
-        LivingSounds.Add(newObj);
+        LivingSounds.Add(newSound);
     }
 }
