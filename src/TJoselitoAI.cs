@@ -63,16 +63,16 @@ public class TJoselitoAI : TBaseAI
         {
             // Weighted pick: about 5% forward-weak, 20% strong, 30% down-weak, 45% weak, each held
             // for 5 frames.
-            float x = Random.value;
-            if (x > 0.95)
+            float attackPick = Random.value;
+            if (attackPick > 0.95)
             {
                 EnqueueInput(this.Forward | TInputKeys.Weak, 5);
             }
-            else if (x > 0.75)
+            else if (attackPick > 0.75)
             {
                 EnqueueInput(TInputKeys.Strong, 5);
             }
-            else if (x > 0.45)
+            else if (attackPick > 0.45)
             {
                 EnqueueInput(TInputKeys.Down | TInputKeys.Weak, 5);
             }
