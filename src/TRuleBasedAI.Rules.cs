@@ -346,9 +346,9 @@ public class TAttackRule : TBaseRule
         if (!bot.IsWithinRange(DistanceX, DistanceY) || !bot.CanAttack(Attack))
             return false;
 
-        // Attack type values above 209 are treated as specials here and are not used on a
+        // Attack types after SuperAttacks (209) are treated as specials here and are not used on a
         // knocked-out opponent.
-        if ((int)Attack > 209 && bot.Opponent.IsKnockedOut) // special attacks conditions
+        if (Attack > TAttackType.SuperAttacks && bot.Opponent.IsKnockedOut) // special attacks conditions
             return false;
 
         // Cancellation-only rules fire just while the bot's own attack has already hit, to chain
