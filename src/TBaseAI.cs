@@ -106,11 +106,11 @@ public abstract class TBaseAI : TInputProvider
     /// Does not queue keys: it sets the attack state directly through the attack buffer, and n is
     /// ignored.
     /// </summary>
-    public void EnqueueInput(TAttackParameters keys, int n = 1)
+    public void EnqueueInput(TAttackParameters attack, int n = 1)
     {
-        var newState = this.Player.Controller.AttackBuffer(keys);
+        var newState = this.Player.Controller.AttackBuffer(attack);
          
-        this.Player.CurrentState2.attackStateMachine.ChangeState(newState, "WhenAttacking", keys.AttackType, false);
+        this.Player.CurrentState2.attackStateMachine.ChangeState(newState, "WhenAttacking", attack.AttackType, false);
     }
 
     /// <summary>
