@@ -26,11 +26,11 @@ public enum TInputKeys
     FakeAttack = 0x4000,
     AnyAction = 0x40000000,
     Start = -2147483648,
-    Directions = 15,
-    WeakAndStrong = 48,
-    AlfaAndBeta = 192,
+    Directions = Up | Down | Left | Right,
+    WeakAndStrong = Weak | Strong,
+    AlfaAndBeta = Alfa | Beta,
     /// <summary>
-    /// 0x2000 | 0xF0: Weak, Strong, Alfa, Beta, CounterAttack; Taunt excluded.
+    /// Taunt excluded.
     /// </summary>
-    AllAttacks = 8432
+    AllAttacks = Weak | Strong | Alfa | Beta | CounterAttack
 }
