@@ -106,11 +106,11 @@ public abstract class TBaseAI : TInputProvider
     /// Does not queue keys: it sets the attack state directly through the attack buffer, and n is
     /// ignored.
     /// </summary>
-    public void EnqueueInput(TAttackParameters keys, int n = 1)
+    public void EnqueueInput(TAttackParameters attack, int n = 1)
     {
-        var newState = this.Player.Controller.AttackBuffer(keys);
+        var newState = this.Player.Controller.AttackBuffer(attack);
          
-        this.Player.CurrentState2.attackStateMachine.ChangeState(newState, "WhenAttacking", keys.AttackType, false);
+        this.Player.CurrentState2.attackStateMachine.ChangeState(newState, "WhenAttacking", attack.AttackType, false);
     }
 
     /// <summary>
@@ -302,13 +302,13 @@ public abstract class TBaseAI : TInputProvider
             this.Forward = TInputKeys.Left;
             this.Backward = TInputKeys.Right;
             // The back-wall distance assumes walls at x = -590 and x = 590.
-            this.DistanceToBackWall = 590f - this.Player.CurrentState.Position.x;
+            this.DistanceToBackWall = TScene.RightWall - this.Player.CurrentState.Position.x;
         }
         else
         {
             this.Forward = TInputKeys.Right;
             this.Backward = TInputKeys.Left;
-            this.DistanceToBackWall = this.Player.CurrentState.Position.x + 590f;
+            this.DistanceToBackWall = this.Player.CurrentState.Position.x - TScene.LeftWall;
         }
 
         if (Player.IsTowardsTheOpponent(true))
