@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// TAsset.FromJsonTxt with the _TConverter converters, whose names resolve through the
+/// TAsset.FromJsonTxt with the converters of TConverters.cs, whose names resolve through the
 /// definitions TAssets loads from the real Assets folder.
 /// </summary>
 [Collection("Engine")]
