@@ -19,7 +19,7 @@ public class TAsset
         {
             NullValueHandling = NullValueHandling.Ignore,
             DefaultValueHandling = DefaultValueHandling.Ignore,
-            Converters = { new TTranslator_Vector2() }
+            Converters = { new TConverter_Vector2() }
         };
         return JsonConvert.SerializeObject(loadable, Formatting.Indented, config);
     }

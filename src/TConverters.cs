@@ -58,14 +58,14 @@ public abstract class TBaseConverter_Array<T> : TBaseConverter<T[]>
         // here.
         if (s == null) return new T[0];
 
-        string[] ss = s.SplitAndTrim();
-        T[] tt = new T[ss.Length];
+        string[] tokens = s.SplitAndTrim();
+        T[] items = new T[tokens.Length];
 
-        for (int i = 0; i < ss.Length; i++)
+        for (int i = 0; i < tokens.Length; i++)
         {
-            tt[i] = CreateFromToken(ss[i]);
+            items[i] = CreateFromToken(tokens[i]);
         }
-        return tt;
+        return items;
     }
 }
 
@@ -167,7 +167,7 @@ public class TConverter_StringArray : TBaseConverter_Array<string>
     }
 }
 
-public class TTranslator_Vector2 : JsonConverter
+public class TConverter_Vector2 : JsonConverter
 {
     public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
     {
