@@ -5,15 +5,15 @@ internal sealed class HashUtils
     /// </summary>
     internal static uint ComputeStringHash(string s)
     {
-        uint num = 0;
+        uint hash = 0;
         if (s != null)
         {
-            num = 2166136261U;
+            hash = 2166136261U;
             for (int i = 0; i < s.Length; i++)
             {
-                num = ((uint)s[i] ^ num) * 16777619U;
+                hash = (s[i] ^ hash) * 16777619U;
             }
         }
-        return num;
+        return hash;
     }
 }
