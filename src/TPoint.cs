@@ -51,16 +51,16 @@ public struct TPoint : IComparable<TPoint>
 	{
 		// A zero vector has magnitude 0, so Normalized and Normalize divide by zero and give NaN
 		// components.
-		return (float)Math.Sqrt(SqrtMagnitude());
+		return (float)Math.Sqrt(SqrMagnitude());
 	}
 
 	/// <summary>
 	/// Get the squared magnitude value for this TPoint (around 0, 0). Faster than <see cref="TPoint.Magnitude"/>.
 	/// </summary>
 	/// <returns></returns>
-	public float SqrtMagnitude()
+	public float SqrMagnitude()
 	{
-		// Returns the squared length despite the name. For example, (3, 4) gives 25.
+		// Returns the squared length. For example, (3, 4) gives 25.
 		return this.X * this.X + this.Y * this.Y;
 	}
 
