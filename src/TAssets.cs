@@ -474,7 +474,7 @@ public class TAssets : TSingleton<TAssets>
     /// <summary>
     /// Carrega todos os jsons de uma pasta.
     /// </summary>
-    Dictionary<string, T> LoadJsonList2<T>(string folder) where T : TAsset
+    Dictionary<string, T> LoadJsonListByFileName<T>(string folder) where T : TAsset
     {
         Dictionary<string, T> txts = new Dictionary<string, T>();
 
@@ -603,7 +603,7 @@ public class TAssets : TSingleton<TAssets>
 
         matchParameters = LoadJson<TMatchParameters>("MatchParams");
 
-        characterParameters = LoadJsonList2<TCharacterParameters>("Chars");
+        characterParameters = LoadJsonListByFileName<TCharacterParameters>("Chars");
 
         characterRules = LoadCharacterRules();
 
@@ -677,13 +677,13 @@ public class TAssets : TSingleton<TAssets>
         if (TAssets.Instance.values.ContainsKey(key))
             return TAssets.Instance.values[key];
 
-        float num;
+        float number;
         // A numeric token is parsed with the invariant culture so "0.5" reads the same on every
         // system locale, then cached as its own key for later lookups.
-        if (float.TryParse(key, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out num))
+        if (float.TryParse(key, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out number))
         {
-            TAssets.Instance.values.Add(key, num);
-            return num;
+            TAssets.Instance.values.Add(key, number);
+            return number;
         }
         else
         {
@@ -722,14 +722,14 @@ public class TAssets : TSingleton<TAssets>
         }
         else
         {
-            int i;
+            int sparkId;
 
             // A name that parses as an integer becomes a single-spark definition with that id, and
             // it is cached.
-            if (int.TryParse(spark, out i))
+            if (int.TryParse(spark, out sparkId))
             {
                 TSparkParameters p = new TSparkParameters();
-                p.Sparks = new int[] { i };
+                p.Sparks = new int[] { sparkId };
                 TAssets.Instance.sparkParameters.Add(spark, p);
                 return p;
             }
@@ -1060,10 +1060,10 @@ public class TAssets : TSingleton<TAssets>
         //--->>> 3 PARTES
 
         string[] parts = tex.name.Split('_');
-        int num = 0;
+        int paletteNumber = 0;
         // Only the first two characters after the first underscore are read as the palette number,
         // so a shorter segment throws; a non-numeric one leaves 0.
-        int.TryParse(parts[1].Substring(0, 2), out num);
+        int.TryParse(parts[1].Substring(0, 2), out paletteNumber);
         string colorCut = parts[2];
         Color color = Color.white;
         // The third part is read as an HTML hex color; if it fails to parse, the color stays white.
@@ -1075,7 +1075,7 @@ public class TAssets : TSingleton<TAssets>
             FileName = tex.name,
             Character = parts[0],
             Palette = tex,
-            PaletteNumber = num,
+            PaletteNumber = paletteNumber,
             PaletteColor = color
         };
     }
