@@ -463,9 +463,9 @@ public class TAssets : TSingleton<TAssets>
 
         foreach (TextAsset t in Resources.LoadAll<TextAsset>("ParametersAndDefinitions/" + folder))
         {
-            Dictionary<string, T> ss = TAsset.FromJsonTxt<Dictionary<string, T>>(t.text);
+            Dictionary<string, T> fileAssets = TAsset.FromJsonTxt<Dictionary<string, T>>(t.text);
             // Files are dictionaries of key to asset, and a key repeated across files throws.
-            ss.ToList().ForEach(x => txts.Add(x.Key, x.Value));
+            fileAssets.ToList().ForEach(x => txts.Add(x.Key, x.Value));
         }
 
         return txts;
@@ -550,27 +550,27 @@ public class TAssets : TSingleton<TAssets>
         knownPalettes = new Dictionary<string, List<TPaletteParameters>>();
         knownPalettesByName = new Dictionary<string, TPaletteParameters>();
 
-        string[] lCharacters = new[] { "Nuno", "Sebastian" };
+        string[] characters = new[] { "Nuno", "Sebastian" };
 
-        foreach (string c in lCharacters)
+        foreach (string c in characters)
         {
             foreach (Texture2D tex in Resources.LoadAll<Texture2D>("Palettes/" + c))
             {
-                List<TPaletteParameters> lChars;
+                List<TPaletteParameters> characterPalettes;
                 if (knownPalettes.ContainsKey(c))
                 {
-                    lChars = knownPalettes[c];
+                    characterPalettes = knownPalettes[c];
                 }
                 else
                 {
-                    lChars = new List<TPaletteParameters>();
-                    knownPalettes[c] = lChars;
+                    characterPalettes = new List<TPaletteParameters>();
+                    knownPalettes[c] = characterPalettes;
                 }
 
                 // LoadPalette expects texture names of the form character_num_color and throws on
                 // names with fewer than three underscore-separated parts.
                 TPaletteParameters pal = LoadPalette(tex);
-                lChars.Add(pal);
+                characterPalettes.Add(pal);
 
                 // Palette texture names must be unique across characters, or Add throws.
                 knownPalettesByName.Add(tex.name, pal);
