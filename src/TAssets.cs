@@ -306,7 +306,7 @@ public class TAssets : TSingleton<TAssets>
                 TPackerFormat json_pack = TAsset.FromJsonTxt<TPackerFormat>(json.text);
                 // The texture is found by the image name in the pack metadata with ".png" removed,
                 // so the sheet must sit beside its JSON in the same Resources folder.
-                string tex_name = json_pack.meta.image.Replace(".png", "");
+                string tex_name = json_pack.meta.image.Replace(TDefaults.SpritePackExtension, "");
                 Texture2D tex = Resources.Load<Texture2D>("Packs/" + character + "/" + tex_name);
 
                 //cada uma das sprites
@@ -646,7 +646,7 @@ public class TAssets : TSingleton<TAssets>
 
         knownSounds = new Dictionary<string, AudioClip>();
 
-        foreach (TFile t in TFileSystem.ListFiles(TDefaults.SoundsFolder, ".ogg", true))
+        foreach (TFile t in TFileSystem.ListFiles(TDefaults.SoundsFolder, TDefaults.SoundFileExtension, true))
         {
             // Keys are the source plus the file name without extension. A .wav with the same key
             // as an .ogg replaces it, because the .wav loop runs second.
