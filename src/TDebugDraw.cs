@@ -52,11 +52,11 @@ public class TDebugDraw : TSingleton<TDebugDraw>
             // Keyboard debug shortcuts
             new TDebugDrawable(TBehaviour.PlayerLocal, Key.None),
             new TDebugDrawable(TBehaviour.PlayerRemote, Key.None),
-            new TDebugDrawable(TBehaviour.PlayerLocal.GetComponent<TPlayerController>(), Key.Digit2),
-            new TDebugDrawable(TBehaviour.PlayerRemote.GetComponent<TPlayerController>(), Key.Digit2),
-            new TDebugDrawable(TSingleton<TCamera>.Instance, Key.Digit3),
-            new TDebugDrawable(TSingleton<TCollision>.Instance, Key.Digit4),
-            new TDebugDrawable(TSingleton<TSparks>.Instance, Key.Digit5)
+            new TDebugDrawable(TBehaviour.PlayerLocal.GetComponent<TPlayerController>(), TShortcuts.PlayerControllerInfo),
+            new TDebugDrawable(TBehaviour.PlayerRemote.GetComponent<TPlayerController>(), TShortcuts.PlayerControllerInfo),
+            new TDebugDrawable(TSingleton<TCamera>.Instance, TShortcuts.CameraInfo),
+            new TDebugDrawable(TSingleton<TCollision>.Instance, TShortcuts.CollidersInfo),
+            new TDebugDrawable(TSingleton<TSparks>.Instance, TShortcuts.SparksInfo)
         };
 
 
