@@ -306,7 +306,7 @@ public class TAssets : TSingleton<TAssets>
                 TPackerFormat json_pack = TAsset.FromJsonTxt<TPackerFormat>(json.text);
                 // The texture is found by the image name in the pack metadata with ".png" removed,
                 // so the sheet must sit beside its JSON in the same Resources folder.
-                string tex_name = json_pack.meta.image.Replace(".png", "");
+                string tex_name = json_pack.meta.image.Replace(TDefaults.SpritePackExtension, "");
                 Texture2D tex = Resources.Load<Texture2D>("Packs/" + character + "/" + tex_name);
 
                 //cada uma das sprites
@@ -463,9 +463,9 @@ public class TAssets : TSingleton<TAssets>
 
         foreach (TextAsset t in Resources.LoadAll<TextAsset>("ParametersAndDefinitions/" + folder))
         {
-            Dictionary<string, T> ss = TAsset.FromJsonTxt<Dictionary<string, T>>(t.text);
+            Dictionary<string, T> fileAssets = TAsset.FromJsonTxt<Dictionary<string, T>>(t.text);
             // Files are dictionaries of key to asset, and a key repeated across files throws.
-            ss.ToList().ForEach(x => txts.Add(x.Key, x.Value));
+            fileAssets.ToList().ForEach(x => txts.Add(x.Key, x.Value));
         }
 
         return txts;
@@ -474,7 +474,7 @@ public class TAssets : TSingleton<TAssets>
     /// <summary>
     /// Carrega todos os jsons de uma pasta.
     /// </summary>
-    Dictionary<string, T> LoadJsonList2<T>(string folder) where T : TAsset
+    Dictionary<string, T> LoadJsonListByFileName<T>(string folder) where T : TAsset
     {
         Dictionary<string, T> txts = new Dictionary<string, T>();
 
@@ -550,27 +550,27 @@ public class TAssets : TSingleton<TAssets>
         knownPalettes = new Dictionary<string, List<TPaletteParameters>>();
         knownPalettesByName = new Dictionary<string, TPaletteParameters>();
 
-        string[] lCharacters = new[] { "Nuno", "Sebastian" };
+        string[] characters = new[] { "Nuno", "Sebastian" };
 
-        foreach (string c in lCharacters)
+        foreach (string c in characters)
         {
             foreach (Texture2D tex in Resources.LoadAll<Texture2D>("Palettes/" + c))
             {
-                List<TPaletteParameters> lChars;
+                List<TPaletteParameters> characterPalettes;
                 if (knownPalettes.ContainsKey(c))
                 {
-                    lChars = knownPalettes[c];
+                    characterPalettes = knownPalettes[c];
                 }
                 else
                 {
-                    lChars = new List<TPaletteParameters>();
-                    knownPalettes[c] = lChars;
+                    characterPalettes = new List<TPaletteParameters>();
+                    knownPalettes[c] = characterPalettes;
                 }
 
                 // LoadPalette expects texture names of the form character_num_color and throws on
                 // names with fewer than three underscore-separated parts.
                 TPaletteParameters pal = LoadPalette(tex);
-                lChars.Add(pal);
+                characterPalettes.Add(pal);
 
                 // Palette texture names must be unique across characters, or Add throws.
                 knownPalettesByName.Add(tex.name, pal);
@@ -603,7 +603,7 @@ public class TAssets : TSingleton<TAssets>
 
         matchParameters = LoadJson<TMatchParameters>("MatchParams");
 
-        characterParameters = LoadJsonList2<TCharacterParameters>("Chars");
+        characterParameters = LoadJsonListByFileName<TCharacterParameters>("Chars");
 
         characterRules = LoadCharacterRules();
 
@@ -646,7 +646,7 @@ public class TAssets : TSingleton<TAssets>
 
         knownSounds = new Dictionary<string, AudioClip>();
 
-        foreach (TFile t in TFileSystem.ListFiles(TDefaults.SoundsFolder, ".ogg", true))
+        foreach (TFile t in TFileSystem.ListFiles(TDefaults.SoundsFolder, TDefaults.SoundFileExtension, true))
         {
             // Keys are the source plus the file name without extension. A .wav with the same key
             // as an .ogg replaces it, because the .wav loop runs second.
@@ -677,13 +677,13 @@ public class TAssets : TSingleton<TAssets>
         if (TAssets.Instance.values.ContainsKey(key))
             return TAssets.Instance.values[key];
 
-        float num;
+        float number;
         // A numeric token is parsed with the invariant culture so "0.5" reads the same on every
         // system locale, then cached as its own key for later lookups.
-        if (float.TryParse(key, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out num))
+        if (float.TryParse(key, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out number))
         {
-            TAssets.Instance.values.Add(key, num);
-            return num;
+            TAssets.Instance.values.Add(key, number);
+            return number;
         }
         else
         {
@@ -722,14 +722,14 @@ public class TAssets : TSingleton<TAssets>
         }
         else
         {
-            int i;
+            int sparkId;
 
             // A name that parses as an integer becomes a single-spark definition with that id, and
             // it is cached.
-            if (int.TryParse(spark, out i))
+            if (int.TryParse(spark, out sparkId))
             {
                 TSparkParameters p = new TSparkParameters();
-                p.Sparks = new int[] { i };
+                p.Sparks = new int[] { sparkId };
                 TAssets.Instance.sparkParameters.Add(spark, p);
                 return p;
             }
@@ -1060,10 +1060,10 @@ public class TAssets : TSingleton<TAssets>
         //--->>> 3 PARTES
 
         string[] parts = tex.name.Split('_');
-        int num = 0;
+        int paletteNumber = 0;
         // Only the first two characters after the first underscore are read as the palette number,
         // so a shorter segment throws; a non-numeric one leaves 0.
-        int.TryParse(parts[1].Substring(0, 2), out num);
+        int.TryParse(parts[1].Substring(0, 2), out paletteNumber);
         string colorCut = parts[2];
         Color color = Color.white;
         // The third part is read as an HTML hex color; if it fails to parse, the color stays white.
@@ -1075,7 +1075,7 @@ public class TAssets : TSingleton<TAssets>
             FileName = tex.name,
             Character = parts[0],
             Palette = tex,
-            PaletteNumber = num,
+            PaletteNumber = paletteNumber,
             PaletteColor = color
         };
     }
